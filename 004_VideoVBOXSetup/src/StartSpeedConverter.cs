@@ -1,0 +1,29 @@
+using Melmevo.Global.Constants;
+using System;
+
+using System.Windows;
+using System.Windows.Data;
+using System.Globalization;
+
+namespace VideoVBOXSetup
+{
+    class StartSpeedConverter : System.Windows.Data.IValueConverter
+    {
+
+        #region IValueConverter Members
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // This binds to the whole test and shows StartSpeedKMH with two decimals. It uses the
+            // current thread culture, not the culture argument.
+            return ((PerformanceTest)value).StartSpeedKMH.ToString("0.00");
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,725 @@
+namespace VideoVBOXSetup
+{
+    #region Using Directives
+    using System;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Diagnostics;
+    using System.Drawing;
+    using System.IO;
+    using System.Management;
+    using System.Reflection;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Data;
+    using System.Windows.Documents;
+    using System.Windows.Input;
+    using System.Windows.Media;
+    using System.Windows.Shapes;
+    using System.Windows.Shell;
+    using VideoVBOXSetup.File_Routines;
+    using Melmevo.Comms.LowLevel;
+    using Melmevo.Comms.ModuleLowLevel;
+    using Melmevo.Compression;
+    using Melmevo.DataTypes;
+    using Melmevo.FileRoutines;
+    using Melmevo.Information;
+    using VideoVBOXSetup.Views;
+    #endregion //Using Directives
+
+
+    /// <summary>
+    /// Main program window for VideoVBOX Setup Software
+    /// </summary>
+    public partial class Window1 : Window, System.Windows.Markup.IComponentConnector
+    {
+        #region Delegates
+        /// <summary>
+        /// Used inside the program after file compression
+        /// has been completed
+        /// </summary>
+        private delegate void CompressSceneDelegate();
+
+
+        /// <summary>
+        /// Used inside the program after decompression has been completed
+        /// </summary>
+        private delegate void ResetVideoFormat();
+
+
+        /// <summary>
+        /// Delegate used when confirming the overwriting of
+        /// the DLE for a drift Box
+        /// </summary>
+        private delegate void CheckDLEForDriftBoxDataSource();
+        #endregion //Delegates
+
+        #region Event Handlers
+        /// <summary>
+        /// Called whenever a Compression percentage is updated
+        /// or compression starts and stops with a 0 percent message
+        /// </summary>
+        /// <param name="sender">The object which raised the event</param>
+        /// <param name="e">The event arguments</param>
+        private static void applicationCOMPort_ProgressChanged(object sender, Melmevo.Comms.ModuleLowLevel.COMPort.ProgressChangedEventArgs e)
+        {
+            // The handler is static, so it reaches the shared scene state through the application
+            // resource rather than through a window instance.
+            SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
+            sceneProperties.ProgressValue = e.percentComplete;
+            // At exactly 0 the text is shown on its own, so the start and stop messages do not
+            // read "0%".
+            if (e.percentComplete == 0.0)
+            {
+                sceneProperties.ProgressText = e.progressText;
+            }
+            else
+            {
+                // The "0" format rounds to a whole number, e.g. text "Compressing" at 42.6 is
+                // shown as "Compressing 43%".
+                sceneProperties.ProgressText = e.progressText + " " + e.percentComplete.ToString("0") + "%";
+            }
+        }
+
+
+        /// <summary>
+        /// Loads the user settings.
+        /// Rebinds the relevant control properties to the settings where possible.
+        /// </summary>
+        private void LoadUserSettings()
+        {
+            // userSettings may still be null on the first call. When LoadUserSettings is called
+            // from ResetUserSettings the existing instance is reused.
+            if (userSettings == null)
+            {
+                userSettings = new UserSettings();
+            }
+
+            // The upgrade runs once. The flag is cleared here and is stored when the settings are
+            // saved on close, so later starts skip the upgrade.
+            if (userSettings.CallUpgrade)
+            {
+                userSettings.Upgrade();
+                userSettings.CallUpgrade = false;
+            }
+            
+            // Position, size and state are bound two-way, so moving or resizing the window keeps
+            // userSettings current. mainForm_Closing saves these values without copying them back.
+            Binding bind = new Binding("Left");
+            bind.Source = userSettings;
+            bind.Mode = BindingMode.TwoWay;
+            SetBinding(LeftProperty, bind);
+
+            bind = new Binding("Top");
+            bind.Source = userSettings;
+            bind.Mode = BindingMode.TwoWay;
+            SetBinding(TopProperty, bind);
+
+            bind = new Binding("Width");
+            bind.Source = userSettings;
+            bind.Mode = BindingMode.TwoWay;
+            SetBinding(WidthProperty, bind);
+
+            bind = new Binding("Height");
+            bind.Source = userSettings;
+            bind.Mode = BindingMode.TwoWay;
+            SetBinding(HeightProperty, bind);
+
+            bind = new Binding("WindowState");
+            bind.Source = userSettings;
+            bind.Mode = BindingMode.TwoWay;
+            SetBinding(WindowStateProperty, bind);
+
+            // Column and row sizes are copied once rather than bound. mainForm_Closing copies them
+            // back before saving, so both places must stay in step.
+            this.mainWindowColumn.Width = userSettings.MainWindowColumnSize;
+            this.ScenesTabPage.sceneSelectionRow.Height = userSettings.SceneSelectionRowHeight;
+            this.ElementsTabPage.elementSelectionRow.Height = userSettings.ElementSelectionRowHeight;
+
+            // These scene preferences are the same fields that mainForm_Closing writes back to
+            // userSettings. Adding a preference means adding it in both places.
+            SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
+            sceneProperties.GridSettings.ShowGrid = userSettings.ShowGrid;
+            sceneProperties.GridSettings.GridSpacing = userSettings.GridSpacing;
+            sceneProperties.DefaultVideoVBOXDataBase = userSettings.DefaultVideoVBOXDataBase;
+            sceneProperties.Video.Format = userSettings.VideoFormat;
+            sceneProperties.Video.Quality = userSettings.VideoQuality;
+            sceneProperties.VideoFilter = userSettings.VideoFilter;
+
+            // A null colour list leaves the scene's current custom colours in place.
+            if (userSettings.CustomColours != null)
+            {
+                sceneProperties.CustomColours = userSettings.CustomColours;
+            }
+
+            sceneProperties.Audio.Channels = userSettings.AudioChannels;
+
+            //If the window position is defined in the settings see if it is visible on the screen
+            //This is to ensure a screen change has not caused the VideoVBOX Setup to be off screen
+            if (!double.IsNaN(userSettings.Left) && !double.IsNaN(userSettings.Top))
+            {
+                // The window counts as visible only if it fits wholly inside a single screen's
+                // working area. For example, Left 1900 with Width 800 on one 1920-wide screen
+                // gives 2700 > 1920, so the position is discarded.
+                bool isWindowVisible = false;
+                foreach (System.Windows.Forms.Screen screen in System.Windows.Forms.Screen.AllScreens)
+                {
+                    if (userSettings.Left >= screen.WorkingArea.Left)
+                    {
+                        if (userSettings.Top >= screen.WorkingArea.Top)
+                        {
+                            if ((userSettings.Left + this.Width) <= (screen.WorkingArea.Left + screen.WorkingArea.Width))
+                            {
+                                if ((userSettings.Top + this.Height) <= (screen.WorkingArea.Top + screen.WorkingArea.Height))
+                                {
+                                    isWindowVisible = true;
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                }
+
+                if (isWindowVisible == false)
+                {
+                    // NaN marks the position as unset, which makes the block below centre the
+                    // window.
+                    userSettings.Left = double.NaN;
+                    userSettings.Top = double.NaN;
+                }
+            }
+
+
+            // This runs when the position is unset, either because no saved value exists or
+            // because the check above rejected it.
+            if (double.IsNaN(userSettings.Left) || double.IsNaN(userSettings.Top))
+            {
+                //Centralize the VideoVBOX Setup so that the window is visible
+                System.Drawing.Rectangle visibleScreenArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
+
+                // The size is clamped before centring so the computed offset is never negative.
+                if (this.Width > visibleScreenArea.Width)
+                {
+                    this.Width = visibleScreenArea.Width;
+                }
+
+                // For example, a working area 1920 wide and a window 1200 wide give Left = (1920 -
+                // 1200) / 2 = 360.
+                Left = (visibleScreenArea.Width - this.Width) / 2;
+
+                // This keeps the window from starting left of the working area, e.g. when the
+                // area's left edge lies beyond the computed offset.
+                if (Left < visibleScreenArea.Left)
+                {
+                    Left = (double)visibleScreenArea.Left;
+                }
+
+                if (this.Height > visibleScreenArea.Height)
+                {
+                    this.Height = visibleScreenArea.Height;
+                }
+
+                Top = (visibleScreenArea.Height - this.Height) / 2;
+
+                if (Top < visibleScreenArea.Top)
+                {
+                    Top = (double)visibleScreenArea.Top;
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Resets the users settings to their defaults and loads them
+        /// </summary>
+        private void ResetUserSettings()
+        {
+            // Reset restores the default values. Reloading then rebinds the window to them and
+            // copies them into the scene properties.
+            userSettings.Reset();
+            LoadUserSettings();
+        }
+        #endregion //Events Handlers
+
+        #region Event Callbacks
+        /// <summary>
+        /// Called whenever the main form is closing
+        /// </summary>
+        /// <param name="sender">The object which triggered the event</param>
+        /// <param name="e">The properties of the event</param>
+        private void mainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            SceneProperties sp = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
+
+            bool WaitingForResponse = false;
+            // Closing is refused while a progress operation is running. A non-zero value or
+            // non-empty text counts as running, and both must be cleared before the window can
+            // close.
+            e.Cancel = (sp.ProgressValue != 0) || sp.ProgressText != string.Empty;
+
+            if (!e.Cancel)
+            {
+                // If an information message is already showing, closing is cancelled and a
+                // minimized window is restored, so the user can see and answer that message first.
+                if (((InformationMessage)Application.Current.Resources["InformationMessage"]).DisplayMessage)
+                {
+                    if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
+                    {
+                        Application.Current.MainWindow.WindowState = WindowState.Normal;
+                    }
+                    e.Cancel = true;
+                }
+                else
+                {
+                    //If the scene has been modified then ask the use if they want to save  before exit
+                    if (sp.IsModified && CheckSceneHasElements())
+                    {
+                        // Answer handling: Cancel (null) keeps the window open, Yes saves the
+                        // scene, and No closes without saving.
+                        EventHandler<InformationMessageCloseEventArgs> InformationMessageClosed = delegate(object infoMessage, InformationMessageCloseEventArgs args)
+                        {
+                            e.Cancel = !args.Result.HasValue;
+                            if (args.Result.HasValue && args.Result.Value)
+                            {
+                                ElementFileRoutines fileRoutines = new ElementFileRoutines();
+                                if (fileRoutines.CheckSceneOK(mainViewWindow, null))
+                                {
+                                    // Progress is set to a non-zero value before the save starts,
+                                    // so the loop below cannot see an idle state before the save
+                                    // reports its own progress. The loop then waits until the save
+                                    // clears both the value and the text.
+                                    sp.ProgressValue = 0.01;
+                                    OnSaveScene(null, EventArgs.Empty);
+                                    while (sp.ProgressValue != 0 || sp.ProgressText != string.Empty)
+                                    {
+                                        HelperFunctions.WaitForPriority();
+                                    }
+                                }
+                                else
+                                {
+                                    // If the scene check fails, the window stays open so the scene
+                                    // can be corrected.
+                                    e.Cancel = true;
+                                }
+                            }
+                            // Clearing this flag releases the wait loop after the prompt.
+                            WaitingForResponse = false;
+                        };
+                        // The flag is set before the message is shown, so the wait loop is armed
+                        // before any answer can arrive.
+                        WaitingForResponse = true;
+
+                        if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
+                        {
+                            Application.Current.MainWindow.WindowState = WindowState.Normal;
+                        }
+
+                        ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["SceneNotSaved"], (string)Application.Current.Resources["SaveSceneQuery"], InformationMessageButton.YesNoCancel, InformationMessageClosed);
+                        
+                        //Have to 'manually' wait for a lock object as ShowDialog cannot be called inside a closing event of the form it is to be shown over
+                        while (WaitingForResponse)
+                        {
+                            HelperFunctions.WaitForPriority();
+                        }
+                    }
+
+                    // The wait loop only ends once the handler has run, so e.Cancel here already
+                    // reflects the user's answer and the result of the save.
+                    if (!e.Cancel)
+                    {
+                        // The cast requires ApplicationCOMPort to be a
+                        // Melmevo.Comms.LowLevel.COMPort.
+                        userSettings.SelectedCOMPort = ((Melmevo.Comms.LowLevel.COMPort)ApplicationCOMPort).Settings.PortName;
+                        userSettings.MainWindowColumnSize = mainWindowColumn.Width;
+                        userSettings.SceneSelectionRowHeight = ScenesTabPage.sceneSelectionRow.Height;
+                        userSettings.ElementSelectionRowHeight = ElementsTabPage.elementSelectionRow.Height;
+                        // With the two-way binding removed, the saved state can be changed below
+                        // without that change being applied to the closing window.
+                        BindingOperations.ClearBinding((DependencyObject)this, WindowStateProperty);
+
+                        // A minimized state is never saved, so the next start opens with a visible
+                        // window.
+                        if (userSettings.WindowState == WindowState.Minimized)
+                        {
+                            userSettings.WindowState = WindowState.Normal;
+                        }
+
+                        // These assignments mirror the scene preferences applied in
+                        // LoadUserSettings.
+                        userSettings.ShowGrid = sp.GridSettings.ShowGrid;
+                        userSettings.GridSpacing = sp.GridSettings.GridSpacing;
+                        userSettings.DefaultVideoVBOXDataBase = sp.DefaultVideoVBOXDataBase;
+                        userSettings.VideoFormat = sp.Video.Format;
+                        userSettings.VideoQuality = sp.Video.Quality;
+                        userSettings.VideoFilter = sp.VideoFilter;
+                        userSettings.AudioChannels = sp.Audio.Channels;
+                        userSettings.CustomColours = sp.CustomColours;
+                        // Save is called only after every field has been copied, so one call
+                        // stores the complete set.
+                        userSettings.Save();
+
+                        // The recent-scenes list is kept per user, under the local application
+                        // data folder.
+                        string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                        folderPath += "\\Melmevo\\VBHD\\Recent Scenes";
+
+                        // An empty list writes nothing, so any list file already on disk is left
+                        // unchanged.
+                        if (sp.RecentSceneList.Count > 0)
+                        {
+
+                            // CreateDirectory also creates any missing parent folders.
+                            if (!Directory.Exists(folderPath))
+                            {
+                                Directory.CreateDirectory(folderPath);
+                            }
+
+                            try
+                            {
+                                // The file is overwritten with one scene per line. If writing
+                                // fails, the error is shown and closing carries on.
+                                using (TextWriter writer = new StreamWriter(folderPath + "\\Local Recent Scenes List.TXT"))
+                                {
+                                    foreach (string scene in sp.RecentSceneList)
+                                    {
+                                        writer.WriteLine(scene);
+                                    }
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Error"], ex.Message);
+                            }
+                        }
+                    }
+                }
+
+                // The new instance is started from the executing assembly's location, with the
+                // working directory set to that folder so relative paths resolve the same way.
+                if (RestartRequired)
+                {
+                    Process process = new Process();
+                    Assembly assembly = Assembly.GetExecutingAssembly();
+                    Application.Current.Shutdown();
+                    FileInfo fileInfo = new FileInfo(assembly.Location);
+                    Environment.CurrentDirectory = fileInfo.DirectoryName;
+                    Process.Start(assembly.Location);
+                }
+            }
+        }
+        #endregion //Event Callbacks
+
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/VideoVBOXSetup;component/mainwindow/window1.xaml", System.UriKind.Relative);
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler)
+        {
+            return System.Delegate.CreateDelegate(delegateType, this, handler);
+        }
+
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+            // Each connection id ties one named XAML element to its field or handlers. Several
+            // menu items share a handler, e.g. ids 2 and 16 both raise OnCreateNewScene.
+            switch (connectionId)
+            {
+            case 1:
+                // The window's own Closing event is wired here to mainForm_Closing.
+                this.root = ((VideoVBOXSetup.Window1)(target));
+                this.root.SizeChanged += new System.Windows.SizeChangedEventHandler(this.mainForm_SizeChanged);
+                this.root.Closing += new System.ComponentModel.CancelEventHandler(this.mainForm_Closing);
+                this.root.Loaded += new System.Windows.RoutedEventHandler(this.mainForm_Loaded);
+                this.root.PreviewKeyDown += new System.Windows.Input.KeyEventHandler(this.mainViewWindow_PreviewKeyDown);
+                this.root.KeyDown += new System.Windows.Input.KeyEventHandler(this.mainViewWindow_KeyDown);
+                this.root.KeyUp += new System.Windows.Input.KeyEventHandler(this.Window_KeyUp);
+                return;
+            case 2:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnCreateNewScene);
+                return;
+            case 3:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnImportScene);
+                return;
+            case 4:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnExportScene);
+                return;
+            case 5:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.Close_Click);
+                return;
+            case 6:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnUploadBroadCastCameraSettings);
+                return;
+            case 7:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnDownloadBroadCastCameraSettings);
+                return;
+            case 8:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.About_Click);
+                return;
+            case 9:
+                this.broadcastSoftwareManual = ((System.Windows.Controls.MenuItem)(target));
+                this.broadcastSoftwareManual.Click += new System.Windows.RoutedEventHandler(this.Manual_Click);
+                return;
+            case 10:
+                this.broadcastHardwareManual = ((System.Windows.Controls.MenuItem)(target));
+                this.broadcastHardwareManual.Click += new System.Windows.RoutedEventHandler(this.Manual_Click);
+                return;
+            case 11:
+                this.broadcastCameraSettingsView = ((VideoVBOXSetup.Views.BroadcastCameraSettingsView)(target));
+                return;
+            case 12:
+                this.mainWindowColumn = ((System.Windows.Controls.ColumnDefinition)(target));
+                return;
+            case 13:
+                this.browserColumn = ((System.Windows.Controls.ColumnDefinition)(target));
+                return;
+            case 14:
+                this.MainMenu = ((System.Windows.Controls.Menu)(target));
+                return;
+            case 15:
+                this.fileMenu = ((System.Windows.Controls.MenuItem)(target));
+                return;
+            case 16:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnCreateNewScene);
+                return;
+            case 17:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnImportScene);
+                return;
+            case 18:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnSaveScene);
+                return;
+            case 19:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnExportScene);
+                return;
+            case 20:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnUploadScene);
+                return;
+            case 21:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnDownloadScene);
+                return;
+            case 22:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.Close_Click);
+                return;
+            case 23:
+                this.newDisplayRange = ((System.Windows.Controls.MenuItem)(target));
+                this.newDisplayRange.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 24:
+                this.newDoubleBarGraph = ((System.Windows.Controls.MenuItem)(target));
+                this.newDoubleBarGraph.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 25:
+                this.newGauge = ((System.Windows.Controls.MenuItem)(target));
+                this.newGauge.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 26:
+                this.newPictureInPicture = ((System.Windows.Controls.MenuItem)(target));
+                this.newPictureInPicture.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 27:
+                this.newSimpleShape = ((System.Windows.Controls.MenuItem)(target));
+                this.newSimpleShape.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 28:
+                this.newSingleBarGraph = ((System.Windows.Controls.MenuItem)(target));
+                this.newSingleBarGraph.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 29:
+                this.newStaticImage = ((System.Windows.Controls.MenuItem)(target));
+                this.newStaticImage.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 30:
+                this.newStaticLabel = ((System.Windows.Controls.MenuItem)(target));
+                this.newStaticLabel.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 31:
+                this.newText = ((System.Windows.Controls.MenuItem)(target));
+                this.newText.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 32:
+                this.newAutoTrackMap = ((System.Windows.Controls.MenuItem)(target));
+                this.newAutoTrackMap.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 33:
+                this.newTrackMap = ((System.Windows.Controls.MenuItem)(target));
+                this.newTrackMap.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 34:
+                this.newGPlot = ((System.Windows.Controls.MenuItem)(target));
+                this.newGPlot.Click += new System.Windows.RoutedEventHandler(this.NewElementMenu_Click);
+                return;
+            case 35:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnSaveElement);
+                return;
+            case 36:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnImportElement);
+                return;
+            case 37:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnExportElement);
+                return;
+            case 38:
+                this.saveGroupMainMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.saveGroupMainMenu.Click += new System.Windows.RoutedEventHandler(this.OnSaveGroup);
+                return;
+            case 39:
+                this.importGroupMainMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.importGroupMainMenu.Click += new System.Windows.RoutedEventHandler(this.OnImportScene);
+                return;
+            case 40:
+                this.exportGroupMainMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.exportGroupMainMenu.Click += new System.Windows.RoutedEventHandler(this.OnExportScene);
+                return;
+            case 41:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnExportElementClick);
+                return;
+            case 42:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnGetCameraPreview);
+                return;
+            case 43:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.ClearCameraPreview_Click);
+                return;
+            case 44:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnGetOutputPreview);
+                return;
+            case 45:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnCreateTheme);
+                return;
+            case 46:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.OnDeleteTheme);
+                return;
+            case 47:
+                this.EnglishMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.EnglishMenu.Click += new System.Windows.RoutedEventHandler(this.Language_Click);
+                return;
+            case 48:
+                this.ChineseMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.ChineseMenu.Click += new System.Windows.RoutedEventHandler(this.Language_Click);
+                return;
+            case 49:
+                this.FrenchMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.FrenchMenu.Click += new System.Windows.RoutedEventHandler(this.Language_Click);
+                return;
+            case 50:
+                this.GermanMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.GermanMenu.Click += new System.Windows.RoutedEventHandler(this.Language_Click);
+                return;
+            case 51:
+                this.ItalianMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.ItalianMenu.Click += new System.Windows.RoutedEventHandler(this.Language_Click);
+                return;
+            case 52:
+                this.JapaneseMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.JapaneseMenu.Click += new System.Windows.RoutedEventHandler(this.Language_Click);
+                return;
+            case 53:
+                this.KoreanMenu = ((System.Windows.Controls.MenuItem)(target));
+                this.KoreanMenu.Click += new System.Windows.RoutedEventHandler(this.Language_Click);
+                return;
+            case 54:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.GetAllSceneNames_Click);
+                return;
+            case 55:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.GetNumberOfScenes_Click);
+                return;
+            case 56:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.GetSceneName_Click);
+                return;
+            case 57:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.SetSceneIndex_Click);
+                return;
+            case 58:
+                ((System.Windows.Controls.MenuItem)(target)).Click += new System.Windows.RoutedEventHandler(this.About_Click);
+                return;
+            case 59:
+                this.softwareManual = ((System.Windows.Controls.MenuItem)(target));
+                this.softwareManual.Click += new System.Windows.RoutedEventHandler(this.Manual_Click);
+                return;
+            case 60:
+                this.hardwareManual = ((System.Windows.Controls.MenuItem)(target));
+                this.hardwareManual.Click += new System.Windows.RoutedEventHandler(this.Manual_Click);
+                return;
+            case 61:
+                this.UploadExportPanel = ((System.Windows.Controls.StackPanel)(target));
+                return;
+            case 62:
+                this.exportSceneButton = ((System.Windows.Controls.Button)(target));
+                this.exportSceneButton.Click += new System.Windows.RoutedEventHandler(this.OnExportScene);
+                return;
+            case 63:
+                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.OnUploadScene);
+                return;
+            case 64:
+                ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.OnPostProcessOverlay);
+                return;
+            case 65:
+                this.mainViewWindowGroupBox = ((System.Windows.Controls.GroupBox)(target));
+                return;
+            case 66:
+                this.mainScrollViewer = ((System.Windows.Controls.ScrollViewer)(target));
+                this.mainScrollViewer.ScrollChanged += new System.Windows.Controls.ScrollChangedEventHandler(this.mainScrollViewer_ScrollChanged);
+                return;
+            case 67:
+                ((System.Windows.Controls.Border)(target)).Drop += new System.Windows.DragEventHandler(this.DropImageOnMainWindow);
+                ((System.Windows.Controls.Border)(target)).DragEnter += new System.Windows.DragEventHandler(this.mainViewWindow_DragEnter);
+                return;
+            case 68:
+                this.mainViewWindow = ((VideoVBOXSetup.SceneDesigner)(target));
+                return;
+            case 69:
+                this.MainStatusBar = ((System.Windows.Controls.Primitives.StatusBar)(target));
+                return;
+            case 70:
+                this.zoomSlider = ((System.Windows.Controls.Slider)(target));
+                this.zoomSlider.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(this.ZoomLevelChanged);
+                return;
+            case 71:
+                this.ElementPositionText = ((System.Windows.Controls.TextBlock)(target));
+                return;
+            case 72:
+                this.gridSplitter1 = ((System.Windows.Controls.GridSplitter)(target));
+                return;
+            case 73:
+                this.browser = ((System.Windows.Controls.TabControl)(target));
+                this.browser.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.browser_SelectionChanged);
+                return;
+            case 74:
+                this.ScenesTabItem = ((System.Windows.Controls.TabItem)(target));
+                return;
+            case 75:
+                this.ScenesTabPage = ((VideoVBOXSetup.scenesTabPage)(target));
+                return;
+            case 76:
+                this.ElementsTabItem = ((System.Windows.Controls.TabItem)(target));
+                return;
+            case 77:
+                this.ElementsTabPage = ((VideoVBOXSetup.elementsTabPage)(target));
+                return;
+            case 78:
+                this.LayerTabItem = ((System.Windows.Controls.TabItem)(target));
+                return;
+            case 79:
+                this.LayersTabPage = ((VideoVBOXSetup.LayerControl)(target));
+                return;
+            case 80:
+                this.InfoMessagePanel = ((VideoVBOXSetup.InformationMessageControl)(target));
+                return;
+            }
+            this._contentLoaded = true;
+        }
+    }
+}
