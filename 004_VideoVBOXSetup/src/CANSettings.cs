@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using Melmevo.DataTypes.CAN;
+using Melmevo.Comms.LowLevel;
 using VideoVBOXSetup.Helpers;
 using VideoVBOXSetup.Select_CAN_Signal;
 
@@ -954,7 +955,7 @@ namespace VideoVBOXSetup
                             writer.WriteLine(iD.ToString());
                             writer.WriteLine(units);
                             byte startbit = ((RawCAN)can).StartBit;
-                            if (((RawCAN)can).Endian == Endians.BigEndian)
+                            if (((RawCAN)can).Endian == Endians.Big)
                             {
                                 // For start bits 0 to 63, big-endian start bits move to the
                                 // mirrored byte while keeping the bit within the byte: bit b of
@@ -1006,7 +1007,7 @@ namespace VideoVBOXSetup
                 this.MIM01Inputs.Add(new MIM01Channel("Freq_Tag", "Pulse/sec", 789, 8, 1, 32, 32, 1F, 0, 100000, 0, false, "MIM.Digital1"));
                 this.MIM01Inputs.Add(new MIM01Channel("Freq", "-----", 789, 8, 1, 0, 32, 1F, 0, 100000, 0, false, "MIM.Digital2"));
                 this.MIM01Inputs.Add(new MIM01Channel("Revs", "RPM", 790, 8, 1, 32, 32, 1F, 0, 10000, 0, false, "MIM.Digital3"));
-                foreach (VideoVBOXSetup.MIM01Channel channel in this.MIM01Inputs)
+                foreach (MIM01Channel channel in this.MIM01Inputs)
                 {
                     // The handler re-raises the derived log-all and enabled flags whenever a
                     // channel's Log changes.
@@ -1018,7 +1019,7 @@ namespace VideoVBOXSetup
                 this.MicroInputs.Add(new MIM01Channel("Voltage_2", "V", 1057, 8, 1, 32, 32, 1F, 0, 15, 0, false, "uIM.Analogue2"));
                 this.MicroInputs.Add(new MIM01Channel("Voltage_3", "V", 1057, 8, 1, 0, 32, 1F, 0, 15, 0, false, "uIM.Analogue3"));
                 this.MicroInputs.Add(new MIM01Channel("Voltage_4", "V", 1089, 8, 1, 32, 32, 1F, 0, 15, 0, false, "uIM.Analogue4"));
-                foreach (VideoVBOXSetup.MIM01Channel channel in this.MicroInputs)
+                foreach (MIM01Channel channel in this.MicroInputs)
                 {
                     channel.PropertyChanged += this.MIM01MicroInputs_PropertyChanged;
                 }

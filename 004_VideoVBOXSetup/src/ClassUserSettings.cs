@@ -8,62 +8,6 @@ using Melmevo.Maths;
 namespace VideoVBOXSetup
 {
     /// <summary>
-    /// Indentifies a method to VBOX Motorsport on how to process the video
-    /// </summary>
-    internal enum CameraModes
-    {
-        /// <summary>
-        /// Two videos will be presented with the small video over the up (larger) camera
-        /// </summary>
-        [LocalisedDescription("Video_PictureInPicture", ResourceType = typeof(VideoSettingResources))]
-        PiP,
-        /// <summary>
-        /// Two videos will be presented side-by-side with the selected camera taking up the left panel
-        /// </summary>
-        [LocalisedDescription("Video_Dual", ResourceType = typeof(VideoSettingResources))]
-        Dual,
-        /// <summary>
-        /// Four videos will be presented with each video displayed in one of the four quadrants.
-        /// </summary>
-        [LocalisedDescription("Video_Quard", ResourceType = typeof(VideoSettingResources))]
-        Quadrant,
-        /// <summary>
-        /// Files are only encoded when one or more of the channels are presenting video
-        /// </summary>
-        [LocalisedDescription("Video_Floating", ResourceType = typeof(VideoSettingResources))]
-        Floating
-    }
-
-
-
-    /// <summary>
-    /// Indentifies a method to VBOX Motorsport on how to process the video
-    /// </summary>
-    internal enum CameraLocations
-    {
-        /// <summary>
-        /// Video camera positioned in the top right position of the VBOX HD1 instrument
-        /// </summary>
-        [LocalisedDescription("Video_TopRight", ResourceType = typeof(VideoSettingResources))]
-        TopRight,
-        /// <summary>
-        /// Video camera positioned in the bottom right position of the VBOX HD1 instrument
-        /// </summary>
-        [LocalisedDescription("Video_BottomRight", ResourceType = typeof(VideoSettingResources))]
-        BottomRight,
-        /// <summary>
-        /// Video camera positioned in the top left position of the VBOX HD1 instrument
-        /// </summary>
-        [LocalisedDescription("Video_TopLeft", ResourceType = typeof(VideoSettingResources))]
-        TopLeft,
-        /// <summary>
-        /// Video camera positioned in the bottom left position of the VBOX HD1 instrument
-        /// </summary>
-        [LocalisedDescription("Video_BottomLeft", ResourceType = typeof(VideoSettingResources))]
-        BottomLeft
-    }
-
-    /// <summary>
     /// Class to hold the settings of the camera's
     /// </summary>
     internal class CameraSettings : INotifyPropertyChanged

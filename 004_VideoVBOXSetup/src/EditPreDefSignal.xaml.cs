@@ -3,6 +3,7 @@ namespace VideoVBOXSetup
     using System;
     using System.ComponentModel;
     using System.Windows;
+    using Melmevo.Comms.LowLevel;
 
     public partial class EditPreDefSignal : Window, INotifyPropertyChanged
     {

@@ -17,7 +17,7 @@ using System.IO;
 using VideoVBOXSetup.File_Routines;
 using VideoVBOXSetup.Data_Linked_Elements;
 using Melmevo.FileRoutines;
-using Melmevo.ModuleDefinitions;
+using Melmevo.DataTypes;
 
 namespace VideoVBOXSetup
 {
@@ -143,7 +143,7 @@ namespace VideoVBOXSetup
                     basePoint.LongitudeX = (longitude)min.X;
                     // Negating again restores real latitude for the base point, since min.Y holds
                     // the flipped value.
-                    basePoint.LatitudeY = (latitude)-min.Y;
+                    basePoint.LatitudeY = (latitude)(-min.Y);
                     basePoint.LongRatio = TrackMap.CalculateRatio(basePoint.LongitudeX, basePoint.LatitudeY);
                     // 1853 converts minutes of arc to metres (roughly one nautical mile per
                     // minute); longitude is also scaled by LongRatio for the latitude. Example: a
@@ -329,7 +329,7 @@ namespace VideoVBOXSetup
                 {
                     newElement_Click(this, new RoutedEventArgs());
                 }
-                else if (HelperFunctions.CheckForMouseOverImage(this, e.GetPosition(this), out temp))
+                else if (HelperFunctions.CheckForMouseOverImage(this, e.GetPosition(this), ref temp))
                 {
                     elementSelected(this, new elementSelectedEventArgs((Uri)temp.Tag));
                 }
@@ -339,7 +339,7 @@ namespace VideoVBOXSetup
         private void elementThumbNailViewer_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             Image temp = null;
-            if (HelperFunctions.CheckForMouseOverImage(this, e.GetPosition(this), out temp) && deleteElement != null)
+            if (HelperFunctions.CheckForMouseOverImage(this, e.GetPosition(this), ref temp) && deleteElement != null)
             {
                 deleteElement(this, new elementSelectedEventArgs((Uri)temp.Tag));
             }
@@ -355,7 +355,7 @@ namespace VideoVBOXSetup
             Image temp = null;
             // The IsDragging check keeps mouse moves during DoDragDrop from starting a nested
             // drag.
-            if (e.LeftButton == MouseButtonState.Pressed && !this.IsDragging && HelperFunctions.CheckForMouseOverImage(this, e.GetPosition(this), out temp))
+            if (e.LeftButton == MouseButtonState.Pressed && !this.IsDragging && HelperFunctions.CheckForMouseOverImage(this, e.GetPosition(this), ref temp))
             {
                  dragData data = new dragData((Uri)temp.Tag, dragDataType.Element);
                  StartDrag(e, data, temp);
@@ -377,7 +377,7 @@ namespace VideoVBOXSetup
             this.QueryContinueDrag += queryContinue;
             this.IsDragging = true;
 
-           DragDropHelper.CreateDragDropWindow(ref _dragdropWindow,i as DependencyObject);
+           DragDropHelper.CreateDragDropWindow(ref _dragdropWindow,i);
            DragDropHelper.UpdateWindowLocation(ref _dragdropWindow);
 
             DragDrop.DoDragDrop(i as DependencyObject, data, DragDropEffects.All);

@@ -7,9 +7,6 @@ using System.Windows.Media.Effects;
 
 
 using System.Xml.Schema;
-using Melmevo.TextBox;
-using Melmevo.Controls;
-using Melmevo.Validation.TextboxValidation;
 
 
 using Melmevo.DataTypes;
@@ -29,6 +26,7 @@ namespace VideoVBOXSetup
     public enum ConverterParameterType
     {
         Null,
+        None = Null,
         Parent
     }
 
@@ -261,6 +259,8 @@ namespace VideoVBOXSetup
         VAVG,
         [GlobalizedDescription("PerformanceTestDisplaySources", "BESTTIMETAKEN")]
         BESTTIMETAKEN,
+        [GlobalizedDescription("PerformanceTestDisplaySources", "PASSORFAIL")]
+        PASSORFAIL
     }
 
     /// <summary>
@@ -455,6 +455,8 @@ namespace VideoVBOXSetup
     {
         [GlobalizedDescription("AdvancedLogActions", "NONE")]
         NONE,
+        [GlobalizedDescription("AdvancedLogActions", "NONE")]
+        Nothing = NONE,
         [GlobalizedDescription("AdvancedLogActions", "STARTLOG")]
         STARTLOG,
         [GlobalizedDescription("AdvancedLogActions", "STOPLOG")]
@@ -580,6 +582,7 @@ namespace VideoVBOXSetup
     public enum CharactersAllowed
     {
         All,
+        NoRestrictions = All,
         UnsignedInteger,
         SignedInteger,
         RealNumber,

@@ -6,7 +6,6 @@ namespace VideoVBOXSetup
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.ComponentModel;
-    using VideoVBOXSetup.ProjectDefinitions;
     using System.Threading;
     /// <summary>
     /// Interaction logic for LabelEdit.xaml

@@ -277,7 +277,7 @@ namespace VideoVBOXSetup
                     tw.Write("[Start finish");
                     foreach (splitPositionInformation item in sceneProperties.LapTiming.Splits)
                     {
-                        if (item.Type == splitType.StartFinishLine)
+                        if (item.Type == splitType.Start)
                         {
                             // A name is written after " ¬ " only when it is non-empty and differs
                             // from the localized name of the type. Otherwise the header closes
@@ -293,8 +293,8 @@ namespace VideoVBOXSetup
 
                             // Longitudes are written with their sign flipped. For example, a
                             // stored 1.5 is written as -1.5. Latitudes are written unchanged.
-                            longitude x = (longitude)-item.X_Longitude;
-                            longitude x10 = (longitude)-item.X_LongitudeMinus10;
+                            longitude x = (longitude)(-item.X_Longitude);
+                            longitude x10 = (longitude)(-item.X_LongitudeMinus10);
 
                             // Each line holds four values in deg_min_sec_point format: the line's
                             // longitude and latitude, then the "Minus10" longitude and latitude.
@@ -311,7 +311,7 @@ namespace VideoVBOXSetup
                     bool finishCreated = false;
                     foreach (splitPositionInformation item in sceneProperties.LapTiming.Splits)
                     {
-                        if (item.Type == splitType.FinishLine)
+                        if (item.Type == splitType.Finish)
                         {
                             finishCreated = true;
                             if ((item.Name != string.Empty) && (item.Name != ResourceEnumConverter.ConvertToString(item.Type)))
@@ -323,8 +323,8 @@ namespace VideoVBOXSetup
                                 tw.WriteLine("]");
                             }
 
-                            longitude x = (longitude)-item.X_Longitude;
-                            longitude x10 = (longitude)-item.X_LongitudeMinus10;
+                            longitude x = (longitude)(-item.X_Longitude);
+                            longitude x10 = (longitude)(-item.X_LongitudeMinus10);
 
                             tw.WriteLine(string.Format("{0} {1} {2} {3}", x.ToString(LatLongFormat.deg_min_sec_point), item.Y_Latitude.ToString(LatLongFormat.deg_min_sec_point), x10.ToString(LatLongFormat.deg_min_sec_point), item.Y_LatitudeMinus10.ToString(LatLongFormat.deg_min_sec_point)));
                             tw.WriteLine();
@@ -357,8 +357,8 @@ namespace VideoVBOXSetup
                                 tw.WriteLine("]");
                             }
 
-                            longitude x = (longitude)-item.X_Longitude;
-                            longitude x10 = (longitude)-item.X_LongitudeMinus10;
+                            longitude x = (longitude)(-item.X_Longitude);
+                            longitude x10 = (longitude)(-item.X_LongitudeMinus10);
 
                             tw.WriteLine(string.Format("{0} {1} {2} {3}", x.ToString(LatLongFormat.deg_min_sec_point), item.Y_Latitude.ToString(LatLongFormat.deg_min_sec_point), x10.ToString(LatLongFormat.deg_min_sec_point), item.Y_LatitudeMinus10.ToString(LatLongFormat.deg_min_sec_point)));
                             tw.WriteLine();

@@ -117,6 +117,18 @@ namespace VideoVBOXSetup
 
         private void SaveGroup_Click(object sender, RoutedEventArgs e)
         {
+            // The clicked layer's group is saved as Window1.OnSaveGroup saves the group of an element.
+            ChildLayer layer = ((FrameworkElement)sender).DataContext as ChildLayer;
+            if (layer != null && !string.IsNullOrEmpty(layer.Child.Properties.GroupName))
+            {
+                SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
+                Window1 mainWindow = (Window1)Window.GetWindow(this);
+                sceneProperties.CurrentElementType = ElementType.GROUPED;
+                mainWindow.exportSceneButton.Focus();
+                File_Routines.ElementFileRoutines sceneFile = new File_Routines.ElementFileRoutines();
+                sceneFile.SceneSaved += delegate { sceneProperties.ProgressText = (string)Application.Current.Resources["GroupSaved"]; };
+                sceneFile.SaveScene(mainWindow.mainViewWindow, mainWindow.zoomSlider, layer.Child.Properties.GroupName);
+            }
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using Melmevo.Utilities.Video;
 using Melmevo.Core;
+using Melmevo.Comms.LowLevel;
 
 namespace VideoVBOXSetup
 {
@@ -181,7 +182,7 @@ namespace VideoVBOXSetup
             }
         }
 
-        PreferredDriveInformation preferredDrive = null;
+        PreferredDriveInformation preferredDrive;
         public PreferredDriveInformation PreferredDrive
         {
             get { return preferredDrive; }

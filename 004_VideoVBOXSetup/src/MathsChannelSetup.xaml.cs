@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using VideoVBOXSetup.Data_Linked_Elements;
-using VideoVBOXSetup.Graphics;
 using Melmevo.Comms.LowLevel;
 using System.ComponentModel;
 using Melmevo.DataTypes.CAN;
@@ -239,7 +238,7 @@ namespace VideoVBOXSetup
                 i = matchesDone.IndexOf(mc[j].ToString());
                 if (i == -1)
                 {
-                    InputQuery IQ = new InputQuery();
+                    InputQueryDialog IQ = new InputQueryDialog();
                     string target = string.Empty;
                     if (mc[j].ToString().StartsWith("'G"))
                     {

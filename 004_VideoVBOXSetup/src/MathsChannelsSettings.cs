@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using Melmevo.DataTypes;
-using Melmevo.Shared;
 using System.Collections.ObjectModel;
-using VideoVBOXSetup.GlobalClass;
 using VideoVBOXSetup.Helpers;
 using System.Windows.Input;
 using System.Windows;

@@ -1,4 +1,4 @@
-using Melmevo.Global.Constants;
+using static Melmevo.Global.Constants;
 using System;
 
 using System.Windows;

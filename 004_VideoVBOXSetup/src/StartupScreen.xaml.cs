@@ -12,7 +12,6 @@ using System.Xml.Linq;
 using Melmevo.Comms.ModuleLowLevel;
 using Melmevo.Comms.LowLevel;
 using System.IO;
-using GlobalisedEnums;
 
 namespace VideoVBOXSetup
 {

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Melmevo.Information;
-using GlobalisedEnums;
 
 namespace VideoVBOXSetup
 {

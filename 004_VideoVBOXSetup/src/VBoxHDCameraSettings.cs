@@ -456,6 +456,22 @@ namespace VideoVBOXSetup
             }
         }
 
+        /// <summary>
+        /// Writes these settings into saveDir as CAMERA.CFG, the unit's vvbhdcamera section, beside
+        /// the other settings files of an HD scene.
+        /// </summary>
+        /// <param name="saveDir">The folder the scene's settings files are written to.</param>
+        /// <param name="sceneProperties">The scene the settings belong to.</param>
+        internal void SaveSettings(string saveDir, SceneProperties sceneProperties)
+        {
+            using (XmlWriter writer = XmlWriter.Create(System.IO.Path.Combine(saveDir, "CAMERA.CFG"), new XmlWriterSettings { Indent = true }))
+            {
+                writer.WriteStartDocument();
+                WriteXml(writer);
+                writer.WriteEndDocument();
+            }
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>

@@ -2,16 +2,14 @@ namespace VideoVBOXSetup
 {
     using Data_Linked_Elements;
 
-    using Globalised_Enums;
 
     using Microsoft.Win32;
 
-    using Properties;
 
     using Melmevo.Information;
     using Melmevo.Maths;
+    using Melmevo.Comms.LowLevel;
 
-    using Scenes;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -25,7 +23,6 @@ namespace VideoVBOXSetup
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using System.Windows.Shapes;
-    using Melmevo.ModuleDefinitions;
 
     /// <summary>
     /// Interaction logic for Window1.xaml

@@ -16,9 +16,7 @@ namespace VideoVBOXSetup {
     using System.Windows.Media.Animation;
     using System.Windows.Interop;
     using VideoVBOXSetup.File_Routines;
-    using VideoVBOXSetup.Controls;
     using VideoVBOXSetup.Data_Linked_Elements;
-    using VideoVBOXSetup.ViewModels;
     using System.Xml.Serialization;
     using System.Windows.Threading;
     using Melmevo.Compression;

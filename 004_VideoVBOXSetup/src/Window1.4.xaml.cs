@@ -19,7 +19,7 @@ namespace VideoVBOXSetup
         //handles the save element event from the a datalinkedelement that wants to save it's locations. Saves to temp/Element folder to be zipped up later
         private void saveElementForExport_ElementSaved(object sender, ElementSavedEventArgs e)
         {
-            string saveElementSceneExport = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\ExampleVendor\VBHD\temp\Export\Element\";
+            string saveElementSceneExport = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Melmevo\VBHD\temp\Export\Element\";
             FileInfo info = new FileInfo(e.exportFileName);
             // The file's extension is cut off at its first occurrence in the name and the file
             // time is appended, so each export gets its own temp folder. A name like "a.b.b" would

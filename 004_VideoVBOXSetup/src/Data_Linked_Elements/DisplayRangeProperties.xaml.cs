@@ -192,7 +192,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 }
                 if (image.PixelWidth < maxSize.Width + 20 || image.PixelHeight < maxSize.Height + 20)
                 {
-                    ((Data_Linked_Elements.InformationMessage)System.Windows.Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)System.Windows.Application.Current.Resources["Information"],
+                    ((InformationMessage)System.Windows.Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)System.Windows.Application.Current.Resources["Information"],
                                                                                             (string)System.Windows.Application.Current.Resources["Unable to remove transparency, background image is too small"]);
                     // Marking the mouse event handled stops the checkbox from toggling, so the
                     // element stays transparent.

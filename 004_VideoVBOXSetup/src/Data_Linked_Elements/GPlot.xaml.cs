@@ -62,7 +62,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// <summary>
         /// stores current Y SI Units.
         /// </summary>
-        private Melmevo.Global.SIUnitTypes yCurrentSIUnits = Melmevo.Global.SIUnitTypes.NONE;
+        private SIUnitTypes yCurrentSIUnits = SIUnitTypes.NONE;
         /// <summary>
         /// stores current yMaximum.
         /// </summary>
@@ -169,27 +169,27 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                         if ((string)SelectedYSource == (string)Application.Current.Resources["GPSParameters_Speed"] ||
                             (string)SelectedYSource == (string)Application.Current.Resources["GPSParameters_SmoothedSpeed"])
                         {
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.SPEED;
+                            YCurrentSIUnits = SIUnitTypes.SPEED;
                         }
                         else if ((string)SelectedYSource == (string)Application.Current.Resources["GPSParameters_VerticalSpeed"])
                         {
                             // Vertical speed is grouped with speed so it shares the same unit
                             // conversion.
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.SPEED;
+                            YCurrentSIUnits = SIUnitTypes.SPEED;
                         }
                         else if ((string)SelectedYSource == (string)Application.Current.Resources["GPSParameters_Height"] ||
                                 (string)SelectedYSource == (string)Application.Current.Resources["GPSParameters_RadiusOfTurn"])
                         {
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.DISTANCE;
+                            YCurrentSIUnits = SIUnitTypes.DISTANCE;
                         }
                         else if ((string)SelectedYSource == (string)Application.Current.Resources["GPSParameters_LatAcc"] ||
                                 (string)SelectedYSource == (string)Application.Current.Resources["GPSParameters_LongAcc"])
                         {
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.ACCELERATION;
+                            YCurrentSIUnits = SIUnitTypes.ACCELERATION;
                         }
                         else
                         {
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.NONE;
+                            YCurrentSIUnits = SIUnitTypes.NONE;
                         }
                     }
                     else if (YElementParameterType == ElementParameterTypes.LapTiming)
@@ -200,11 +200,11 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                             (string)SelectedYSource == (string)Application.Current.Resources["LapTimingParamters_lastsplit_minspeed"] ||
                             (string)SelectedYSource == (string)Application.Current.Resources["LapTimingParamters_lastsplit_speed"])
                         {
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.SPEED;
+                            YCurrentSIUnits = SIUnitTypes.SPEED;
                         }
                         else
                         {
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.NONE;
+                            YCurrentSIUnits = SIUnitTypes.NONE;
                         }
                     }
 
@@ -324,7 +324,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// Gets and sets the current SI Units.
         /// </summary>
         /// <value>yCurrentSIUnits.</value>
-        public Melmevo.Global.SIUnitTypes YCurrentSIUnits
+        public SIUnitTypes YCurrentSIUnits
         {
             get
             {
@@ -373,7 +373,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                             break;
 
                         default:
-                            YCurrentSIUnits = Melmevo.Global.SIUnitTypes.NONE;
+                            YCurrentSIUnits = SIUnitTypes.NONE;
                             break;
                     }
                 }

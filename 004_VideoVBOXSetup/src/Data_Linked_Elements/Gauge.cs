@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 using VideoVBOXSetup.Data_Linked_Elements.Controls;
-using VideoVBOXSetup.Data_Linked_Elements.Export;
 
 
 namespace VideoVBOXSetup.Data_Linked_Elements

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Drawing.Imaging;
 using VideoVBOXSetup.Data_Linked_Elements.Controls;
-using VideoVBOXSetup.Data_Linked_Elements.Export;
 
 
 namespace VideoVBOXSetup.Data_Linked_Elements

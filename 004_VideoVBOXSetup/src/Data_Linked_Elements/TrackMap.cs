@@ -8,13 +8,11 @@ using System.Windows.Shapes;
 using System.ComponentModel;
 using VideoVBOXSetup;
 using VideoVBOXSetup.Data_Linked_Elements.Controls;
-using VideoVBOXSetup.Vbo_Videos;
 using System.Windows.Resources;
 using System.Windows.Media.Imaging;
 using System.IO;
 using Melmevo.Maths;
 using System.Windows.Input;
-using Melmevo.Miscellaneous;
 
 
 
@@ -606,7 +604,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             // Sample tracks shipped in the common application data folder get a warning when they
             // have no satellite channel.
             bool samplesTrackFileLoaded = trackFileInfo.DirectoryName.StartsWith(
-                System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ExampleVendor\\CIR files"));
+                System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Melmevo\\CIR files"));
             trackFileInfo = null;
 
             // Both coordinate lists must hold samples. Without them there is no map, so e.Result

@@ -46,7 +46,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             }
 
             string databaseFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), 
-                @"ExampleVendor\CIR files");
+                @"Melmevo\CIR files");
 
             DirectoryInfo directoryInfo = new DirectoryInfo(databaseFolder);
 
@@ -118,7 +118,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
             //Check in the file system that the file exists.
             string xmlFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), 
-                @"ExampleVendor\Start Finish DataBase\StartFinishDataBase.xml");
+                @"Melmevo\Start Finish DataBase\StartFinishDataBase.xml");
 
             if (File.Exists(xmlFile))
             {

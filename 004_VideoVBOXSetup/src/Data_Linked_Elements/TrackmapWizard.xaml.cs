@@ -58,7 +58,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         void DataBaseButton_Click(object sender, RoutedEventArgs e)
         {
             string databaseFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), 
-                @"ExampleVendor\CIR files");
+                @"Melmevo\CIR files");
 
             // TrackmapDatabase lists this folder in its constructor, so it is not created unless
             // the folder exists.

@@ -6,12 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.ComponentModel;
 using Melmevo.DataTypes;
+using Melmevo.Comms.LowLevel;
 using Melmevo.Core;
-using Melmevo.Gps;
 using System.Threading;
 using System.Globalization;
-using Melmevo.Protocols;
-using Melmevo.Protocols.CAN;
 using System.Windows.Media.Animation;
 #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Globalised_Enums;
 using VideoVBOXSetup.File_Routines;
 using Melmevo.DataTypes;
 using Melmevo.Maths;

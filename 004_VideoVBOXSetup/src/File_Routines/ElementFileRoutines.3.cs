@@ -10,11 +10,10 @@ using VideoVBOXSetup.Data_Linked_Elements;
 using VideoVBOXSetup;
 using System.Xml;
 using Melmevo.Global;
-using Melmevo.DataTypes.GPS;
 using System.Security.Cryptography;
 using Melmevo.Maths;
 using Melmevo.DataTypes.CAN;
-using Melmevo.HardwareDiagnostics.MobileDataLogger;
+using Melmevo.Comms.LowLevel;
 
 namespace VideoVBOXSetup.File_Routines 
 {
@@ -196,8 +195,8 @@ namespace VideoVBOXSetup.File_Routines
                         // section header becomes "[" plus the optional name.
                         string lapTimingType = string.Empty;
                         // Get unique identifier
-                        if (sceneProperties.LapTiming.Splits[i].Type == splitType.Startline) lapTimingType = "startline";
-                        else if (sceneProperties.LapTiming.Splits[i].Type == splitType.Finishline) lapTimingType = "finishline";
+                        if (sceneProperties.LapTiming.Splits[i].Type == splitType.Start) lapTimingType = "startline";
+                        else if (sceneProperties.LapTiming.Splits[i].Type == splitType.Finish) lapTimingType = "finishline";
                         else if (sceneProperties.LapTiming.Splits[i].Type == splitType.Split)
                         {
                             lapTimingType = "split" + splitCount.ToString();
@@ -1019,7 +1018,7 @@ namespace VideoVBOXSetup.File_Routines
                         // The geofence mode is written only when regions exist, matching the
                         // geofenceregion lines in GPS.CFG.
                         if (sceneProperties.LogOptions.GeoFencing.Regions.Count > 0)
-                            vbcontroller.WriteLine(string.Format("geofencemode={0}", sceneProperties.LogOptions.GeoFencing.LogRegion == GeoFencingModes.Inside ? "inside" : "outside"));
+                            vbcontroller.WriteLine(string.Format("geofencemode={0}", sceneProperties.LogOptions.GeoFencing.LogRegion == GeoFencingLogRegion.Internal ? "inside" : "outside"));
 
                         vbcontroller.WriteLine(string.Format("digiomode={0}", (sceneProperties.LogOptions.DigitalIoMode == DigitalIoMode.EventMarker) ? "eventmarker" : "loggingctrl"));
                         vbcontroller.WriteLine("[end section]");
