@@ -69,6 +69,7 @@ namespace VideoVBOXSetup
         {
             UnitConfig = new VideoVBOXConfig(new PropertyChangedEventHandler[] { OnSettingChanged });
             CAN = new CANSettings(OnSettingChanged, UnitConfig);
+            CAN.MaximumCANInputChannels = CAN.MaximumVCIChannelCount;
             LapTiming = new LapTimingSettings(OnSettingChanged);
             LogOptions = new LogOptionsConfig(OnSettingChanged);
             PerformanceTests = new PerformanceTestsConfig(OnSettingChanged);
@@ -88,7 +89,7 @@ namespace VideoVBOXSetup
             PltOverCan.PropertyChanged += OnSettingChanged;
             LogOptions.SetupOnPropertyChangedEvents(Video, CAN);
 
-            ChildLayers = new List<ChildLayer>();
+            ChildLayers = new ObservableCollection<ChildLayer>();
             ClipboardDataLinkedElements = new List<DataLinkedElement>();
             CustomColours = new List<int>();
             CANDataBaseSignals = new ObservableCollection<FullCAN>();
@@ -249,7 +250,7 @@ namespace VideoVBOXSetup
         /// <summary>
         /// Gets the scene's layers, the top element first.
         /// </summary>
-        public List<ChildLayer> ChildLayers { get; private set; }
+        public ObservableCollection<ChildLayer> ChildLayers { get; private set; }
 
         /// <summary>
         /// Gets whether the scene holds any element.

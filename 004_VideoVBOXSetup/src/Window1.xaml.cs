@@ -86,6 +86,7 @@ namespace VideoVBOXSetup
             ScenesTabPage.exportScene += new System.EventHandler(OnExportScene);
             ScenesTabPage.saveScene += new System.EventHandler(OnSaveScene);
             ScenesTabPage.deleteScene += new EventHandler<sceneSelectedEventArgs>(OnDeleteScene);
+            ScenesTabPage.logOptionsView.logRateComboBox.SelectionChanged += LogRate_Changed;
             ElementsTabPage.createNewElement += new EventHandler<newElementEventArgs>(OnCreateNewElement);
             ElementsTabPage.elementSelected += new EventHandler<elementSelectedEventArgs>(OnElementSelected);
             ElementsTabPage.importElement += new System.EventHandler(OnImportElement);

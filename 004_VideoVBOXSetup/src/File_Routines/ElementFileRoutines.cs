@@ -651,7 +651,7 @@ namespace VideoVBOXSetup.File_Routines
                 if (arguements.saveThumbnail)
                 {
                     displayRange.Container.Dispatcher.Invoke(DispatcherPriority.Normal,
-                        RenderBackgroundImage, displayRange.Container, (int)displayRange.Container.ActualWidth, (int)displayRange.Container.ActualHeight, RenderSize.CreateThumbNail, renderThumbNail, arguements.List);
+                        RenderBackgroundImage, displayRange.Container, (int)displayRange.Container.ActualWidth, (int)displayRange.Container.ActualHeight, RenderSize.CreateThumbNail, renderThumbNail);
                 }
                 displayRange.Dispatcher.Invoke(setTestValue, new object[] { oldTestValue });
                 #endregion
