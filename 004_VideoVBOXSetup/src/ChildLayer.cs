@@ -24,6 +24,7 @@ namespace VideoVBOXSetup
         public ChildLayer(DataLinkedElement child)
         {
             Child = child;
+            Child.Properties.IsModified = false;
             Child.Properties.PropertyChanged += Properties_PropertyChanged;
             ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).SceneChanged();
         }
@@ -91,6 +92,8 @@ namespace VideoVBOXSetup
             else if (e.PropertyName == "IsModified" && Child.Properties.IsModified)
             {
                 ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).SceneChanged();
+                // Cleared again so that the element's next change marks the scene too (after a save or load).
+                Child.Properties.IsModified = false;
             }
         }
 

@@ -100,6 +100,11 @@ namespace VideoVBOXSetup
             RecentSceneList = File.Exists(recentScenesFile) ? File.ReadAllLines(recentScenesFile).Where(line => line.Trim().Length > 0).ToList() : new List<string>();
             string themesFolder = System.IO.Path.Combine(vbhdFolder, "Themes");
             themeDirectories = Directory.Exists(themesFolder) ? Directory.GetDirectories(themesFolder).Select(d => System.IO.Path.GetFileName(d)).ToList() : new List<string>();
+            if (themeDirectories.Count == 0)
+            {
+                // Scenes and elements are always saved in a theme; the first save makes its folder.
+                themeDirectories.Add("Default");
+            }
             currentTheme = themeDirectories.FirstOrDefault() ?? string.Empty;
 
             progressTextTimer.Interval = ProgressTextShown;
@@ -377,7 +382,8 @@ namespace VideoVBOXSetup
         }
 
         /// <summary>
-        /// Gets or sets the theme scenes and elements are saved in; at start the first theme found.
+        /// Gets or sets the theme scenes and elements are saved in; at start the first theme found,
+        /// or "Default" when there is none.
         /// </summary>
         public string CurrentTheme
         {

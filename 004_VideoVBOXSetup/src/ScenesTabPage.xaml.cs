@@ -56,9 +56,10 @@ namespace VideoVBOXSetup
             SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
 
             // The list follows the theme, and is read again when a scene has been saved or loaded (it is then unmodified).
+            // The element list also follows the element type.
             sceneProperties.PropertyChanged += delegate(object s, PropertyChangedEventArgs e)
             {
-                if (e.PropertyName == "CurrentTheme" || (e.PropertyName == "IsModified" && !sceneProperties.IsModified))
+                if (e.PropertyName == "CurrentTheme" || e.PropertyName == "CurrentElementType" || (e.PropertyName == "IsModified" && !sceneProperties.IsModified))
                 {
                     LoadSceneList();
                 }
@@ -69,13 +70,16 @@ namespace VideoVBOXSetup
         /// <summary>
         /// Fills the scene thumbnails with the scenes of the current theme (%LOCALAPPDATA%\Melmevo\VBHD\Themes\theme):
         /// each name_THUMBNAIL.PNG that lies beside its name.CFG, except those of elements and groups (whose folder, or
-        /// the folder above it, is named after an element type: GAUGES\name, GROUPED\name\graphicscfg).
+        /// the folder above it, is named after an element type: GAUGES\name, GROUPED\name\graphicscfg). Those of the
+        /// current element type fill the element thumbnails of the Elements tab.
         /// </summary>
         private void LoadSceneList()
         {
             SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             Scenes scenes = (Scenes)Application.Current.Resources["sceneThumbnailImages"];
+            Elements elements = (Elements)Application.Current.Resources["elementThumbnailImages"];
             scenes.List.Clear();
+            elements.List.Clear();
             string themeFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Melmevo\\VBHD\\Themes\\" + sceneProperties.CurrentTheme);
             if (string.IsNullOrEmpty(sceneProperties.CurrentTheme) || !Directory.Exists(themeFolder))
             {
@@ -90,6 +94,10 @@ namespace VideoVBOXSetup
                 {
                     scenes.List.Add(new Uri(thumbnail));
                 }
+                else if (IsElementTypeFolder(sceneProperties.CurrentElementType == ElementType.GROUPED ? folder.Parent.Parent : folder.Parent, sceneProperties.CurrentElementType))
+                {
+                    elements.List.Add(new Uri(thumbnail));
+                }
             }
         }
 
@@ -100,6 +108,15 @@ namespace VideoVBOXSetup
         {
             ElementType type;
             return folder != null && Enum.TryParse(folder.Name, true, out type) && Enum.IsDefined(typeof(ElementType), type);
+        }
+
+        /// <summary>
+        /// Whether a folder is named after the given element type.
+        /// </summary>
+        private static bool IsElementTypeFolder(DirectoryInfo folder, ElementType elementType)
+        {
+            ElementType type;
+            return folder != null && Enum.TryParse(folder.Name, true, out type) && type == elementType;
         }
 
         private void SaveScene_Click(object sender, RoutedEventArgs e)

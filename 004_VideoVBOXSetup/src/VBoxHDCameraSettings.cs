@@ -400,7 +400,7 @@ namespace VideoVBOXSetup
             //Colour test
             writer.WriteStartElement("test");
             writer.WriteAttributeString("mode", testMode.ToString());
-            writer.WriteAttributeString("rgb", testRGB.ToString());
+            writer.WriteAttributeString("rgb", testRGB.ToSettingsFileString());
             writer.WriteEndElement();
             //Data Pedestal
             writer.WriteStartElement("data_pedestal");
