@@ -124,9 +124,7 @@ namespace VideoVBOXSetup
                 }
             }
 
-            // The loader adds the scene's elements to the view, so the current ones go first. A library scene is not an
-            // archive, so it leaves no SceneFullName for the overlay to reuse.
-            ClearSceneElements();
+            // A library scene is not an archive, so it leaves no SceneFullName for the overlay to reuse.
             sceneProperties.SceneFullName = string.Empty;
             ElementFileRoutines elementRoutines = new ElementFileRoutines();
             elementRoutines.sceneLoaded += new EventHandler(OnSceneLoaded);
@@ -827,7 +825,6 @@ namespace VideoVBOXSetup
                 return;
             }
             string sceneName = (sceneIndex >= 0 && sceneIndex < sceneNames.Count) ? sceneNames[sceneIndex] : sceneNames[0];
-            ClearSceneElements();
             ImportScene(Path.Combine(unitConfig, sceneName + ".SCN"), false);
         }
 
