@@ -276,6 +276,10 @@ namespace VideoVBOXSetup {
             CurrentSceneProperties.ProgressText = string.Empty;
             string SceneName = string.Empty;
             CurrentSceneProperties.ProgressValue = 0;
+            // An HD scene's camera settings, read before its elements so that the loaded scene starts unmodified.
+            if (!isGroup && File.Exists(e.output + "\\CAMERA.CFG")) {
+                ReadCameraSettings(e.output + "\\CAMERA.CFG");
+            }
             if (File.Exists(e.output + "\\graphicscfg\\scenelist.cfg")) {
                 using (TextReader tr = new StreamReader(e.output + "\\graphicscfg\\scenelist.cfg")) {
                     string line;

@@ -1037,17 +1037,29 @@ namespace VideoVBOXSetup
             }
             foreach (string file in Directory.GetFiles(folder))
             {
-                using (XmlReader reader = XmlReader.Create(file))
+                if (ReadCameraSettings(file))
                 {
-                    if (reader.ReadToFollowing("vvbhdcamera"))
-                    {
-                        sceneProperties.VBoxHD.ReadXml(reader);
-                        sceneProperties.ProgressText = (string)Application.Current.Resources["CameraSettingsDownloaded"];
-                        return;
-                    }
+                    sceneProperties.ProgressText = (string)Application.Current.Resources["CameraSettingsDownloaded"];
+                    return;
                 }
             }
             ShowUnitMessage((string)Application.Current.Resources["UnitNoCameraSettings"]);
+        }
+
+        /// <summary>
+        /// Takes the VBOX HD camera settings (a vvbhdcamera section) of the file into the scene; false when it holds none.
+        /// </summary>
+        private bool ReadCameraSettings(string file)
+        {
+            using (XmlReader reader = XmlReader.Create(file))
+            {
+                if (!reader.ReadToFollowing("vvbhdcamera"))
+                {
+                    return false;
+                }
+                ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).VBoxHD.ReadXml(reader);
+                return true;
+            }
         }
 
         /// <summary>

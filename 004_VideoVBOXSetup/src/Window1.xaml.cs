@@ -747,6 +747,14 @@ namespace VideoVBOXSetup
                     VideoVBOXSetup.elementsTabPage.CreateTrackmapPngImages();
                 }
             }
+            else if (string.Equals(argument, "broadcast camera"))
+            {
+                // The broadcast camera is the HD unit's: only an HD scene carries its settings (CAMERA.CFG).
+                required = false;
+                SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
+                sceneProperties.Video.Format = videoFormat.HD;
+                sceneProperties.IsBroadcastCameraSetup = true;
+            }
 
             return required;
         }
@@ -763,7 +771,7 @@ namespace VideoVBOXSetup
 
 
             // The splash screen is shown only when the command line did not already open a scene,
-            // an element or the track database task.
+            // an element, the track database task or the broadcast camera set-up.
             if (SplashScreenRequired())
             {
                 StartupScreen startupScreen = new StartupScreen(ApplicationCOMPort);
