@@ -274,9 +274,26 @@ namespace VideoVBOXSetup
                     dle = new DisplayRange(e.isSelected, e.makeEditable, Corigin);
                     ((DisplayRange)dle).DLESelectionChange += OnDLESelectionChange;
                     break;
-                // No element is built for this type, so dle stays null and nothing is added to the
-                // scene.
                 case ElementType.PICTUREINPICTURES:
+                    // A new picture in picture takes the lowest camera number (one for each of the
+                    // CameraLocations) that no picture in picture in the scene has yet; with all
+                    // taken, a message is shown and nothing is added. One read from a file gets its
+                    // own camera number in LoadExtraData.
+                    uint cameraNumber = 1;
+                    while (e.ExtraData == null && cameraNumber <= Enum.GetValues(typeof(CameraLocations)).Length &&
+                           sceneProperties.ChildLayers.Any(cl => cl.Child is PictureInPicture && ((PictureInPicture)cl.Child).CameraNumber == cameraNumber))
+                    {
+                        cameraNumber++;
+                    }
+                    if (cameraNumber <= Enum.GetValues(typeof(CameraLocations)).Length)
+                    {
+                        dle = new PictureInPicture(cameraNumber, e.isSelected, e.makeEditable, Corigin);
+                        ((PictureInPicture)dle).DLESelectionChange += OnDLESelectionChange;
+                    }
+                    else
+                    {
+                        ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Information"], (string)Application.Current.Resources["SceneContainsFourPictureInPictures"]);
+                    }
                     break;
                 default:
                     ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Information"], "OnCreateNewElement TypeOfElement not yet implemented" + System.Environment.NewLine + e.TypeOfElement.ToString());

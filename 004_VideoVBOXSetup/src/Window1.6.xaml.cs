@@ -532,6 +532,24 @@ namespace VideoVBOXSetup
                         shape.LineDirection = data.LineDirection;
                         break;
                     }
+                case ElementType.PICTUREINPICTURES:
+                    {
+                        PictureInPictureExtraData data = (PictureInPictureExtraData)extraData;
+                        PictureInPicture pip = (PictureInPicture)dle;
+                        pip.SetCameraNumber(data.cameraNumber);
+                        DataLinkedElement.SetLeft(dle, data.location.X);
+                        DataLinkedElement.SetTop(dle, data.location.Y);
+                        pip.FlipHorizontal = data.FlipHorizontal;
+                        pip.FlipVertical = data.FlipVertical;
+                        // Set as Clone sets it, so no prompt or crop dialog is shown.
+                        if (data.rect != null)
+                        {
+                            pip.SetIsCropped(true, data.rect.Value);
+                        }
+                        pip.Width = data.size.X;
+                        pip.Height = data.size.Y;
+                        break;
+                    }
                 case ElementType.DISPRANGE:
                     {
                         DisplayRangeExtraData data = (DisplayRangeExtraData)extraData;

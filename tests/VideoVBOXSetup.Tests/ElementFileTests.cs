@@ -16,7 +16,8 @@ namespace VideoVBOXSetup.Tests
             List<SceneElementEntry> written = new List<SceneElementEntry>
             {
                 new SceneElementEntry { Type = "GAUGES", Name = "Speedo, big", X = 12.5, Y = 0.1, Group = "Dash", Source = "GPS SPEED" },
-                new SceneElementEntry { Type = "STATICIMAGES", Name = "Logo", X = -3, Y = 1e-7 }
+                new SceneElementEntry { Type = "STATICIMAGES", Name = "Logo", X = -3, Y = 1e-7 },
+                new SceneElementEntry { Type = "PICTUREINPICTURES", Name = "Rear", X = 40, Y = 30, Camera = 2, Width = 200, Height = 150, FlipVertical = true, Crop = new double[] { 8, 4, 319, 239 } }
             };
             try
             {
@@ -44,6 +45,12 @@ namespace VideoVBOXSetup.Tests
                     Assert.Equal(written[i].Y, read[i].Y);
                     Assert.Equal(written[i].Group, read[i].Group);
                     Assert.Equal(written[i].Source, read[i].Source);
+                    Assert.Equal(written[i].Camera, read[i].Camera);
+                    Assert.Equal(written[i].Width, read[i].Width);
+                    Assert.Equal(written[i].Height, read[i].Height);
+                    Assert.Equal(written[i].FlipHorizontal, read[i].FlipHorizontal);
+                    Assert.Equal(written[i].FlipVertical, read[i].FlipVertical);
+                    Assert.Equal(written[i].Crop, read[i].Crop);
                 }
             }
             finally

@@ -44,6 +44,16 @@ namespace VideoVBOXSetup.File_Routines
             writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "position={0:R},{1:R}", entry.X, entry.Y));
             writer.WriteLine("group=" + entry.Group);
             writer.WriteLine("source=" + entry.Source);
+            if (entry.Type == "PICTUREINPICTURES")
+            {
+                writer.WriteLine("camera=" + entry.Camera);
+                writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "size={0:R},{1:R}", entry.Width, entry.Height));
+                writer.WriteLine("flip=" + entry.FlipHorizontal + "," + entry.FlipVertical);
+                if (entry.Crop != null)
+                {
+                    writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "crop={0:R},{1:R},{2:R},{3:R}", entry.Crop[0], entry.Crop[1], entry.Crop[2], entry.Crop[3]));
+                }
+            }
             writer.WriteLine(@"[\element]");
         }
 
@@ -93,6 +103,24 @@ namespace VideoVBOXSetup.File_Routines
                 {
                     entry.Source = values[0];
                 }
+                else if (splitCommaText(line, "CAMERA=", ref values, 1))
+                {
+                    entry.Camera = uint.Parse(values[0], CultureInfo.InvariantCulture);
+                }
+                else if (splitCommaText(line, "SIZE=", ref values, 2))
+                {
+                    entry.Width = double.Parse(values[0], CultureInfo.InvariantCulture);
+                    entry.Height = double.Parse(values[1], CultureInfo.InvariantCulture);
+                }
+                else if (splitCommaText(line, "FLIP=", ref values, 2))
+                {
+                    entry.FlipHorizontal = bool.Parse(values[0]);
+                    entry.FlipVertical = bool.Parse(values[1]);
+                }
+                else if (splitCommaText(line, "CROP=", ref values, 4))
+                {
+                    entry.Crop = Array.ConvertAll(values, value => double.Parse(value, CultureInfo.InvariantCulture));
+                }
             }
             return entries;
         }
@@ -100,7 +128,9 @@ namespace VideoVBOXSetup.File_Routines
 
     /// <summary>
     /// One element of a scene file: its type folder (the ElementType name, e.g. GAUGES), the name
-    /// of its .CFG, where it sits in the scene, its group and its data source.
+    /// of its .CFG, where it sits in the scene, its group and its data source. A picture in
+    /// picture (PICTUREINPICTURES) has no .CFG: its entry also holds its camera, size, flips and
+    /// crop.
     /// </summary>
     internal class SceneElementEntry
     {
@@ -110,5 +140,12 @@ namespace VideoVBOXSetup.File_Routines
         internal double Y;
         internal string Group = string.Empty;
         internal string Source = string.Empty;
+        internal uint Camera;
+        internal double Width;
+        internal double Height;
+        internal bool FlipHorizontal;
+        internal bool FlipVertical;
+        /// <summary>The crop's left, top, width and height; null when not cropped.</summary>
+        internal double[] Crop;
     }
 }
