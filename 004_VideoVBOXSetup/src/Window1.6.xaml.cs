@@ -300,7 +300,7 @@ namespace VideoVBOXSetup
         /// <summary>
         /// Offers to save a modified scene that has elements before it is replaced (Yes saves it, No drops it).
         /// </summary>
-        /// <returns>False when the user cancels or the scene cannot be saved; the scene must then stay.</returns>
+        /// <returns>False when the user cancels or the scene is not saved; the scene must then stay.</returns>
         private bool checkForSceneSaved()
         {
             SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
@@ -323,6 +323,8 @@ namespace VideoVBOXSetup
                             {
                                 HelperFunctions.WaitForPriority();
                             }
+                            // A save cancelled in the name dialog leaves the scene modified.
+                            carryOn = !sceneProperties.IsModified;
                         }
                         else
                         {
