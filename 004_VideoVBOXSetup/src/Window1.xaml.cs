@@ -123,6 +123,7 @@ namespace VideoVBOXSetup
 
             #region Event Handler for calling Update Video format function
 
+            videoFormatInForce = sp.Video.Format;
             sp.Video.FormatChanged += new EventHandler(Video_FormatChanged);
 
             #endregion
@@ -629,12 +630,18 @@ namespace VideoVBOXSetup
 
         #region Video Format Changed
 
+        /// <summary>
+        /// The format the elements last fitted; a refused format change goes back to it.
+        /// </summary>
+        private videoFormat videoFormatInForce;
+
         private void Video_FormatChanged(object sender, EventArgs e)
         {
             SceneProperties sp = ((SceneProperties)Application.Current.Resources["currentSceneProperties"]);
 
             if (CheckElementsStillFit())
             {
+                videoFormatInForce = sp.Video.Format;
                 DrawGrid();
                 foreach (ChildLayer layer in sp.ChildLayers)
                 {
@@ -660,12 +667,13 @@ namespace VideoVBOXSetup
             {
                 ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((String)Application.Current.Resources["Information"], (String)Application.Current.Resources["Unable to change video format."] + Environment.NewLine + (String)Application.Current.Resources["Elements will be outside of background.  Please move / resize elements and try again."]);
 
-                // Writing the current format back onto itself, asynchronously, is what this branch
-                // does after the fit check fails; NTSC and HD are kept and any other value is
-                // written as PAL. The grid is then redrawn.
+                // The format in force before the change is written back, asynchronously, without
+                // this handler (the elements are as they were); NTSC and HD are kept and any other
+                // value is written as PAL. The grid is then redrawn.
                 ResetVideoFormat brd = delegate()
                 {
-                    switch (sp.Video.Format)
+                    sp.Video.FormatChanged -= Video_FormatChanged;
+                    switch (videoFormatInForce)
                     {
                         case videoFormat.NTSC:
                             sp.Video.Format = videoFormat.NTSC;
@@ -677,12 +685,13 @@ namespace VideoVBOXSetup
                             sp.Video.Format = videoFormat.PAL;
                             break;
                     }
+                    sp.Video.FormatChanged += Video_FormatChanged;
                     DrawGrid();
                 };
 
-                // BeginInvoke runs the reset outside the current FormatChanged call, so the
-                // property is not set again from inside its own change notification.
-                brd.BeginInvoke(null, null);
+                // BeginInvoke runs the reset on the UI thread outside the current FormatChanged
+                // call, so the property is not set again from inside its own change notification.
+                this.Dispatcher.BeginInvoke(brd);
             }
 
         }
