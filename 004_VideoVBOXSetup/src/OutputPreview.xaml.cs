@@ -213,9 +213,9 @@ namespace VideoVBOXSetup
                 l.StrokeThickness = 1.0;
                 l.Focusable = false;
                 l.IsHitTestVisible = false;
-                // Index 0 puts each line below every existing child. Lines take no hit tests, so
-                // cropping still receives the mouse.
-                this.imageGrid.Children.Insert(0, l);
+                // Index 1 puts each line just above previewImage (child 0) and below the crop
+                // rectangle and camera text. Lines take no hit tests, so cropping still receives the mouse.
+                this.imageGrid.Children.Insert(1, l);
             }
             for (double j = 0.5; j < this.previewImage.Height; j += gridSpacing)
             {
@@ -228,7 +228,7 @@ namespace VideoVBOXSetup
                 l.StrokeThickness = 1.0;
                 l.Focusable = false;
                 l.IsHitTestVisible = false;
-                this.imageGrid.Children.Insert(0, l);
+                this.imageGrid.Children.Insert(1, l);
             }
         }
 
