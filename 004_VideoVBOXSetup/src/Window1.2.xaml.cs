@@ -301,9 +301,9 @@ namespace VideoVBOXSetup
             // user gets the message instead of a launch.
             if (Directory.Exists(docsPath))
             {
-                // The software manual item opens the setup manual. Every other sender opens the
-                // hardware manual.
-                if (sender == this.softwareManual)
+                // The software manual items (main and broadcast menus) open the setup manual.
+                // Every other sender opens the hardware manual.
+                if (sender == this.softwareManual || sender == this.broadcastSoftwareManual)
                 {
                     docsPath = System.IO.Path.Combine(docsPath, "VBHD_SetupSoftware_Manual.pdf");
                 }
