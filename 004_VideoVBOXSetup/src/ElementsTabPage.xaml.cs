@@ -554,7 +554,9 @@ namespace VideoVBOXSetup
 
             SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
 
-            currentSceneProperties.CircuitDatabase = null;
+            // The database is built again for the chosen type; the country list follows it, and
+            // the country combo then drops its old choice, which empties the circuit list.
+            currentSceneProperties.CircuitDatabase = new CircuitDatabase((TrackMapType)((ComboBox)sender).SelectedItem);
         }
 
     }
