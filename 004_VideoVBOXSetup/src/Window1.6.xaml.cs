@@ -964,7 +964,7 @@ namespace VideoVBOXSetup
             query.labeledit.LabelText = (string)Application.Current.Resources["UnitSceneIndexQuery"];
             if (query.ShowDialog() == true)
             {
-                int sceneIndex = (int)query.Value;
+                int sceneIndex = query.WholeValue;
                 string sceneName = string.Empty;
                 if (SendToUnit(delegate
                     {

@@ -6,7 +6,7 @@ namespace VideoVBOXSetup.File_Routines
     /// <summary>
     /// The number query of InputQueryDialog (its constructor and OK button are in
     /// customsavedialog.xaml.cs): a caller that sets labeledit.LabelText gets an edit box for a
-    /// number, read back through Value; otherwise the dialog only shows its message.
+    /// number, read back through Value or WholeValue; otherwise the dialog only shows its message.
     /// </summary>
     public partial class InputQueryDialog
     {
@@ -19,6 +19,19 @@ namespace VideoVBOXSetup.File_Routines
             {
                 double value;
                 return double.TryParse(labeledit.EditText, out value) ? value : 0;
+            }
+        }
+
+        /// <summary>
+        /// The whole number typed, read with the current culture; -1 when the box holds no whole
+        /// number.
+        /// </summary>
+        public int WholeValue
+        {
+            get
+            {
+                int value;
+                return int.TryParse(labeledit.EditText, out value) ? value : -1;
             }
         }
 
