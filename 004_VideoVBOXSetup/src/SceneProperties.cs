@@ -373,12 +373,13 @@ namespace VideoVBOXSetup
         public List<string> RecentSceneList { get; private set; }
 
         /// <summary>
-        /// Gets or sets the names of the theme folders, as found at start under VBHD\Themes.
+        /// Gets or sets the names of the theme folders, as found at start under VBHD\Themes; a name
+        /// given twice, such as the "Default" placeholder once its folder is made, is kept once.
         /// </summary>
         public List<string> ThemeDirectories
         {
             get { return themeDirectories; }
-            set { Set(ref themeDirectories, value, "ThemeDirectories"); }
+            set { Set(ref themeDirectories, value.Distinct().ToList(), "ThemeDirectories"); }
         }
 
         /// <summary>
