@@ -336,7 +336,7 @@ namespace VideoVBOXSetup
                             // If the string cannot be parsed, the current test colour is kept.
                             if (RedGreenBlue.FromSettingsFileString(PropertyValue, out colour))
                             {
-                                testRGB = new RedGreenBlue(colour);
+                                testRGB.Set(colour);
                             }
                             break;
                         case "data_pedestal":
