@@ -154,7 +154,7 @@ namespace VideoVBOXSetup
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             // Get all xml files in the installation directory.
-            string[] xmlFiles = Directory.GetFiles(new FileInfo(assembly.FullName).DirectoryName, "*.xml");
+            string[] xmlFiles = Directory.GetFiles(new FileInfo(assembly.Location).DirectoryName, "*.xml");
 
             // Every XML file in the folder is tried, and the IDs from all files that validate are
             // merged.
