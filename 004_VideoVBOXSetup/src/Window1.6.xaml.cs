@@ -400,6 +400,8 @@ namespace VideoVBOXSetup
                         SingleBarGraphExtraData data = (SingleBarGraphExtraData)extraData;
                         SingleBarGraph graph = (SingleBarGraph)dle;
                         SetCommonData(dle, data.Name, data.group, data.location, data.background);
+                        graph.Minimum = data.minimum;
+                        graph.Maximum = data.maximum;
                         SetBarData(graph.Bar, data.bar);
                         SetSource(graph.Bar, data.source);
                         graph.Bar.IsElementEnabled = data.drawBar;
@@ -451,10 +453,12 @@ namespace VideoVBOXSetup
                         ValueTextExtraData data = (ValueTextExtraData)extraData;
                         ValueText text = (ValueText)dle;
                         SetCommonData(dle, data.Name, data.Group, data.location, data.background);
-                        SetSource(dle, data.source);
+                        // SaveValueText writes the source's spaces as '|', so that LoadValueText keeps it whole.
+                        SetSource(dle, data.source.Replace('|', ' '));
                         text.Font = data.fontfamily;
                         text.SizeOfFont = data.fontsize;
                         text.IsBold = data.isBold;
+                        text.IsItalic = data.isItalic;
                         text.IsMonospaced = data.isMonoSpaced;
                         text.Colour = data.colour;
                         text.IntegerPlaces = data.integerPlaces;
@@ -549,6 +553,13 @@ namespace VideoVBOXSetup
                         {
                             range.Ranges.Add(dispRange.Clone(range));
                         }
+
+                        // The file holds no image sizes: each image is shown at its own, as when it was chosen.
+                        foreach (DispRange dispRange in range.DefaultRange.Concat(range.Ranges).Where(r => r.DispRangeType == DispRangeTypes.Image && !string.IsNullOrEmpty(r.ImageUri)))
+                        {
+                            BitmapImage image = new BitmapImage(new Uri(dispRange.ImageUri));
+                            dispRange.ItemSize = new Size(image.PixelWidth, image.PixelHeight);
+                        }
                         break;
                     }
             }
@@ -627,7 +638,7 @@ namespace VideoVBOXSetup
         /// Reads the data source of a file's text, as SharedSaveRoutines.GetSourceString writes it: "GPS SPEED" (a
         /// kind and the name of its resource text), "USER name", "CAN SIGNALn" (a CAN input, or a logged module input
         /// numbered after them), "CANRAW SLOTn", "PERFTESTn ...". A lone resource name ("SPEED") is looked for in
-        /// every kind.
+        /// every kind. Any other text is matched, in any case, against the text of each maths channel of the scene.
         /// </summary>
         /// <returns>False when the text names no source.</returns>
         private static bool ParseSourceText(string text, out ElementParameterTypes type, out object source)
@@ -693,6 +704,11 @@ namespace VideoVBOXSetup
                         }
                     }
                 }
+            }
+            if (source == null)
+            {
+                source = sceneProperties.MathsChannelSettings.Channels.FirstOrDefault(channel => string.Equals(SharedSaveRoutines.SourceToken(ElementParameterTypes.MathsChannel, channel), text, StringComparison.OrdinalIgnoreCase));
+                type = ElementParameterTypes.MathsChannel;
             }
             return source != null;
         }

@@ -223,6 +223,7 @@ namespace VideoVBOXSetup.File_Routines
                 Uri backgroundUri = null;
                 Color fillColour = Colors.Black;
                 bool bold = false;
+                bool italic = false;
                 bool monospaced = false;
                 double? size = null;
                 FontFamily fontFamily = null;
@@ -356,6 +357,10 @@ namespace VideoVBOXSetup.File_Routines
                                     else if (splitCommaText(line2, "BOLD=", ref writeValues, 1))
                                     {
                                         bold = bool.Parse(writeValues[0]);
+                                    }
+                                    else if (splitCommaText(line2, "ITALIC=", ref writeValues, 1))
+                                    {
+                                        italic = bool.Parse(writeValues[0]);
                                     }
                                     else if (splitCommaText(line2, "MONOSPACED=", ref writeValues, 1))
                                     {
@@ -507,7 +512,7 @@ namespace VideoVBOXSetup.File_Routines
                 // If a required font value is missing, nothing is raised and no error is reported.
                 if (size != null && fontFamily != null && integerPlaces != null && decimalPlaces != null && er != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.TEXT, autoSelect, false, new ValueTextExtraData(Name, group, source, location, backgroundUri, fontFamily, size.Value, bold, monospaced, fillColour, integerPlaces.Value, decimalPlaces.Value, padCharacter, justify, signed, latLongFormat, timeFormat, gpsTimeFormat, gpsDateFormat, LapTimingSetup)));
+                    er(this, new newElementEventArgs(ElementType.TEXT, autoSelect, false, new ValueTextExtraData(Name, group, source, location, backgroundUri, fontFamily, size.Value, bold, italic, monospaced, fillColour, integerPlaces.Value, decimalPlaces.Value, padCharacter, justify, signed, latLongFormat, timeFormat, gpsTimeFormat, gpsDateFormat, LapTimingSetup)));
                 }
             }
             finally

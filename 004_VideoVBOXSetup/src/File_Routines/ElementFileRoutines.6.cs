@@ -564,9 +564,9 @@ namespace VideoVBOXSetup.File_Routines
 
         /// <summary>
         /// Writes the value text as LoadValueText reads it: name.CFG with background, secondary
-        /// display (EVENT), justification and the name of name_FONT.CFG, which holds the number
-        /// format, font and display formats. The source is not written there (LoadValueText would
-        /// keep only its first word); a scene file carries it.
+        /// display (EVENT), justification, source (DEFAULTTYPE, where LoadValueText keeps only the
+        /// first word, so the source's spaces are written as '|', which LoadExtraData reads back)
+        /// and the name of name_FONT.CFG, which holds the number format, font and display formats.
         /// </summary>
         internal void SaveValueText(SaveElementArguements arguements)
         {
@@ -578,6 +578,7 @@ namespace VideoVBOXSetup.File_Routines
                 writer.WriteLine("name=" + name);
                 writer.WriteLine("type=text");
                 writer.WriteLine("background=" + background);
+                writer.WriteLine("defaulttype=" + SharedSaveRoutines.GetSourceString(text, "SavingElement").Replace(' ', '|'));
                 writer.WriteLine(text.SecondaryDisplay.IsEnabled
                     ? string.Format("event={0} {1} {2}", text.SecondaryDisplay.TriggerEvent, text.SecondaryDisplay.DisplayTimeoutmS, SharedSaveRoutines.LapTimingDisplayName(text.SecondaryDisplay.TriggerDisplay))
                     : "event=NONE");
@@ -592,6 +593,7 @@ namespace VideoVBOXSetup.File_Routines
                 writer.WriteLine("padcharacter=" + (text.PadCharacter == PadCharacters.Space ? "SPACE" : "ZERO"));
                 writer.WriteLine("fontfamily=" + text.Font.Source);
                 writer.WriteLine("bold=" + text.IsBold);
+                writer.WriteLine("italic=" + text.IsItalic);
                 writer.WriteLine("monospaced=" + text.IsMonospaced);
                 writer.WriteLine("fontsize=" + text.SizeOfFont.ToString("R"));
                 writer.WriteLine("colour=" + ColourText(text.Colour));

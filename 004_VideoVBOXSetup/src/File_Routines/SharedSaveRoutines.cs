@@ -187,7 +187,7 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// The file text of a source of the given kind, or null when it cannot be named.
         /// </summary>
-        private static string SourceToken(ElementParameterTypes type, object source)
+        internal static string SourceToken(ElementParameterTypes type, object source)
         {
             SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             switch (type)

@@ -214,6 +214,11 @@ namespace VideoVBOXSetup.File_Routines
         public readonly bool isBold;
 
         /// <summary>
+        /// is the font italic
+        /// </summary>
+        public readonly bool isItalic;
+
+        /// <summary>
         /// is the font monospaced
         /// </summary>
         public readonly bool isMonoSpaced;
@@ -281,6 +286,7 @@ namespace VideoVBOXSetup.File_Routines
         /// <param name="fontfamily"></param>
         /// <param name="fontsize"></param>
         /// <param name="isBold"></param>
+        /// <param name="isItalic"></param>
         /// <param name="isMonoSpaced"></param>
         /// <param name="colour"></param>
         /// <param name="integerPlaces"></param>
@@ -294,7 +300,7 @@ namespace VideoVBOXSetup.File_Routines
         /// <param name="gpsDateFormat"></param>
         public ValueTextExtraData(string Name, string group, string source, System.Windows.Point location,
                                                 System.Uri background, System.Windows.Media.FontFamily fontfamily, double fontsize
-                                                , bool isBold, bool isMonoSpaced, System.Windows.Media.Color colour, uint integerPlaces
+                                                , bool isBold, bool isItalic, bool isMonoSpaced, System.Windows.Media.Color colour, uint integerPlaces
                                                 , uint decimalPlaces, Data_Linked_Elements.PadCharacters padCharacter
                                                 , Data_Linked_Elements.PadSides align, bool isSigned
                                                 , Data_Linked_Elements.LatLongFormats latLongFormat
@@ -312,6 +318,7 @@ namespace VideoVBOXSetup.File_Routines
             this.fontfamily = fontfamily;
             this.fontsize = fontsize;
             this.isBold = isBold;
+            this.isItalic = isItalic;
             this.isMonoSpaced = isMonoSpaced;
             this.colour = colour;
             this.integerPlaces = integerPlaces;
