@@ -284,8 +284,9 @@ namespace VideoVBOXSetup.Data_Linked_Elements
     public object Clone()
     {
       // The bars built by this constructor are replaced by clones of this instance's bars. The
-      // orientation and empty size passed here only affect the bars that are discarded.
-      return new DoubleBar(Orientation.Horizontal, new Size())
+      // orientation and empty size passed here only affect the bars that are discarded. The
+      // clones' changes are passed on as the discarded bars' were.
+      DoubleBar clone = new DoubleBar(Orientation.Horizontal, new Size())
       {
         IsElementEnabled = this.IsElementEnabled,
         Minimum = this.Minimum,
@@ -295,6 +296,9 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         negativeBar = (BarGraph)this.NegativeBar.Clone(),
         positiveBar = (BarGraph)this.PositiveBar.Clone()
       };
+      clone.PositiveBar.PropertyChanged += clone.BarGraph_PropertyChanged;
+      clone.NegativeBar.PropertyChanged += clone.BarGraph_PropertyChanged;
+      return clone;
     }
   }
 

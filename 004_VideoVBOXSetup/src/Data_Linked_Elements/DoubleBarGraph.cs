@@ -258,10 +258,16 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             DoubleBarGraph returnValue = new DoubleBarGraph(false, false);
 
             returnValue.VerticalFillDirection = this.VerticalFillDirection;
-            // The cloned bars replace the fields only. The bars the constructor put on the clone's
-            // canvas, and its event handlers, still belong to the originals.
+            // The cloned bars replace the constructor's, on the clone's canvas and in its handlers too.
+            returnValue.myCanvas.Children.Clear();
             returnValue.horizontalBar = (DoubleBar)this.HorizontalBar.Clone();
             returnValue.verticalBar = (DoubleBar)this.VerticalBar.Clone();
+            returnValue.myCanvas.Children.Add(returnValue.horizontalBar.NegativeBar);
+            returnValue.myCanvas.Children.Add(returnValue.horizontalBar.PositiveBar);
+            returnValue.myCanvas.Children.Add(returnValue.verticalBar.NegativeBar);
+            returnValue.myCanvas.Children.Add(returnValue.verticalBar.PositiveBar);
+            returnValue.HorizontalBar.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(returnValue.DoubleBar_PropertyChanged);
+            returnValue.VerticalBar.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(returnValue.DoubleBar_PropertyChanged);
 
             this.Clone(returnValue);
 

@@ -13,6 +13,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
     /// </summary>
     public class Needle : DataLinkedElement
     {
+        private const double RotateStep = 5;
         private readonly RotateTransform rotation = new RotateTransform();
         private Point rotationPoint;
         private double minimumAngle;
@@ -111,13 +112,18 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
         /// <summary>
         /// Gets or sets whether the needle is being turned by the mouse; setting it false ends the
-        /// turn.
+        /// turn, or, when no turn is going on (the gauge's Rotate Needle), turns the needle a step
+        /// in its RotationDirection.
         /// </summary>
         public bool IsRotating
         {
             get { return isRotating; }
             set
             {
+                if (!value && !isRotating)
+                {
+                    RotationAngle += RotationDirection == RotationDirections.Clockwise ? RotateStep : -RotateStep;
+                }
                 isRotating = value;
                 if (!value && IsMouseCaptured)
                 {
