@@ -159,6 +159,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     // YElementSourceChanged event can report both the new and the replaced source.
                     oldYSource = selectedYSource;
                     selectedYSource = value;
+                    MarkModuleChannelsInUse(oldYSource, value);
                     OnNotify("SelectedYSource");
                     // Unit types are resolved by comparing against localized resource strings, so
                     // a renamed or missing resource key silently falls through to NONE. The cast
