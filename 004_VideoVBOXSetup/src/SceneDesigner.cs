@@ -83,6 +83,10 @@ namespace VideoVBOXSetup
                     SelectedItem = null;
                 }
             }
+            foreach (DataLinkedElement item in elements)
+            {
+                item.ReleaseModuleChannels();
+            }
             sceneProperties.IsModified = true;
         }
 

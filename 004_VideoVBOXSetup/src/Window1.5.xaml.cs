@@ -295,6 +295,8 @@ namespace VideoVBOXSetup
                                     {
                                         HelperFunctions.WaitForPriority();
                                     }
+                                    // A save cancelled in the name dialog leaves the scene modified.
+                                    e.Cancel = sp.IsModified;
                                 }
                                 else
                                 {
