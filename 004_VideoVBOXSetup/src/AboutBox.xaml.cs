@@ -32,8 +32,9 @@ namespace VideoVBOXSetup.AboutBox
                 try
                 {
                     int sceneIndex = port.GetSceneIndex();
-                    numberOfScenesText.Text = port.GetNumberOfScenes().ToString();
-                    sceneShownText.Text = (sceneIndex >= 0 && sceneIndex < port.GetNumberOfScenes()) ? sceneIndex.ToString() + " - " + port.GetSceneName(sceneIndex) : string.Empty;
+                    int numberOfScenes = port.GetNumberOfScenes();
+                    numberOfScenesText.Text = numberOfScenes.ToString();
+                    sceneShownText.Text = (sceneIndex >= 0 && sceneIndex < numberOfScenes) ? sceneIndex.ToString() + " - " + port.GetSceneName(sceneIndex) : string.Empty;
                     portText.Text = port.Settings.PortName;
                     unitDetails.Visibility = Visibility.Visible;
                 }

@@ -248,7 +248,7 @@ namespace VideoVBOXSetup {
         }
 
         /// <summary>
-        /// Mirrors extraction progress into the shared scene properties and pumps messages so the
+        /// Mirrors packing or extraction progress into the shared scene properties and pumps messages so the
         /// bar redraws during the work.
         /// </summary>
         private void unzip_ProgressChanged(object sender, Melmevo.Compression.ProgressChangedEventArgs e) {
@@ -435,51 +435,14 @@ namespace VideoVBOXSetup {
             }
             // only continue if we have something to load
             if (fSearch != string.Empty) {
-                ElementFileRoutines elementRoutines = new ElementFileRoutines();
-                elementRoutines.newElementLoaded += new EventHandler<newElementEventArgs>(OnCreateNewElement);
                 // Every imported element is placed at the origin. Most loaders also get the
                 // extract root with a trailing backslash for resolving related files.
-                switch (fType) {
-                    case ElementType.STATICIMAGES:
-                        elementRoutines.LoadStaticImage(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.STATICLABELS:
-                        elementRoutines.LoadStaticLabel(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.TRACKMAPS:
-                        elementRoutines.LoadTrackMap(new FileInfo(fSearch), new Point(0, 0));
-                        break;
-                    case ElementType.AUTOTRACKMAPS:
-                        elementRoutines.LoadAutoTrackMap(new FileInfo(fSearch), new Point(0, 0));
-                        break;
-                    case ElementType.GAUGES:
-                        elementRoutines.LoadGauge(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.DBLBAR:
-                        // The double bar loader takes a path relative to the extract root instead
-                        // of a FileInfo.
-                        elementRoutines.LoadDoubleBarGraph(baseUnzipPath + "\\", "\\DBLBAR\\" + relativePath + "\\" + fSearch, new Point(0, 0));
-                        break;
-                    case ElementType.BAR:
-                        elementRoutines.LoadSingleBarGraph(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.TEXT:
-                        elementRoutines.LoadValueText(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.GPLOT:
-                        elementRoutines.LoadGPlot(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.SIMPLESHAPES:
-                        elementRoutines.LoadSimpleShape(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.DISPRANGE:
-                        elementRoutines.LoadDisplayRange(new FileInfo(fSearch), baseUnzipPath + "\\", new Point(0, 0));
-                        break;
-                    case ElementType.GROUPED:
+                if (!LoadElementFile(fType, new FileInfo(fSearch), baseUnzipPath + "\\", "\\DBLBAR\\" + relativePath + "\\" + fSearch, new Point(0, 0))) {
+                    if (fType == ElementType.GROUPED) {
                         MessageBox.Show("To Do - Load Grouped element");
-                        break;
-                    default:
+                    } else {
                         throw new ArgumentOutOfRangeException("unzipElement_ZipActionCompleted" + Environment.NewLine + "Unrecognised element type");
+                    }
                 }
             }
         }
@@ -639,7 +602,7 @@ namespace VideoVBOXSetup {
                 } else {
                     zipUtil.ZipActionCompleted += e.IsGroup ? new EventHandler<ZipEventArgs>(zipGroupForExport_ZipActionCompleted) : new EventHandler<ZipEventArgs>(zipSceneForExport_ZipActionCompleted);
                 }
-                zipUtil.ProgressChanged += new EventHandler<Melmevo.Compression.ProgressChangedEventArgs>(zip_ProgressChanged);
+                zipUtil.ProgressChanged += new EventHandler<Melmevo.Compression.ProgressChangedEventArgs>(unzip_ProgressChanged);
                 zipUtil.TarCompress(e.rootDir, e.exportFileName, Melmevo.Compression.TarCompressionMode.store, // no password for the time being
                     Melmevo.Compression.OnZipOutputExists.Overwrite, Melmevo.Compression.OnZipComplete.None);
             };

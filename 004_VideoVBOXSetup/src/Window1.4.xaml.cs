@@ -339,44 +339,7 @@ namespace VideoVBOXSetup
                         }
                     }
                 }
-                dle.SaveElement += OnSaveElement;
-                dle.ExportElement += OnExportElement;
-                dle.SaveGroup += OnSaveGroup;
-                dle.ExportGroup += OnExportScene;
-                dle.ZorderChanged += dle_ZorderChanged;
-                dle.ElementHasMoved += dle_ElementHasMoved;
-                // Keeps the Layers tab selection in step with selection made directly on the
-                // canvas. Selecting an element first clears every selected layer, then adds back
-                // this element's layer.
-                dle.PropertyChanged += ((s, args) =>
-                    {
-                        if (args.PropertyName == "IsSelected")
-                        {
-                            DataLinkedElement element = (DataLinkedElement)s;
-                            if (element.IsSelected == true)
-                            {
-                                LayersTabPage.LayersControl.ClearAllSelectedLayers();
-                            }
-                            bool FindLayer(ChildLayer cl)
-                            {
-                                return cl.Child == element;
-                            }
-                            foreach (ChildLayer cl in sceneProperties.ChildLayers.Where(FindLayer))
-                            {
-                                int selectedIndex = LayersTabPage.LayersViewer.SelectedItems.IndexOf(cl);
-                                //if the element has been marked as a selected in a non layer tab directly and we don't yet have it as a selected item we need to select it
-                                if (element.IsSelected == true && selectedIndex == -1)
-                                {
-                                    LayersTabPage.LayersViewer.SelectedItems.Add(cl);
-                                }
-                                //if the element has been marked as a deselected in a non layer tab directly and we do have it as a selected item we need to de-select it
-                                if ((element.IsSelected == false) && (selectedIndex != -1))
-                                {
-                                    LayersTabPage.LayersViewer.SelectedItems.Remove(cl);
-                                }
-                            }
-                        }
-                    });
+                JoinElementToScene(dle);
                 if (e.isSelected)
                 {
                     sceneProperties.SelectedDataLinkedElement = dle;
@@ -390,6 +353,53 @@ namespace VideoVBOXSetup
                 // and has its layer entry.
                 dle.Configuring = false;
             }
+        }
+
+        /// <summary>
+        /// Hands the element's save, export, z-order and move requests to the window, and keeps its layer's
+        /// selection in step with it.
+        /// </summary>
+        private void JoinElementToScene(DataLinkedElement dle)
+        {
+            SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
+            dle.SaveElement += OnSaveElement;
+            dle.ExportElement += OnExportElement;
+            dle.SaveGroup += OnSaveGroup;
+            dle.ExportGroup += OnExportScene;
+            dle.ZorderChanged += dle_ZorderChanged;
+            dle.ElementHasMoved += dle_ElementHasMoved;
+            // Keeps the Layers tab selection in step with selection made directly on the
+            // canvas. Selecting an element first clears every selected layer, then adds back
+            // this element's layer.
+            dle.PropertyChanged += ((s, args) =>
+                {
+                    if (args.PropertyName == "IsSelected")
+                    {
+                        DataLinkedElement element = (DataLinkedElement)s;
+                        if (element.IsSelected == true)
+                        {
+                            LayersTabPage.LayersControl.ClearAllSelectedLayers();
+                        }
+                        bool FindLayer(ChildLayer cl)
+                        {
+                            return cl.Child == element;
+                        }
+                        foreach (ChildLayer cl in sceneProperties.ChildLayers.Where(FindLayer))
+                        {
+                            int selectedIndex = LayersTabPage.LayersViewer.SelectedItems.IndexOf(cl);
+                            //if the element has been marked as a selected in a non layer tab directly and we don't yet have it as a selected item we need to select it
+                            if (element.IsSelected == true && selectedIndex == -1)
+                            {
+                                LayersTabPage.LayersViewer.SelectedItems.Add(cl);
+                            }
+                            //if the element has been marked as a deselected in a non layer tab directly and we do have it as a selected item we need to de-select it
+                            if ((element.IsSelected == false) && (selectedIndex != -1))
+                            {
+                                LayersTabPage.LayersViewer.SelectedItems.Remove(cl);
+                            }
+                        }
+                    }
+                });
         }
 
         private void dle_ElementHasMoved(object sender, ElementHasMovedEventArgs e)

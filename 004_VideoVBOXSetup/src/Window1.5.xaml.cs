@@ -252,7 +252,6 @@ namespace VideoVBOXSetup
         {
             SceneProperties sp = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
 
-            bool WaitingForResponse = false;
             // Closing is refused while a progress operation is running. A non-zero value or
             // non-empty text counts as running, and both must be cleared before the window can
             // close.
@@ -273,61 +272,8 @@ namespace VideoVBOXSetup
                 else
                 {
                     //If the scene has been modified then ask the use if they want to save  before exit
-                    if (sp.IsModified && CheckSceneHasElements())
-                    {
-                        // Answer handling: Cancel (null) keeps the window open, Yes saves the
-                        // scene, and No closes without saving.
-                        EventHandler<InformationMessageCloseEventArgs> InformationMessageClosed = delegate(object infoMessage, InformationMessageCloseEventArgs args)
-                        {
-                            e.Cancel = !args.Result.HasValue;
-                            if (args.Result.HasValue && args.Result.Value)
-                            {
-                                ElementFileRoutines fileRoutines = new ElementFileRoutines();
-                                if (fileRoutines.CheckSceneOK(mainViewWindow, null))
-                                {
-                                    // Progress is set to a non-zero value before the save starts,
-                                    // so the loop below cannot see an idle state before the save
-                                    // reports its own progress. The loop then waits until the save
-                                    // clears both the value and the text.
-                                    sp.ProgressValue = 0.01;
-                                    OnSaveScene(null, EventArgs.Empty);
-                                    while (sp.ProgressValue != 0 || sp.ProgressText != string.Empty)
-                                    {
-                                        HelperFunctions.WaitForPriority();
-                                    }
-                                    // A save cancelled in the name dialog leaves the scene modified.
-                                    e.Cancel = sp.IsModified;
-                                }
-                                else
-                                {
-                                    // If the scene check fails, the window stays open so the scene
-                                    // can be corrected.
-                                    e.Cancel = true;
-                                }
-                            }
-                            // Clearing this flag releases the wait loop after the prompt.
-                            WaitingForResponse = false;
-                        };
-                        // The flag is set before the message is shown, so the wait loop is armed
-                        // before any answer can arrive.
-                        WaitingForResponse = true;
+                    e.Cancel = !checkForSceneSaved();
 
-                        if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
-                        {
-                            Application.Current.MainWindow.WindowState = WindowState.Normal;
-                        }
-
-                        ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["SceneNotSaved"], (string)Application.Current.Resources["SaveSceneQuery"], InformationMessageButton.YesNoCancel, InformationMessageClosed);
-                        
-                        //Have to 'manually' wait for a lock object as ShowDialog cannot be called inside a closing event of the form it is to be shown over
-                        while (WaitingForResponse)
-                        {
-                            HelperFunctions.WaitForPriority();
-                        }
-                    }
-
-                    // The wait loop only ends once the handler has run, so e.Cancel here already
-                    // reflects the user's answer and the result of the save.
                     if (!e.Cancel)
                     {
                         // The cast requires ApplicationCOMPort to be a

@@ -19,22 +19,6 @@ namespace VideoVBOXSetup
     public partial class Window1 : Window
     {
         /// <summary>
-        /// Each source kind whose sources are resource texts: its word in a file and its resource key prefix
-        /// (the names SharedSaveRoutines.GetSourceString writes).
-        /// </summary>
-        private static readonly Tuple<string, ElementParameterTypes, string>[] ResourceSourceKinds = new[]
-        {
-            Tuple.Create("GPS", ElementParameterTypes.GPS, "GPSParameters_"),
-            Tuple.Create("LAPTIMING", ElementParameterTypes.LapTiming, "LapTimingParamters_"),
-            Tuple.Create("PREDICTIVE", ElementParameterTypes.PredictiveLapTiming, "PredictiveLapTimingParameters_"),
-            Tuple.Create("DRIFTBOX", ElementParameterTypes.DriftBox, "DriftBoxParameters_"),
-            Tuple.Create("AVIMUX", ElementParameterTypes.AviMux, "AviMuxParameters_"),
-            Tuple.Create("SYSINFO", ElementParameterTypes.SysInfo, "SysInfoParameters_"),
-            Tuple.Create("BIOHARNESS3", ElementParameterTypes.ZephyrBioHarness3, "Zephyr3Parameters_"),
-            Tuple.Create("VBOXHDMATHS", ElementParameterTypes.VBoxHDMathsChannel, "VBoxHDMathsChannelParameters_"),
-        };
-
-        /// <summary>
         /// The program's working folder, %LOCALAPPDATA%\Melmevo\VBHD.
         /// </summary>
         private static string ProgramDataFolder
@@ -82,7 +66,7 @@ namespace VideoVBOXSetup
             }
             SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             sceneProperties.LoadingScene = true;
-            ClearSceneElements();
+            ElementFileRoutines.ClearScene();
             sceneProperties.MathsChannelSettings.Channels.Clear();
             sceneProperties.PerformanceTests.Tests.Clear();
             sceneProperties.LoadingScene = false;
@@ -188,6 +172,16 @@ namespace VideoVBOXSetup
 
             // The loaders take the folder above the type folder, as they do for an imported element.
             string rootDir = thumbnail.Directory.Parent.Parent.FullName + "\\";
+            LoadElementFile(type, elementFile, rootDir, "\\DBLBAR\\\\" + name + "\\" + elementFile.Name, position);
+        }
+
+        /// <summary>
+        /// Adds an element to the scene from its file through its type's loader. Paths in the file are relative to
+        /// rootDir, and a double bar graph is named by doubleBarPath below it.
+        /// </summary>
+        /// <returns>False for a type that has no loader.</returns>
+        private bool LoadElementFile(ElementType type, FileInfo elementFile, string rootDir, string doubleBarPath, Point position)
+        {
             ElementFileRoutines elementRoutines = new ElementFileRoutines();
             elementRoutines.newElementLoaded += new EventHandler<newElementEventArgs>(OnCreateNewElement);
             switch (type)
@@ -208,7 +202,8 @@ namespace VideoVBOXSetup
                     elementRoutines.LoadGauge(elementFile, rootDir, position);
                     break;
                 case ElementType.DBLBAR:
-                    elementRoutines.LoadDoubleBarGraph(rootDir, "\\DBLBAR\\\\" + name + "\\" + elementFile.Name, position);
+                    // The double bar loader takes a path relative to the root instead of a FileInfo.
+                    elementRoutines.LoadDoubleBarGraph(rootDir, doubleBarPath, position);
                     break;
                 case ElementType.BAR:
                     elementRoutines.LoadSingleBarGraph(elementFile, rootDir, position);
@@ -225,7 +220,10 @@ namespace VideoVBOXSetup
                 case ElementType.DISPRANGE:
                     elementRoutines.LoadDisplayRange(elementFile, rootDir, position);
                     break;
+                default:
+                    return false;
             }
+            return true;
         }
 
         /// <summary>
@@ -263,34 +261,7 @@ namespace VideoVBOXSetup
                 // its own DLESelectionChange event.
                 dle.GetType().GetEvent("DLESelectionChange").AddEventHandler(dle, new EventHandler<DLESelectedEventArgs>(OnDLESelectionChange));
                 mainViewWindow.Children.Add(dle);
-                dle.SaveElement += OnSaveElement;
-                dle.ExportElement += OnExportElement;
-                dle.SaveGroup += OnSaveGroup;
-                dle.ExportGroup += OnExportScene;
-                dle.ZorderChanged += dle_ZorderChanged;
-                dle.ElementHasMoved += dle_ElementHasMoved;
-                dle.PropertyChanged += delegate(object s, System.ComponentModel.PropertyChangedEventArgs args)
-                {
-                    if (args.PropertyName == "IsSelected")
-                    {
-                        if (dle.IsSelected)
-                        {
-                            LayersTabPage.LayersControl.ClearAllSelectedLayers();
-                        }
-                        foreach (ChildLayer layer in sceneProperties.ChildLayers.Where(cl => cl.Child == dle))
-                        {
-                            int selectedIndex = LayersTabPage.LayersViewer.SelectedItems.IndexOf(layer);
-                            if (dle.IsSelected && selectedIndex == -1)
-                            {
-                                LayersTabPage.LayersViewer.SelectedItems.Add(layer);
-                            }
-                            if (!dle.IsSelected && selectedIndex != -1)
-                            {
-                                LayersTabPage.LayersViewer.SelectedItems.Remove(layer);
-                            }
-                        }
-                    }
-                };
+                JoinElementToScene(dle);
                 sceneProperties.ChildLayers.Insert(0, new ChildLayer(dle));
                 dle.Configuring = false;
                 sceneProperties.IsModified = true;
@@ -333,6 +304,10 @@ namespace VideoVBOXSetup
                     }
                     waitingForResponse = false;
                 };
+                if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
+                {
+                    Application.Current.MainWindow.WindowState = WindowState.Normal;
+                }
                 ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["SceneNotSaved"], (string)Application.Current.Resources["SaveSceneQuery"], InformationMessageButton.YesNoCancel, informationMessageClosed);
                 while (waitingForResponse)
                 {
@@ -340,17 +315,6 @@ namespace VideoVBOXSetup
                 }
             }
             return carryOn;
-        }
-
-        /// <summary>
-        /// Shows the progress of packing a scene into its archive.
-        /// </summary>
-        private void zip_ProgressChanged(object sender, Melmevo.Compression.ProgressChangedEventArgs e)
-        {
-            SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
-            sceneProperties.ProgressText = e.message;
-            sceneProperties.ProgressValue = e.percentComplete;
-            System.Windows.Forms.Application.DoEvents();
         }
 
         /// <summary>
@@ -712,11 +676,11 @@ namespace VideoVBOXSetup
             }
             else
             {
-                foreach (Tuple<string, ElementParameterTypes, string> sourceKind in ResourceSourceKinds)
+                foreach (Tuple<string, ElementParameterTypes, string> sourceKind in SharedSaveRoutines.ResourceSourceKinds)
                 {
                     if (kind == sourceKind.Item1 || kind.Length == 0)
                     {
-                        source = FindResourceText(Application.Current.Resources, sourceKind.Item3 + name);
+                        source = SharedSaveRoutines.FindResourceText(sourceKind.Item3 + name);
                         if (source != null)
                         {
                             type = sourceKind.Item2;
@@ -731,29 +695,6 @@ namespace VideoVBOXSetup
                 type = ElementParameterTypes.MathsChannel;
             }
             return source != null;
-        }
-
-        /// <summary>
-        /// The string resource whose key matches, in any case, in a dictionary or its merged dictionaries; null if none.
-        /// </summary>
-        private static string FindResourceText(ResourceDictionary dictionary, string key)
-        {
-            foreach (object resourceKey in dictionary.Keys)
-            {
-                if (resourceKey is string && string.Equals((string)resourceKey, key, StringComparison.OrdinalIgnoreCase))
-                {
-                    return dictionary[resourceKey] as string;
-                }
-            }
-            foreach (ResourceDictionary merged in dictionary.MergedDictionaries)
-            {
-                string text = FindResourceText(merged, key);
-                if (text != null)
-                {
-                    return text;
-                }
-            }
-            return null;
         }
 
         /// <summary>
@@ -797,7 +738,7 @@ namespace VideoVBOXSetup
                 try
                 {
                     Melmevo.Compression.ZipFolderUtil zipUtil = new Melmevo.Compression.ZipFolderUtil();
-                    zipUtil.ProgressChanged += new EventHandler<Melmevo.Compression.ProgressChangedEventArgs>(zip_ProgressChanged);
+                    zipUtil.ProgressChanged += new EventHandler<Melmevo.Compression.ProgressChangedEventArgs>(unzip_ProgressChanged);
                     zipUtil.TarCompress(e.rootDir, e.exportFileName, Melmevo.Compression.TarCompressionMode.store, Melmevo.Compression.OnZipOutputExists.Overwrite, Melmevo.Compression.OnZipComplete.None);
 
                     // The unit gets the archive and, beside it, the config files written beside the scene's folders.
@@ -1095,18 +1036,6 @@ namespace VideoVBOXSetup
                 }
                 ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).VBoxHD.ReadXml(reader);
                 return true;
-            }
-        }
-
-        /// <summary>
-        /// Removes every element from the scene.
-        /// </summary>
-        private void ClearSceneElements()
-        {
-            SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
-            foreach (ChildLayer layer in sceneProperties.ChildLayers.ToList())
-            {
-                mainViewWindow.DeleteElement(layer.Child, false);
             }
         }
 

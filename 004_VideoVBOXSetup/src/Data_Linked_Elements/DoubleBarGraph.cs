@@ -158,15 +158,22 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
             this.AddChildContent();
 
-            this.myCanvas.Children.Add(this.horizontalBar.NegativeBar);
-            this.myCanvas.Children.Add(this.horizontalBar.PositiveBar);
-            this.myCanvas.Children.Add(this.verticalBar.NegativeBar);
-            this.myCanvas.Children.Add(this.verticalBar.PositiveBar);
+            this.AttachBars();
             this.Properties.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.Properties_PropertyChanged);
             // Setup changes are cleared from the modified flag so a new element does not count as
             // unsaved.
             this.Properties.IsModified = false;
+        }
 
+        /// <summary>
+        /// Puts the bars of both axes on the canvas and passes their source changes on.
+        /// </summary>
+        private void AttachBars()
+        {
+            this.myCanvas.Children.Add(this.horizontalBar.NegativeBar);
+            this.myCanvas.Children.Add(this.horizontalBar.PositiveBar);
+            this.myCanvas.Children.Add(this.verticalBar.NegativeBar);
+            this.myCanvas.Children.Add(this.verticalBar.PositiveBar);
             this.HorizontalBar.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.DoubleBar_PropertyChanged);
             this.VerticalBar.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.DoubleBar_PropertyChanged);
         }
@@ -262,12 +269,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             returnValue.myCanvas.Children.Clear();
             returnValue.horizontalBar = (DoubleBar)this.HorizontalBar.Clone();
             returnValue.verticalBar = (DoubleBar)this.VerticalBar.Clone();
-            returnValue.myCanvas.Children.Add(returnValue.horizontalBar.NegativeBar);
-            returnValue.myCanvas.Children.Add(returnValue.horizontalBar.PositiveBar);
-            returnValue.myCanvas.Children.Add(returnValue.verticalBar.NegativeBar);
-            returnValue.myCanvas.Children.Add(returnValue.verticalBar.PositiveBar);
-            returnValue.HorizontalBar.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(returnValue.DoubleBar_PropertyChanged);
-            returnValue.VerticalBar.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(returnValue.DoubleBar_PropertyChanged);
+            returnValue.AttachBars();
 
             this.Clone(returnValue);
 

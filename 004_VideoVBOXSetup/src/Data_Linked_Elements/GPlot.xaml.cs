@@ -141,6 +141,14 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         }
 
         /// <summary>
+        /// Gets the sources of both axes.
+        /// </summary>
+        protected override object[] OwnSources
+        {
+            get { return new[] { SelectedSource, SelectedYSource }; }
+        }
+
+        /// <summary>
         /// gets or sets the SelectedYSource.
         /// </summary>
         /// <value>The SelectedYSource.</value>

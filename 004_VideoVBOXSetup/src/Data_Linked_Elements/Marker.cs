@@ -66,18 +66,6 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 SetTop(this, top);
             }
         }
-
-        /// <summary>
-        /// Ends a drag.
-        /// </summary>
-        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
-        {
-            if (IsMouseCaptured)
-            {
-                ReleaseMouseCapture();
-                e.Handled = true;
-            }
-        }
     }
 
     /// <summary>

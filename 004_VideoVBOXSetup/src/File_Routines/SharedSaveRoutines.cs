@@ -90,6 +90,21 @@ namespace VideoVBOXSetup.File_Routines
         private const string LapTimingKeyPrefix = "LapTimingParamters_";
 
         /// <summary>
+        /// Each source kind whose sources are resource texts: its word in a file, and its resource key prefix.
+        /// </summary>
+        internal static readonly Tuple<string, ElementParameterTypes, string>[] ResourceSourceKinds = new[]
+        {
+            Tuple.Create("GPS", ElementParameterTypes.GPS, "GPSParameters_"),
+            Tuple.Create("LAPTIMING", ElementParameterTypes.LapTiming, LapTimingKeyPrefix),
+            Tuple.Create("PREDICTIVE", ElementParameterTypes.PredictiveLapTiming, "PredictiveLapTimingParameters_"),
+            Tuple.Create("DRIFTBOX", ElementParameterTypes.DriftBox, "DriftBoxParameters_"),
+            Tuple.Create("AVIMUX", ElementParameterTypes.AviMux, "AviMuxParameters_"),
+            Tuple.Create("SYSINFO", ElementParameterTypes.SysInfo, "SysInfoParameters_"),
+            Tuple.Create("BIOHARNESS3", ElementParameterTypes.ZephyrBioHarness3, "Zephyr3Parameters_"),
+            Tuple.Create("VBOXHDMATHS", ElementParameterTypes.VBoxHDMathsChannel, "VBoxHDMathsChannelParameters_"),
+        };
+
+        /// <summary>
         /// The file text of the element's data source (see GetSourceString(DataLinkedElement, bool, string)),
         /// showing the message named by messageKey when a selected source cannot be named; a null
         /// key shows nothing.
@@ -137,8 +152,7 @@ namespace VideoVBOXSetup.File_Routines
         /// </summary>
         internal static string SetLapTimingDisplay(string display)
         {
-            string key = FindResourceKey(Application.Current.Resources, (name, value) => name.StartsWith(LapTimingKeyPrefix) && string.Equals(name.Substring(LapTimingKeyPrefix.Length), display, StringComparison.OrdinalIgnoreCase));
-            return key != null ? (string)Application.Current.Resources[key] : ((IList<string>)Application.Current.Resources["LapTimingSources"])[0];
+            return FindResourceText(LapTimingKeyPrefix + display) ?? ((IList<string>)Application.Current.Resources["LapTimingSources"])[0];
         }
 
         /// <summary>
@@ -190,24 +204,15 @@ namespace VideoVBOXSetup.File_Routines
         internal static string SourceToken(ElementParameterTypes type, object source)
         {
             SceneProperties sceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
+            foreach (Tuple<string, ElementParameterTypes, string> kind in ResourceSourceKinds)
+            {
+                if (kind.Item2 == type)
+                {
+                    return ResourceToken(kind.Item1 + " ", kind.Item3, source);
+                }
+            }
             switch (type)
             {
-                case ElementParameterTypes.GPS:
-                    return ResourceToken("GPS ", "GPSParameters_", source);
-                case ElementParameterTypes.LapTiming:
-                    return ResourceToken("LAPTIMING ", LapTimingKeyPrefix, source);
-                case ElementParameterTypes.PredictiveLapTiming:
-                    return ResourceToken("PREDICTIVE ", "PredictiveLapTimingParameters_", source);
-                case ElementParameterTypes.DriftBox:
-                    return ResourceToken("DRIFTBOX ", "DriftBoxParameters_", source);
-                case ElementParameterTypes.AviMux:
-                    return ResourceToken("AVIMUX ", "AviMuxParameters_", source);
-                case ElementParameterTypes.SysInfo:
-                    return ResourceToken("SYSINFO ", "SysInfoParameters_", source);
-                case ElementParameterTypes.ZephyrBioHarness3:
-                    return ResourceToken("BIOHARNESS3 ", "Zephyr3Parameters_", source);
-                case ElementParameterTypes.VBoxHDMathsChannel:
-                    return ResourceToken("VBOXHDMATHS ", "VBoxHDMathsChannelParameters_", source);
                 case ElementParameterTypes.User:
                     return "USER " + source;
                 case ElementParameterTypes.CAN:
@@ -264,7 +269,7 @@ namespace VideoVBOXSetup.File_Routines
             switch (input.Groups[1].Value)
             {
                 case "G":
-                    return ResourceToken("GPS ", "GPSParameters_", ((IList<string>)Application.Current.Resources["GPSSources"])[index]);
+                    return SourceToken(ElementParameterTypes.GPS, ((IList<string>)Application.Current.Resources["GPSSources"])[index]);
                 case "C":
                     return SourceToken(ElementParameterTypes.CAN, sceneProperties.CAN.Inputs[index]);
                 case "MIM":
@@ -272,7 +277,7 @@ namespace VideoVBOXSetup.File_Routines
                 case "uIM":
                     return ModuleToken(sceneProperties, sceneProperties.CAN.MicroInputs[index]);
                 default:
-                    return ResourceToken("DRIFTBOX ", "DriftBoxParameters_", ((IList<string>)Application.Current.Resources["DriftBoxSources"])[index]);
+                    return SourceToken(ElementParameterTypes.DriftBox, ((IList<string>)Application.Current.Resources["DriftBoxSources"])[index]);
             }
         }
 
@@ -284,6 +289,15 @@ namespace VideoVBOXSetup.File_Routines
         {
             string key = FindResourceKey(Application.Current.Resources, (name, value) => name.StartsWith(keyPrefix) && Equals(value, source));
             return key == null ? null : prefix + key.Substring(keyPrefix.Length).ToUpperInvariant();
+        }
+
+        /// <summary>
+        /// The string resource whose key is the given one in any case, or null.
+        /// </summary>
+        internal static string FindResourceText(string key)
+        {
+            string found = FindResourceKey(Application.Current.Resources, (name, value) => string.Equals(name, key, StringComparison.OrdinalIgnoreCase));
+            return found == null ? null : Application.Current.Resources[found] as string;
         }
 
         /// <summary>
