@@ -47,11 +47,6 @@ namespace Melmevo.Comms.LowLevel
         {
             this.name = name;
             this.units = units;
-            Identifier = identifier;
-            MessageLength = messageLength;
-            DataFormat = dataFormat;
-            StartBit = startBit;
-            Length = length;
             this.scale = scale;
             this.offset = offset;
             this.maximum = maximum;
@@ -64,31 +59,6 @@ namespace Melmevo.Comms.LowLevel
         /// Raised when a property changes.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
-
-        /// <summary>
-        /// The CAN identifier of the module's frame that carries the channel.
-        /// </summary>
-        public int Identifier { get; private set; }
-
-        /// <summary>
-        /// The length of that frame in bytes.
-        /// </summary>
-        public int MessageLength { get; private set; }
-
-        /// <summary>
-        /// The format code of the raw value in the frame.
-        /// </summary>
-        public int DataFormat { get; private set; }
-
-        /// <summary>
-        /// The first bit of the value in the frame.
-        /// </summary>
-        public int StartBit { get; private set; }
-
-        /// <summary>
-        /// The length of the value in bits.
-        /// </summary>
-        public int Length { get; private set; }
 
         /// <summary>
         /// The channel name shown and logged.
@@ -177,11 +147,6 @@ namespace Melmevo.Comms.LowLevel
         /// <param name="target">The channel that receives the values.</param>
         public void Clone(MIM01Channel target)
         {
-            target.Identifier = Identifier;
-            target.MessageLength = MessageLength;
-            target.DataFormat = DataFormat;
-            target.StartBit = StartBit;
-            target.Length = Length;
             target.Name = Name;
             target.Units = Units;
             target.Scale = Scale;

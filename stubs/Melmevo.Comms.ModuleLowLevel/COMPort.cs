@@ -42,9 +42,10 @@ namespace Melmevo.Comms.ModuleLowLevel
         public List<string> GetMelmevoPort(int vendorId, uint productId)
         {
             List<string> ports = new List<string>();
-            if (ConnectedUnit() != null)
+            string unit = ConnectedUnit();
+            if (unit != null)
             {
-                ports.Add(ConnectedUnit());
+                ports.Add(unit);
             }
             return ports;
         }

@@ -354,7 +354,6 @@ namespace Melmevo.FileRoutines
             loadData.LatitudeY_minutes = loadData.LatitudeLoad ? latitudes : null;
             loadData.LongitudeX_minutes = loadData.LongitudeLoad ? longitudes : null;
             info.Result = FileStatus.OK;
-            info.PercentComplete = 100;
         }
     }
 }

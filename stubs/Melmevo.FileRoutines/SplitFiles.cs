@@ -65,7 +65,6 @@ namespace Melmevo.FileRoutines
                 {
                     splits = ReadSplitFile(dialog.FileName);
                     info.Result = FileStatus.OK;
-                    info.PercentComplete = 100;
                 }
                 catch (Exception e) when (e is IOException || e is FormatException || e is UnauthorizedAccessException)
                 {

@@ -147,9 +147,8 @@ namespace Melmevo.Compression
         }
 
         /// <summary>
-        /// ADDEXISTINGFILETOTAR: adds the input file (under its own name) or the input folder's
-        /// contents (as TarCompress names them) to the tar file at output, after the entries it
-        /// already holds; a missing output is created. The archives have no password, so it must be empty.
+        /// ADDEXISTINGFILETOTAR: adds the input folder's contents (as TarCompress names them) to
+        /// the tar file at output, after the entries it already holds; a missing output is created. The archives have no password, so it must be empty.
         /// </summary>
         public void ZipCompress(zipAction action, string input, string output, string password, OnZipOutputExists outputExists, OnZipComplete complete)
         {
@@ -175,15 +174,7 @@ namespace Melmevo.Compression
                         }
                     }
                 }
-                if (Directory.Exists(input))
-                {
-                    AddFolder(tar, input);
-                }
-                else
-                {
-                    AddEntry(tar, input, Path.GetFileName(input));
-                    ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(Path.GetFileName(input), 100));
-                }
+                AddFolder(tar, input);
             }
             File.Delete(output);
             File.Move(temporary, output);

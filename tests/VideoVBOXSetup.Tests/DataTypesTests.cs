@@ -149,20 +149,8 @@ namespace VideoVBOXSetup.Tests
         }
     }
 
-    public class SplitFileTests : IDisposable
+    public class SplitFileTests : TempFolderTest
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "DataTypesTests-" + Guid.NewGuid().ToString("N"));
-
-        public SplitFileTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         [Fact]
         public void ReadsBackTheGatesAndNamesExecuteSaveSplitsWrote()
         {

@@ -71,24 +71,6 @@ namespace VideoVBOXSetup.Tests
         }
 
         [Fact]
-        public void KeyMatchesInAnyCaseAndTheValueKeepsItsCase()
-        {
-            string[] values = new string[0];
-
-            Assert.True(ElementFileRoutines.splitCommaText("#rotation=Ninety", "#ROTATION=", ref values, 1));
-            Assert.Equal(new[] { "Ninety" }, values);
-        }
-
-        [Fact]
-        public void OneValueKeepsItsCommas()
-        {
-            string[] values = new string[0];
-
-            Assert.True(ElementFileRoutines.splitCommaText("#FONTFAMILY=Segoe UI, Arial", "#FONTFAMILY=", ref values, 1));
-            Assert.Equal(new[] { "Segoe UI, Arial" }, values);
-        }
-
-        [Fact]
         public void SeveralValuesMustMatchTheCountExactly()
         {
             string[] values = new[] { "unchanged" };

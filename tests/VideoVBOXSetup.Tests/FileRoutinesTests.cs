@@ -10,11 +10,12 @@ using Xunit;
 
 namespace VideoVBOXSetup.Tests
 {
-    public class DataFileTests : IDisposable
+    // Each test gets a fresh folder of its own, deleted after it.
+    public abstract class TempFolderTest : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "FileRoutinesTests-" + Guid.NewGuid().ToString("N"));
+        protected readonly string folder = Path.Combine(Path.GetTempPath(), "VideoVBOXSetupTests-" + Guid.NewGuid().ToString("N"));
 
-        public DataFileTests()
+        protected TempFolderTest()
         {
             Directory.CreateDirectory(folder);
         }
@@ -23,7 +24,10 @@ namespace VideoVBOXSetup.Tests
         {
             Directory.Delete(folder, true);
         }
+    }
 
+    public class DataFileTests : TempFolderTest
+    {
         private string WriteVbo(string columnNames, params string[] dataLines)
         {
             string file = Path.Combine(folder, "track.vbo");
@@ -127,20 +131,8 @@ namespace VideoVBOXSetup.Tests
         }
     }
 
-    public class ZipFolderUtilTests : IDisposable
+    public class ZipFolderUtilTests : TempFolderTest
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "ZipFolderUtilTests-" + Guid.NewGuid().ToString("N"));
-
-        public ZipFolderUtilTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         private static SortedDictionary<string, string> Tree(string root)
         {
             // Each file's content by relative path, each folder as "<folder>".
@@ -194,18 +186,20 @@ namespace VideoVBOXSetup.Tests
         }
 
         [Fact]
-        public void FileAddedToAnExistingTarJoinsItsEntries()
+        public void FolderAddedToAnExistingTarJoinsItsEntries()
         {
             string scene = MakeScene();
             string archive = Path.Combine(folder, "Speedo.ELM");
-            string preview = Path.Combine(folder, "~Speedo.jpg");
+            string added = Path.Combine(folder, "added");
+            Directory.CreateDirectory(added);
+            string preview = Path.Combine(added, "~Speedo.jpg");
             File.WriteAllBytes(preview, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
             string extracted = Path.Combine(folder, "extracted");
             Directory.CreateDirectory(extracted);
             ZipFolderUtil zip = new ZipFolderUtil();
             zip.TarCompress(scene, archive, TarCompressionMode.store, OnZipOutputExists.Overwrite, OnZipComplete.None);
 
-            zip.ZipCompress(zipAction.ADDEXISTINGFILETOTAR, preview, archive, string.Empty, OnZipOutputExists.OVERWRITE, OnZipComplete.DONOTHING);
+            zip.ZipCompress(zipAction.ADDEXISTINGFILETOTAR, added, archive, string.Empty, OnZipOutputExists.OVERWRITE, OnZipComplete.DONOTHING);
             zip.TarExtract(archive, extracted, TarCompressionMode.store, OnZipOutputExists.Overwrite, OnZipComplete.None);
 
             SortedDictionary<string, string> expected = Tree(scene.TrimEnd(Path.DirectorySeparatorChar));
