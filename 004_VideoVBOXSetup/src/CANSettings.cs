@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
@@ -784,24 +786,22 @@ namespace VideoVBOXSetup
                     {
                         // Removing slot i moves every later input down by one, so equations that
                         // refer to inputs by position are renumbered first, while IndexOf still
-                        // returns the old positions. Example: deleting input 2 turns C5 into C4
-                        // and CAN SIGNAL5 into CAN SIGNAL4.
+                        // returns the old positions. Equations count the valid inputs ('C5', as
+                        // the CAN tab of MathsChannelSetup lists them), formatted equations the
+                        // slots (CAN SIGNAL5). Each token is renumbered once, in one pass, so a
+                        // renumbered token is not renumbered again, and C1 is not read out of C12.
+                        int position = currentScene.CAN.Inputs.Take(i).Count(input => input.IsValid);
                         foreach (MathsChannel maths in currentScene.MathsChannelSettings.Channels)
                         {
-                            foreach (newFullCAN dataSource in maths.DataSources.Where(item => item is newFullCAN))
+                            if (currentScene.CAN.Inputs[i].IsValid)
                             {
-                                int index = currentScene.CAN.Inputs.IndexOf(dataSource);
-                                // Inputs before i keep their positions. Input i itself is never
-                                // referenced here, since referenced inputs are kept.
-                                if (index > i)
-                                {
-                                    maths.Equation = maths.Equation.Replace(string.Format("C{0}", index), string.Format("C{0}", index - 1));
-                                    // Raw-logged inputs appear in the formatted equation as CANRAW
-                                    // SLOT, the others as CAN SIGNAL.
-                                    string formatString = dataSource.LogRawCan ? "CANRAW SLOT{0}" : "CAN SIGNAL{0}";
-                                    maths.FormattedEquation = maths.FormattedEquation.Replace(string.Format(formatString, index), string.Format(formatString, index - 1));
-                                }
+                                maths.Equation = Regex.Replace(maths.Equation, "'C([0-9]+)'", m => int.Parse(m.Groups[1].Value) > position ? string.Format("'C{0}'", int.Parse(m.Groups[1].Value) - 1) : m.Value);
                             }
+                            // Inputs before i keep their slots. Input i itself is never referenced
+                            // here, since referenced inputs are kept; module inputs, also written
+                            // as CAN SIGNAL, are not among the CAN sources.
+                            List<int> slots = maths.DataSources.OfType<newFullCAN>().Select(input => currentScene.CAN.Inputs.IndexOf(input)).ToList();
+                            maths.FormattedEquation = Regex.Replace(maths.FormattedEquation, "(CAN SIGNAL|CANRAW SLOT)([0-9]+)", m => int.Parse(m.Groups[2].Value) > i && slots.Contains(int.Parse(m.Groups[2].Value)) ? m.Groups[1].Value + (int.Parse(m.Groups[2].Value) - 1) : m.Value);
                         }
 
                         currentScene.CAN.Inputs.RemoveAt(i);
@@ -1003,7 +1003,7 @@ namespace VideoVBOXSetup
                 this.MIM01Inputs.Add(new MIM01Channel("Voltage_7", "V", 787, 8, 1, 32, 32, 1F, 0, 100, 0, false, "MIM.Analogue7"));
                 this.MIM01Inputs.Add(new MIM01Channel("Voltage_8", "V", 787, 8, 1, 0, 32, 1F, 0, 100, 0, false, "MIM.Analogue8"));
                 this.MIM01Inputs.Add(new MIM01Channel("TC1", "°C", 788, 8, 1, 32, 32, 1F, 0, 300, -100, false, "MIM.Thermocouple1"));
-                this.MIM01Inputs.Add(new MIM01Channel("TC2", "°F", 788, 8, 1, 0, 32, 1F, 0, 600, -150, false, "MIM.Thermocouple2"));
+                this.MIM01Inputs.Add(new MIM01Channel("TC2", "°F", 788, 8, 1, 0, 32, 1.799, 32.072, 600, -150, false, "MIM.Thermocouple2"));
                 this.MIM01Inputs.Add(new MIM01Channel("Freq_Tag", "Pulse/sec", 789, 8, 1, 32, 32, 1F, 0, 100000, 0, false, "MIM.Digital1"));
                 this.MIM01Inputs.Add(new MIM01Channel("Freq", "-----", 789, 8, 1, 0, 32, 1F, 0, 100000, 0, false, "MIM.Digital2"));
                 this.MIM01Inputs.Add(new MIM01Channel("Revs", "RPM", 790, 8, 1, 32, 32, 1F, 0, 10000, 0, false, "MIM.Digital3"));

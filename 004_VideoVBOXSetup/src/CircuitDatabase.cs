@@ -50,8 +50,9 @@ namespace VideoVBOXSetup
                             // wherever the inner one stopped.
                             while (reader.Read())
                             {
+                                // A self-closing country has no circuits and no end element.
                                 if (reader.NodeType == XmlNodeType.Element && 
-                                    reader.Name == "country" && reader.MoveToAttribute("name"))
+                                    reader.Name == "country" && !reader.IsEmptyElement && reader.MoveToAttribute("name"))
                                 {
                                     currentCountry = reader.Value;
                                     // The lists are reused for every country. Country copies them,

@@ -312,9 +312,7 @@ namespace VideoVBOXSetup
         protected virtual Type[] GetTargetTypes(int converterIndex)
         {
 
-            // Only the last index passes this check, so for index 0 the group must hold a single
-            // converter.
-            if ((converterIndex < (this.Converters.Count - 1)) || (converterIndex < 0))
+            if ((converterIndex > (this.Converters.Count - 1)) || (converterIndex < 0))
             {
                 throw new IndexOutOfRangeException("There is no multivalue converter at index " + converterIndex + ".");
             }
@@ -348,7 +346,7 @@ namespace VideoVBOXSetup
             }
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
             {
-                foreach (IValueConverter converter in e.OldItems)
+                foreach (object converter in e.OldItems)
                 {
                     this.cachedAttributes.Remove(converter);
                 }
@@ -382,9 +380,9 @@ namespace VideoVBOXSetup
                         // neighbours read its SourceType and TargetType.
                         throw new InvalidOperationException("All value converters added to a ValueConverterGroup must be decorated with the ValueConversionAttribute attribute exactly once.");
                     }
-                    // The first attribute is cached for every converter. Adding the same instance
-                    // twice throws ArgumentException from Dictionary.Add.
-                    this.cachedAttributes.Add(converterObject, attributesArray[0] as ValueConversionAttribute);
+                    // The first attribute is cached for every converter, once for an instance that
+                    // is added twice.
+                    this.cachedAttributes[converterObject] = attributesArray[0] as ValueConversionAttribute;
                 }
             }
         }

@@ -96,47 +96,47 @@ namespace VideoVBOXSetup
             // through the window's name instead.
             DataContext = Test;
             TestType = PerformanceTestTypes.UserDefined;
-            // The checks run in order and the first match returns. Speed presets need km/h and
-            // exact whole values. With OneFootRollOut set, the rollout variant of the same preset
-            // is chosen.
-            if (Test.StartSpeedKMH == 0 && Test.EndValue == 60 && Test.SISpeedUnits == SpeedUnits.kmh)
+            // The checks run in order and the first match returns. Speed presets need a speed end,
+            // km/h and exact whole values. With OneFootRollOut set, the rollout variant of the same
+            // preset is chosen.
+            if (Test.StartSpeedKMH == 0 && Test.EndValue == 60 && Test.SISpeedUnits == SpeedUnits.kmh && Test.EndType == PerformanceTestEndTypes.SPEED)
             {
                 TestType = Test.OneFootRollOut ? PerformanceTestTypes.ZeroToSixtyWithOneFootRollout : PerformanceTestTypes.ZeroToSixty;
                 return;
             }
-            if (Test.StartSpeedKMH == 0 && Test.EndValue == 100 && Test.SISpeedUnits == SpeedUnits.kmh)
+            if (Test.StartSpeedKMH == 0 && Test.EndValue == 100 && Test.SISpeedUnits == SpeedUnits.kmh && Test.EndType == PerformanceTestEndTypes.SPEED)
             {
                 TestType = Test.OneFootRollOut ? PerformanceTestTypes.ZeroToOneHundredWithOneFootRollout : PerformanceTestTypes.ZeroToOneHundred;
                 return;
             }
-            if (Test.StartSpeedKMH == 0 && Test.EndValue == 200 && Test.SISpeedUnits == SpeedUnits.kmh)
+            if (Test.StartSpeedKMH == 0 && Test.EndValue == 200 && Test.SISpeedUnits == SpeedUnits.kmh && Test.EndType == PerformanceTestEndTypes.SPEED)
             {
                 TestType = Test.OneFootRollOut ? PerformanceTestTypes.ZeroToTwoHundredWithOneFootRollout : PerformanceTestTypes.ZeroToTwoHundred;
                 return;
             }
-            if (Test.StartSpeedKMH == 0 && Test.EndValue == 300 && Test.SISpeedUnits == SpeedUnits.kmh)
+            if (Test.StartSpeedKMH == 0 && Test.EndValue == 300 && Test.SISpeedUnits == SpeedUnits.kmh && Test.EndType == PerformanceTestEndTypes.SPEED)
             {
                 TestType = Test.OneFootRollOut ? PerformanceTestTypes.ZeroToThreeHundredWithOneFootRollout : PerformanceTestTypes.ZeroToThreeHundred;
                 return;
             }
-            if (Test.StartSpeedKMH == 60 && Test.EndValue == 0 && Test.SISpeedUnits == SpeedUnits.kmh)
+            if (Test.StartSpeedKMH == 60 && Test.EndValue == 0 && Test.SISpeedUnits == SpeedUnits.kmh && Test.EndType == PerformanceTestEndTypes.SPEED)
             {
                 TestType = PerformanceTestTypes.SixtyToZero;
                 return;
             }
-            if (Test.StartSpeedKMH == 100 && Test.EndValue == 0 && Test.SISpeedUnits == SpeedUnits.kmh)
+            if (Test.StartSpeedKMH == 100 && Test.EndValue == 0 && Test.SISpeedUnits == SpeedUnits.kmh && Test.EndType == PerformanceTestEndTypes.SPEED)
             {
                 TestType = PerformanceTestTypes.OneHundredToZero;
                 return;
             }
-            // Distance presets compare through MathsFunctions.Compare and need feet. 660 ft is the
-            // eighth mile and 1320 ft the quarter mile.
-            if (Test.StartSpeedKMH == 0 && MathsFunctions.Compare(Test.EndValue, 660) == ValueIs.Equal && Test.SIDistanceUnits == DistanceUnits.feet)
+            // Distance presets compare through MathsFunctions.Compare and need a distance end and
+            // feet. 660 ft is the eighth mile and 1320 ft the quarter mile.
+            if (Test.StartSpeedKMH == 0 && MathsFunctions.Compare(Test.EndValue, 660) == ValueIs.Equal && Test.SIDistanceUnits == DistanceUnits.feet && Test.EndType == PerformanceTestEndTypes.DISTANCE)
             {
                 TestType = Test.OneFootRollOut ? PerformanceTestTypes.OneEighthMileWithOneFootRollout : PerformanceTestTypes.OneEighthMile;
                 return;
             }
-            if (Test.StartSpeedKMH == 0 && MathsFunctions.Compare(Test.EndValue, 1320) == ValueIs.Equal && Test.SIDistanceUnits == DistanceUnits.feet)
+            if (Test.StartSpeedKMH == 0 && MathsFunctions.Compare(Test.EndValue, 1320) == ValueIs.Equal && Test.SIDistanceUnits == DistanceUnits.feet && Test.EndType == PerformanceTestEndTypes.DISTANCE)
             {
                 TestType = Test.OneFootRollOut ? PerformanceTestTypes.OneQuarterMileWithOneFootRollout : PerformanceTestTypes.OneQuarterMile;
                 return;

@@ -71,6 +71,12 @@ namespace VideoVBOXSetup
                 throw new ArgumentException("The value argument is not an enum");
             }
 
+            // A flags value is kept, so that ConvertBack changes only the parameter's bits of it.
+            if (enumType1.GetCustomAttributes(typeof(FlagsAttribute), false).Any())
+            {
+                intValue = System.Convert.ToInt32(value);
+            }
+
             // Conversion
             // Convert the enum instance to the same enum type as the parameter provided so that the comparison
             // can take place.
@@ -99,12 +105,12 @@ namespace VideoVBOXSetup
 				        throw new ArgumentException("The type of the parameter is not an enum");
 			        }
                 
-            // For a flags target each call toggles the parameter's bits in a running value kept by
-            // the converter, whatever the incoming Boolean is; the converter therefore holds state
-            // across bindings that share it.
+            // For a flags target a checked box sets the parameter's bits and an unchecked one clears
+            // them, in the value Convert last saw; the converter therefore holds state across
+            // bindings that share it.
             if (targetType.GetCustomAttributes(typeof(FlagsAttribute), false).Any())
                   {
-                      intValue ^= (Int32)parameter;
+                      intValue = value.Equals(true) ? intValue | (Int32)parameter : intValue & ~(Int32)parameter;
                       // The combined number is parsed back into the target enum, e.g. bits 1 then
                       // 4 give 5.
                       return Enum.Parse(targetType,intValue.ToString());

@@ -82,6 +82,8 @@ namespace VideoVBOXSetup
 			if ( int.TryParse( value, out temp ) ) slope.Value = temp;
 			value = reader.GetAttribute( "offset" ) ?? string.Empty;
 			if ( int.TryParse( value, out temp ) ) offset.Value = temp;
+			// Moves past the gamma element, whose values are all in its attributes.
+			reader.Skip( );
 		}
 		public void WriteXml( XmlWriter writer )
 		{

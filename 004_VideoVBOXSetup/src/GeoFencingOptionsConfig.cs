@@ -190,8 +190,8 @@ namespace VideoVBOXSetup
                             strLine.ToString().StartsWith("<coordinates>"))
                         {
                             // Trimming removes indentation so the buffer can begin with the
-                            // opening tag.
-                            strLine.Append(line.Trim());
+                            // opening tag. A space keeps tuples on separate lines apart.
+                            strLine.Append(line.Trim()).Append(' ');
 
                             //Complete line found
                             if (strLine.ToString().Contains("<coordinates>") &&

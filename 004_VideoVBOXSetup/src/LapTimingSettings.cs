@@ -275,10 +275,12 @@ namespace VideoVBOXSetup
 
                     //Start Finish Line
                     tw.Write("[Start finish");
+                    bool startCreated = false;
                     foreach (splitPositionInformation item in sceneProperties.LapTiming.Splits)
                     {
                         if (item.Type == splitType.Start)
                         {
+                            startCreated = true;
                             // A name is written after " ¬ " only when it is non-empty and differs
                             // from the localized name of the type. Otherwise the header closes
                             // with a bare "]".
@@ -304,6 +306,15 @@ namespace VideoVBOXSetup
                             // skipped.
                             break;
                         }
+                    }
+
+                    // Like the finish section below, the start finish section gets a row of
+                    // zeros when the scene has no start finish line.
+                    if (!startCreated)
+                    {
+                        tw.WriteLine("]");
+                        tw.WriteLine("0.00000 0.00000 0.00000 0.00000");
+                        tw.WriteLine();
                     }
 
                     //Finish line

@@ -273,6 +273,12 @@ namespace VideoVBOXSetup
                     {
                         if (((string)((ListBox)ti.Content).Tag == target))
                         {
+                            // A number past the end of the tab's list names no source.
+                            if (int.Parse(temp) >= ((ListBox)ti.Content).Items.Count)
+                            {
+                                ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Information"], (string)Application.Current.Resources["There is an error in the formula."] + System.Environment.NewLine + (string)Application.Current.Resources["Please check equation and test values."] + System.Environment.NewLine + System.Environment.NewLine + theEquation.Text);
+                                return;
+                            }
                             if (((ListBox)ti.Content).Items[int.Parse(temp)] is string)
                             {
                                 dataSourcesStrings.Add((string)((ListBox)ti.Content).Items[int.Parse(temp)]);
@@ -438,10 +444,11 @@ namespace VideoVBOXSetup
                     if (t.StartsWith("'C"))
                     {
                         // For CAN tokens, "'C4'" reduces to "4", and the input object itself is
-                        // stored rather than the token text.
+                        // stored rather than the token text. The number is the position in the
+                        // CAN tab, which lists only the valid inputs.
                         temp = t.Remove(0, 2);
                         temp = temp.Remove(temp.Length - 1);
-                        Channel.DataSources.Add(sp.CAN.Inputs[int.Parse(temp)]);
+                        Channel.DataSources.Add(sp.CAN.Inputs.Where(input => input.IsValid).ElementAt(int.Parse(temp)));
                     }
                     else
                     {

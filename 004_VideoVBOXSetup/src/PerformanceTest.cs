@@ -239,16 +239,17 @@ namespace VideoVBOXSetup
         public PerformanceTest(SpeedUnits speedUnit, DistanceUnits distanceUnit, double startSpeedKmh, double endOfTestValue, PerformanceTestEndTypes testEndType, bool useOneFootRollOut, bool beepAtEndOfTest, bool useMidPointSpeed, double midPointSpeed)
         {
             // Every assignment goes through the property setters, so notifications fire and
-            // Description is built here rather than passed in. MidSpeed comes last so that no
-            // later setter can zero it.
+            // Description is built here rather than passed in. EndType and UseMidSpeed come before
+            // the values their setters zero, and MidSpeed comes last, so that no later setter can
+            // zero a value passed in.
             SISpeedUnits = speedUnit;
             SIDistanceUnits = distanceUnit;
+            EndType = testEndType;
+            UseMidSpeed = useMidPointSpeed;
             StartSpeedKMH = startSpeedKmh;
             EndValue = endOfTestValue;
-            EndType = testEndType;
             OneFootRollOut = useOneFootRollOut;
             BeepAtEndOfTest = beepAtEndOfTest;
-            UseMidSpeed = useMidPointSpeed;
             MidSpeed = midPointSpeed;
         }
         #endregion
@@ -419,15 +420,16 @@ namespace VideoVBOXSetup
         public void Clone(PerformanceTest test)
         {
             // Each value goes through the target's setters, so the target's subscribers are
-            // notified and its Description is rebuilt.
+            // notified and its Description is rebuilt. As in the constructor, the values that
+            // EndType and UseMidSpeed zero are copied after them.
             test.SISpeedUnits = SISpeedUnits;
             test.SIDistanceUnits = SIDistanceUnits;
+            test.EndType = EndType;
+            test.UseMidSpeed = UseMidSpeed;
             test.StartSpeedKMH = StartSpeedKMH;
             test.EndValue = EndValue;
-            test.EndType = EndType;
             test.OneFootRollOut = OneFootRollOut;
             test.BeepAtEndOfTest = BeepAtEndOfTest;
-            test.UseMidSpeed = UseMidSpeed;
             test.MidSpeed = MidSpeed;
         }
         #endregion

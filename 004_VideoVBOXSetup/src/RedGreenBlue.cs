@@ -127,9 +127,9 @@ namespace VideoVBOXSetup
         /// <returns>string representation of this RedGreenBlue class to be used in the settings file</returns>
         public string ToSettingsFileString()
         {
-            // Each component is scaled by 512, so 0.5 is written as 256. FromSettingsFileString
-            // divides by the same factor.
-            return string.Format("{0},{1},{2}", (red.Value * 512), (green.Value * 512), (blue.Value * 512));
+            // Each component is scaled by 512 and rounded to a whole number, so 0.5 is written as
+            // 256 and 0.3 as 154. FromSettingsFileString divides by the same factor.
+            return string.Format("{0},{1},{2}", (int)System.Math.Round(red.Value * 512), (int)System.Math.Round(green.Value * 512), (int)System.Math.Round(blue.Value * 512));
         }
 
         /// <summary>

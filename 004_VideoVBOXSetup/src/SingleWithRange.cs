@@ -83,8 +83,9 @@ namespace VideoVBOXSetup
             {
                 // Equal values raise nothing. A new value is stored and announced before clamping,
                 // then the setter re-enters through Value: setting 15 with range 0..10 raises
-                // Value for 15, then for 10, and stops because 10 clamps to itself.
-                if (value != this.value)
+                // Value for 15, then for 10, and stops because 10 clamps to itself. Equals holds
+                // for NaN and NaN, so a NaN is stored and announced once.
+                if (!value.Equals(this.value))
                 {
                     this.value = value;
                     OnNotify("Value");

@@ -99,7 +99,8 @@ namespace VideoVBOXSetup
             TripleDESCryptoServiceProvider tdesSP = new TripleDESCryptoServiceProvider();
 
             // Initialise the cryptography stream - writting to the output file in cipher text format
-            CryptoStream encStream = new CryptoStream(fout, tdesSP.CreateEncryptor(tdesKey, tdesIV), CryptoStreamMode.Write);
+            ICryptoTransform transform = tdesSP.CreateEncryptor(tdesKey, tdesIV);
+            CryptoStream encStream = new CryptoStream(fout, transform, CryptoStreamMode.Write);
 
             // Whilst we are yet to encrypt the entire inputted dataset, continue to read, encrypt then 
             // write to the outputted stream.
@@ -120,6 +121,8 @@ namespace VideoVBOXSetup
             {
                 if (encStream != null)
                     encStream.Dispose(); 
+                transform.Dispose();
+                tdesSP.Dispose();
             }
         }
 
@@ -193,7 +196,8 @@ namespace VideoVBOXSetup
                 TripleDESCryptoServiceProvider tdesSP = new TripleDESCryptoServiceProvider();
 
                 // Initialise the cryptography stream - writting to a memory stream in plain text format
-                CryptoStream encStream = new CryptoStream(ms, tdesSP.CreateDecryptor(tdesKey, tdesIV), CryptoStreamMode.Write);
+                ICryptoTransform transform = tdesSP.CreateDecryptor(tdesKey, tdesIV);
+                CryptoStream encStream = new CryptoStream(ms, transform, CryptoStreamMode.Write);
 
                 // Whilst we are yet to decrypt the entire inputted dataset, continue to read, decrypt then 
                 // write to the memory stream.
@@ -215,6 +219,8 @@ namespace VideoVBOXSetup
                 {
                     if (encStream != null)
                         encStream.Dispose(); 
+                    transform.Dispose();
+                    tdesSP.Dispose();
                 }
             }
         }

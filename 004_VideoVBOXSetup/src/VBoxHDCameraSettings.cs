@@ -71,7 +71,7 @@ namespace VideoVBOXSetup
             dataPedestal = new Int32WithRange(0, 0, 4095, 1);
             targetLuma = new Int32WithRange(130, 0, 255, 1);
             rotateValue = new Int32WithRange(0, 0, 1, 1);
-            blackOffset = new Int32WithRange(0, -128, -128, 1);
+            blackOffset = new Int32WithRange(0, -128, 127, 1);
             SubscribeToPropertyChangedEvent(OnPropertyChanged);
         }
 
@@ -102,7 +102,7 @@ namespace VideoVBOXSetup
             this.dataPedestal = new Int32WithRange(dataPedestal, 0, 4095, 1);
             this.targetLuma = new Int32WithRange(targetLuma, 0, 255, 1);
             this.rotateValue = new Int32WithRange(rotateValue, 0, 1, 1);
-            this.blackOffset = new Int32WithRange(blackOffset, -128, -128, 1);
+            this.blackOffset = new Int32WithRange(blackOffset, -128, 127, 1);
             // Must stay last: subscription attaches to whichever instances the fields hold at this
             // point.
             SubscribeToPropertyChangedEvent(OnPropertyChanged);
@@ -376,6 +376,7 @@ namespace VideoVBOXSetup
                     // only in attributes.
                     reader.Read();
                 }
+                reader.ReadEndElement();
             }
         }
 

@@ -49,6 +49,7 @@ namespace VideoVBOXSetup
             set
             {
                 _usinguIM = value;
+                OnNotify("UsinguIM");
             }
         }
 

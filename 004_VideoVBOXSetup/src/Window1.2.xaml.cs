@@ -362,6 +362,7 @@ namespace VideoVBOXSetup
             {
                 startIndex = 1;
             }
+            currentChildIndex = startIndex;
 
             // GridSpacing must be positive. A zero or negative step would keep x and y below the
             // video size and these loops would never end.
@@ -382,8 +383,8 @@ namespace VideoVBOXSetup
                     newLine.Focusable = false;
                     newLine.IsHitTestVisible = false;
                     newLine.Drop += DropImageOnMainWindow;
-                    // Counts the grid lines inserted, so the red camera lines can be placed right
-                    // after them.
+                    // Counts the grid lines inserted after the preview, so the red camera lines
+                    // can be placed right after them.
                     currentChildIndex++;
                     // Each new line goes in at the same index, ahead of the one inserted before
                     // it. The whole grid therefore stays as one block at the bottom of the

@@ -345,7 +345,8 @@ namespace VideoVBOXSetup
 
                 // The new instance is started from the executing assembly's location, with the
                 // working directory set to that folder so relative paths resolve the same way.
-                if (RestartRequired)
+                // A close cancelled above keeps this instance, so nothing restarts.
+                if (RestartRequired && !e.Cancel)
                 {
                     Process process = new Process();
                     Assembly assembly = Assembly.GetExecutingAssembly();

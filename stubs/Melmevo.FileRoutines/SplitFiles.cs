@@ -79,8 +79,7 @@ namespace Melmevo.FileRoutines
         /// Reads a .SPL file: a header, then sections "[Start finish]", "[finish]" and "[split n]",
         /// each header optionally ending " ¬ name]" and followed by one line of four coordinates in
         /// deg_min_sec_point: longitude with its sign flipped, latitude, then the same for the point
-        /// behind the gate. A section of four zeros holds no gate. When a scene has no start finish
-        /// line the writer leaves "[Start finish" open, so the finish header follows on that line.
+        /// behind the gate. A section of four zeros holds no gate.
         /// </summary>
         internal static Splits ReadSplitFile(string fileName)
         {
@@ -89,10 +88,6 @@ namespace Melmevo.FileRoutines
             for (int i = 0; i < lines.Length; i++)
             {
                 string header = lines[i];
-                if (header.StartsWith(StartFinishHeader + "["))
-                {
-                    header = header.Substring(StartFinishHeader.Length);
-                }
 
                 splitType type;
                 string rest;

@@ -181,7 +181,7 @@ namespace VideoVBOXSetup.Tests
         }
 
         [Fact]
-        public void WithoutAStartFinishLineTheFinishHeaderSharesItsLine()
+        public void WithoutAStartFinishLineItsSectionHoldsZeros()
         {
             Splits saved = new Splits { new splitPositionInformation(splitType.Finish, "Line", 90.75, 3150.44, 90.8, 3150.5) };
             string file = Path.Combine(folder, "FINISH.SPL");
@@ -189,7 +189,9 @@ namespace VideoVBOXSetup.Tests
 
             Splits read = FileRoutines.ReadSplitFile(file);
 
-            Assert.Contains("[Start finish[finish ¬ Line]", File.ReadAllLines(file));
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal("0.00000 0.00000 0.00000 0.00000", lines[Array.IndexOf(lines, "[Start finish]") + 1]);
+            Assert.Contains("[finish ¬ Line]", lines);
             Assert.Equal(splitType.Finish, Assert.Single(read).Type);
             Assert.Equal("Line", read[0].Name);
         }
@@ -207,9 +209,17 @@ namespace VideoVBOXSetup.Tests
                 tw.WriteLine();
 
                 tw.Write("[Start finish");
+                bool startCreated = false;
                 foreach (splitPositionInformation item in splits.Where(item => item.Type == splitType.Start).Take(1))
                 {
+                    startCreated = true;
                     WriteGate(tw, item);
+                }
+                if (!startCreated)
+                {
+                    tw.WriteLine("]");
+                    tw.WriteLine("0.00000 0.00000 0.00000 0.00000");
+                    tw.WriteLine();
                 }
 
                 tw.Write("[finish");

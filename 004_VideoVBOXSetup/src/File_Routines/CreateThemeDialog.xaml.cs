@@ -45,8 +45,9 @@ namespace VideoVBOXSetup.File_Routines
                     currentSceneProperties.ThemeDirectories = new List<string>(newDirs);
                     currentSceneProperties.CurrentTheme = newThemePath;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Error"], ex.Message);
                 }
             }
             // The dialog closes whether or not the folder was created.

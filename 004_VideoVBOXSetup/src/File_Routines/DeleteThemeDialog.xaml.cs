@@ -51,8 +51,8 @@ namespace VideoVBOXSetup.File_Routines
 
                         // A theme being deleted cannot stay current, so another is chosen first:
                         // the second entry if this theme is first in the list, otherwise the
-                        // first. With only one theme the index lookup throws, and the catch leaves
-                        // the folder and list unchanged.
+                        // first. With only one theme the index lookup throws, and the catch shows
+                        // the error and leaves the folder and list unchanged.
                         if (string.Equals(((SceneProperties)Application.Current.Resources["currentSceneProperties"]).CurrentTheme, selectedTheme.Text))
                         {
                             ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).CurrentTheme = temporaryStringList.IndexOf(selectedTheme.Text) == 0 ? temporaryStringList[1] : temporaryStringList[0];
@@ -66,7 +66,10 @@ namespace VideoVBOXSetup.File_Routines
 
                         ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).ThemeDirectories = new List<string>(temporaryStringList);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Error"], ex.Message);
+                    }
                 }
             }
 

@@ -183,12 +183,11 @@ namespace VideoVBOXSetup.File_Routines
                                 OffsetY = SingleBar.PositionMarker.Properties.Location.Y - (SingleBar.Bar.Properties.Location.Y + SingleBar.Bar.ActualHeight);
                                 break;
                         }
-                        // Adding 0.5 and then casting rounds positive values to the nearest
-                        // integer. Because the cast truncates toward zero, a negative value such
-                        // as -10.4 becomes -9, not -10.
+                        // Adding 0.5 and then rounding down gives the nearest integer, so -10.4
+                        // becomes -10.
                         writer.WriteLine(string.Format("offset={0},{1}",
-                                                        (int)(OffsetX + 0.5),
-                                                        (int)(OffsetY + 0.5)));
+                                                        (int)Math.Floor(OffsetX + 0.5),
+                                                        (int)Math.Floor(OffsetY + 0.5)));
                         // The absolute position is written after '#'. The bar loader reads
                         // "#POSITION=" back from this file, and only the first one it finds
                         // counts.

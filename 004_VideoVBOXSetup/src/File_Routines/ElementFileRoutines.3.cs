@@ -291,19 +291,19 @@ namespace VideoVBOXSetup.File_Routines
 
                             // The distance is converted to metres. Feet are divided by the
                             // metres-to-feet factor. Kilometres, miles and nautical miles are
-                            // divided by 1000, 1609.344 and 1853.24496. For example, 0.25 miles
-                            // becomes 0.25 / 1609.344.
+                            // multiplied by 1000, 1609.344 and 1853.24496. For example, 0.25 miles
+                            // becomes 0.25 * 1609.344.
                             case PerformanceTestEndTypes.DISTANCE:
                                 laptiming.WriteLine("TestType=DISTANCE");
                                 distance = sceneProperties.PerformanceTests.Tests[i].EndValue;
                                 if (sceneProperties.PerformanceTests.Tests[i].SIDistanceUnits == VideoVBOXSetup.Data_Linked_Elements.DistanceUnits.feet)
                                     distance /= Constants.Distance.MetresToFeet();
                                 if (sceneProperties.PerformanceTests.Tests[i].SIDistanceUnits == VideoVBOXSetup.Data_Linked_Elements.DistanceUnits.kilometres)
-                                    distance /= 1000.0;
+                                    distance *= 1000.0;
                                 if (sceneProperties.PerformanceTests.Tests[i].SIDistanceUnits == VideoVBOXSetup.Data_Linked_Elements.DistanceUnits.miles)
-                                    distance /= 1609.344;
+                                    distance *= 1609.344;
                                 if (sceneProperties.PerformanceTests.Tests[i].SIDistanceUnits == VideoVBOXSetup.Data_Linked_Elements.DistanceUnits.nauticalmiles)
-                                    distance /= 1853.24496;
+                                    distance *= 1853.24496;
                                 break;
                         }
 

@@ -239,7 +239,7 @@ namespace VideoVBOXSetup.File_Routines
                     Directory.CreateDirectory(outputDir);
                 }
                 string renderFile = outputDir + @"\" + arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension)) + @"_THUMBNAIL.PNG";
-                if (arguements.saveThumbnail) autoTrackMap.Container.Dispatcher.Invoke(DispatcherPriority.Normal, RenderBackgroundImage, autoTrackMap.Container, (int)autoTrackMap.Container.ActualWidth, (int)autoTrackMap.Container.ActualHeight, RenderSize.CreateThumbNail, renderFile);
+                if (arguements.saveThumbnail) autoTrackMap.Container.Dispatcher.Invoke(DispatcherPriority.Normal, RenderBackgroundImage, autoTrackMap.Container, renderWidth, renderHeight, RenderSize.CreateThumbNail, renderFile);
 
                 string lcName = arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension));
                 // FileMode.Create overwrites any earlier cfg of the same name.
@@ -449,9 +449,8 @@ namespace VideoVBOXSetup.File_Routines
                 else if (m.ToString().StartsWith("pos(", StringComparison.OrdinalIgnoreCase))
                 {
                     line = m.ToString().Substring(4, m.ToString().Length - 5);
-                    // Position values go through int.Parse, so they are expected to be whole
-                    // numbers.
-                    range.Location = new Point(int.Parse(line.Substring(0, line.IndexOf(','))), int.Parse(line.Substring(line.IndexOf(',') + 1)));
+                    // The save writes the position as it stands, fractions included.
+                    range.Location = new Point(double.Parse(line.Substring(0, line.IndexOf(','))), double.Parse(line.Substring(line.IndexOf(',') + 1)));
                 }
                 else if (m.ToString().StartsWith("path(", StringComparison.OrdinalIgnoreCase))
                 {

@@ -5,6 +5,7 @@ namespace VideoVBOXSetup.File_Routines
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.IO;
+    using System.Linq;
     using System.Text.RegularExpressions;
     using System.Windows;
     using System.Windows.Media;
@@ -271,7 +272,8 @@ namespace VideoVBOXSetup.File_Routines
                 case "G":
                     return SourceToken(ElementParameterTypes.GPS, ((IList<string>)Application.Current.Resources["GPSSources"])[index]);
                 case "C":
-                    return SourceToken(ElementParameterTypes.CAN, sceneProperties.CAN.Inputs[index]);
+                    // 'C' numbers count only the valid inputs, as the CAN tab lists them.
+                    return SourceToken(ElementParameterTypes.CAN, sceneProperties.CAN.Inputs.Where(can => can.IsValid).ElementAt(index));
                 case "MIM":
                     return ModuleToken(sceneProperties, sceneProperties.CAN.MIM01Inputs[index]);
                 case "uIM":
