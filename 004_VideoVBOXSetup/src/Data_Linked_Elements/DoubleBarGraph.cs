@@ -80,9 +80,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 if (verticalFillDirection != value)
                 {
                     verticalFillDirection = value;
-                    // The notified name is lower-camel, unlike the property name, so bindings to
-                    // VerticalFillDirection get no change notice from this.
-                    this.OnNotify("verticalFillDirection");
+                    this.OnNotify("VerticalFillDirection");
                 }
             }
         }
@@ -265,6 +263,8 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             DoubleBarGraph returnValue = new DoubleBarGraph(false, false);
 
             returnValue.VerticalFillDirection = this.VerticalFillDirection;
+            returnValue.IsVerticalBarExpanded = this.IsVerticalBarExpanded;
+            returnValue.IsHorizontalBarExpanded = this.IsHorizontalBarExpanded;
             // The cloned bars replace the constructor's, on the clone's canvas and in its handlers too.
             returnValue.myCanvas.Children.Clear();
             returnValue.horizontalBar = (DoubleBar)this.HorizontalBar.Clone();
