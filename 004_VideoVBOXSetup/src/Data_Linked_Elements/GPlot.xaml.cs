@@ -264,9 +264,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 if (xMaximum != value)
                 {
                     xMaximum = value;
-                    // The notification name is "xMaximum" with a lower-case x, unlike the property
-                    // name, so bindings listening for "XMaximum" are not told of this change.
-                    OnNotify("xMaximum");
+                    OnNotify("XMaximum");
 
                     // Clamping the test value keeps it within the slider range in the properties
                     // panel. The unrounded value is still clamped again in DrawTestImage.
