@@ -395,7 +395,7 @@ namespace VideoVBOXSetup
             Uri redDotUri = (Uri)Application.Current.Resources["RedDot"];
             if (redDotUri == null)
             {
-                return new Uri(@"pack://application:,,,../Data_Linked_Elements/Base/RED DOT.png");
+                return new Uri(@"pack://application:,,,/Data_Linked_Elements/Base/RED DOT.png");
             }
             return redDotUri;
         }

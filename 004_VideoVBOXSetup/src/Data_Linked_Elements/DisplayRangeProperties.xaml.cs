@@ -188,7 +188,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 else
                 {
                     // With no background chosen, the default element bitmap is measured.
-                    image = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,../Data_Linked_Elements/Base/newElement.BMP"));
+                    image = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Data_Linked_Elements/Base/newElement.BMP"));
                 }
                 if (image.PixelWidth < maxSize.Width + 20 || image.PixelHeight < maxSize.Height + 20)
                 {

@@ -157,7 +157,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 {
                     // With no background chosen, the built-in default image is measured instead,
                     // so the size check still applies.
-                    backgroundImage = new BitmapImage(new Uri("pack://application:,,,../Data_Linked_Elements/Base/newElement.BMP"));
+                    backgroundImage = new BitmapImage(new Uri("pack://application:,,,/Data_Linked_Elements/Base/newElement.BMP"));
                 }
 
                 // Transparency can only be turned off when the background is at least 20 pixels
