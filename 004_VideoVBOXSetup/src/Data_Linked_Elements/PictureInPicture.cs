@@ -351,12 +351,12 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     // Video must be a certain width
                     height = height + (PixelAlignment / 2);
                     // PixelAlignment / 2 is integer division, giving 2. For example, a 50-pixel
-                    // drag gives 52, minus (52 % 4 + 1), which is 51.
-                    height = height - ((height % PixelAlignment) + 1);
+                    // drag gives 52, minus 52 % 4, which is 52; under 2 pixels gives 0.
+                    height = height - (height % PixelAlignment);
                     height = (int)height;
 
                     width = width + (PixelAlignment / 2);
-                    width = width - ((width % PixelAlignment) + 1);
+                    width = width - (width % PixelAlignment);
                     width = (int)width;
 
                     // The origin takes the smaller of each coordinate, so the drag can go in any
