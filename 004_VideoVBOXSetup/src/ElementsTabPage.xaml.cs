@@ -84,9 +84,9 @@ namespace VideoVBOXSetup
                 && trackmapData.LongitudeX_minutes != null && trackmapData.LongitudeX_minutes.Count > 0)
             {
                 // Latitude is negated so Y grows downward like screen coordinates; min and max
-                // start at the first sample even if that sample is later filtered out.
-                System.Windows.Point min = new System.Windows.Point((double)trackmapData.LongitudeX_minutes[0], -(double)trackmapData.LatitudeY_minutes[0]);
-                System.Windows.Point max = new System.Windows.Point((double)trackmapData.LongitudeX_minutes[0], -(double)trackmapData.LatitudeY_minutes[0]);
+                // are taken from the samples that pass the filter only.
+                System.Windows.Point min = new System.Windows.Point(double.MaxValue, double.MaxValue);
+                System.Windows.Point max = new System.Windows.Point(double.MinValue, double.MinValue);
 
                 int count = 0;
                 int checkValues = 0;
@@ -500,12 +500,18 @@ namespace VideoVBOXSetup
 
                         tempTM.LoadTrack(Path.Combine(va_path, trackMapName + ".CIR"));
 
-                        // Loading is asynchronous; a zero track size means the load has not
-                        // finished yet. A track whose size stays 0 by 0 would keep this loop
-                        // spinning forever.
-                        while (tempTM.TrackSizeInMetres.X == 0 && tempTM.TrackSizeInMetres.Y == 0)
+                        // Loading is asynchronous, so this waits until it has ended, with a
+                        // track or without.
+                        while (tempTM.IsLoadingTrack)
                         {
                             HelperFunctions.WaitForPriority();
+                        }
+
+                        // A circuit whose track could not be built (the track map has said why)
+                        // is not saved.
+                        if (tempTM.positionInMetres == null)
+                        {
+                            continue;
                         }
 
 

@@ -120,6 +120,11 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
         public bool RedrawRequired { get; set; }
 
+        /// <summary>
+        /// Gets whether a track load started by LoadTrack has yet to end, with a track or without.
+        /// </summary>
+        internal bool IsLoadingTrack { get; private set; }
+
         private bool makeTransparent = false;
         /// <summary>
         /// Property MakeTransparent indicates if a track should be not be rendered
@@ -179,11 +184,10 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     // 8.
                     int halfDim = Math.Max(img.PixelHeight, img.PixelWidth);
                     TrackmapMargin = halfDim / 2;
-                    // Only the field is clamped here. ElementMargin keeps the value set by the
-                    // property.
+                    // A 1 × 1 image gives 0, which is raised to 1 in ElementMargin too.
                     if (trackmapMargin < 1)
                     {
-                        trackmapMargin = 1;
+                        TrackmapMargin = 1;
                     }
                 }
             }
@@ -337,6 +341,17 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             System.Windows.Application.Current.MainWindow.PreviewMouseUp += new MouseButtonEventHandler(MainWindow_PreviewMouseUp);
         }
 
+        /// <summary>
+        /// A deleted track map also stops listening to the lap timing and the main window, so it
+        /// is no longer redrawn or kept alive by them.
+        /// </summary>
+        internal override void ReleaseModuleChannels()
+        {
+            base.ReleaseModuleChannels();
+            sceneProperties.LapTiming.PropertyChanged -= new PropertyChangedEventHandler(lapTiming_PropertyChanged);
+            System.Windows.Application.Current.MainWindow.PreviewMouseUp -= new MouseButtonEventHandler(MainWindow_PreviewMouseUp);
+        }
+
         void lapTiming_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Splits" || e.PropertyName == "GateWidth")
@@ -453,6 +468,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
         public void LoadTrack(string filename)
         {
+            IsLoadingTrack = true;
             data = new parsedData();
             file = new FileRoutines();
             data.CANLoad = false;
@@ -502,6 +518,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             else
             {
                 LoadAction = TrackmapWizard.Actions.None;
+                IsLoadingTrack = false;
             }
         }
 
@@ -543,6 +560,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     ShowInformationMessage(Application.Current.Resources["Information"] as string, Application.Current.Resources["SetSplitsReminder"] as string);
             }
             LoadAction = TrackmapWizard.Actions.None;
+            IsLoadingTrack = false;
         }
 
         void file_FileProgressUpdated(object sender, FileProgressEventArgs e)
@@ -622,10 +640,10 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 return;
             }
 
-            // The bounds start from sample 0, even if that sample is later rejected for low
-            // satellites. In latitude they hold negated values.
-            System.Windows.Point minimums = new Point(data.LongitudeX_minutes[0], -data.LatitudeY_minutes[0]);
-            System.Windows.Point maximums = new Point(data.LongitudeX_minutes[0], -data.LatitudeY_minutes[0]);
+            // The bounds are taken from the accepted samples only. In latitude they hold negated
+            // values.
+            System.Windows.Point minimums = new Point(double.MaxValue, double.MaxValue);
+            System.Windows.Point maximums = new Point(double.MinValue, double.MinValue);
 
             int actualSamples = 0; 
             int totalNumberSamples;
@@ -703,8 +721,8 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 TrackSizeInMetres = new Point(deltaX, deltaY);
                 // The array is sized to the count of accepted samples from the first pass. The
                 // second pass must apply the same satellite test, or the index will run past the
-                // end or leave zeros behind.
-                positionInMetres = new Point[actualSamples];
+                // end or leave zeros behind. It replaces the drawn points only once it is filled.
+                Point[] positions = new Point[actualSamples];
                 actualSamples = 0;
                 bool satelliteCheck;
                 for (int i = 0; i < totalNumberSamples; i++)
@@ -719,13 +737,14 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     }
                     if (satelliteCheck)
                     {
-                        positionInMetres[actualSamples].X = Math.Abs((BasePoint.LongitudeX - data.LongitudeX_minutes[i]) * BasePoint.LongRatio * 1853);
+                        positions[actualSamples].X = Math.Abs((BasePoint.LongitudeX - data.LongitudeX_minutes[i]) * BasePoint.LongRatio * 1853);
                         // Latitudes are negated by now, so -LatitudeY - lat equals (north-most
                         // latitude - latitude), which is the distance south of the base point.
-                        positionInMetres[actualSamples].Y = Math.Abs((-BasePoint.LatitudeY - data.LatitudeY_minutes[i]) * 1853);
+                        positions[actualSamples].Y = Math.Abs((-BasePoint.LatitudeY - data.LatitudeY_minutes[i]) * 1853);
                         actualSamples++;
                     }
                 }
+                positionInMetres = positions;
 
                 // The file path is passed on as the result. A null result means no track was
                 // built.
@@ -1014,10 +1033,14 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             trackMap.TrackSizeInMetres = new Point(TrackSizeInMetres.X, TrackSizeInMetres.Y);
             trackMap.borderOffset = BorderOffset;
             // The points are copied one by one, so the clone does not share the original's array.
-            trackMap.positionInMetres = new Point[positionInMetres.Length];
-            for (int i = 0; i < positionInMetres.Length; i++)
+            // With no track loaded there are none, and the clone has none either.
+            if (positionInMetres != null)
             {
-                trackMap.positionInMetres[i] = new Point(positionInMetres[i].X, positionInMetres[i].Y);
+                trackMap.positionInMetres = new Point[positionInMetres.Length];
+                for (int i = 0; i < positionInMetres.Length; i++)
+                {
+                    trackMap.positionInMetres[i] = new Point(positionInMetres[i].X, positionInMetres[i].Y);
+                }
             }
 
             Clone(trackMap);
