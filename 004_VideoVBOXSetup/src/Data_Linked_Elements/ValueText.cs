@@ -555,6 +555,11 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// </summary>
         /// <value>The current scene properties.</value>
         private SceneProperties CurrentSceneProperties { get; set; }
+
+        /// <summary>
+        /// Follows the scene's CAN settings until the element is deleted.
+        /// </summary>
+        private PropertyChangedEventHandler canSettingsChanged;
         #endregion
 
         #region Methods
@@ -1746,7 +1751,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     TimeFormat = TimeFormats.SEC;
                     IsAlwaysSigned = false;
                     // These channels show decimals and a sign. Any other Zephyr channel keeps the
-                    // integer-only, unsigned defaults set above.
+                    // unsigned default set above, with no decimal places.
                     if (String.Equals((String)SelectedSource, (String)Application.Current.Resources["Zephyr3Parameters_EcgNoise"]) ||
                         String.Equals((String)SelectedSource, (String)Application.Current.Resources["Zephyr3Parameters_EcgAmplitude"]) ||
                         String.Equals((String)SelectedSource, (String)Application.Current.Resources["Zephyr3Parameters_EcgWaveform"]) ||
@@ -1762,6 +1767,10 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                         ShowDecimalPlaces = Visibility.Visible;
                         ShowSigned = Visibility.Visible;
                         IsAlwaysSigned = true;
+                    }
+                    else
+                    {
+                        DecimalPlaces = 0;
                     }
 
                     if (String.Equals((String)SelectedSource, (String)Application.Current.Resources["Zephyr3Parameters_PostureAngle"]) ||
@@ -1947,9 +1956,8 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
             CurrentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             // Toggling raw CAN logging changes both the options shown and the placeholder, so both
-            // are refreshed. The handler holds a reference to this element for as long as the
-            // scene's CAN settings exist.
-            CurrentSceneProperties.CAN.PropertyChanged += (s, e) =>
+            // are refreshed. The handler holds a reference to this element until it is deleted.
+            canSettingsChanged = (s, e) =>
             {
                 if (String.Equals("LogRawCan", e.PropertyName))
                 {
@@ -1958,7 +1966,17 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 }
 
             };
+            CurrentSceneProperties.CAN.PropertyChanged += canSettingsChanged;
             DynamicControlAdorner.OnRenderOverrideSubscribe(this, new EventHandler<RenderOverrideEventArgs>(RenderText));
+        }
+
+        /// <summary>
+        /// A deleted value text also stops following the scene's CAN settings.
+        /// </summary>
+        internal override void ReleaseModuleChannels()
+        {
+            base.ReleaseModuleChannels();
+            CurrentSceneProperties.CAN.PropertyChanged -= canSettingsChanged;
         }
 
         /// <summary>
