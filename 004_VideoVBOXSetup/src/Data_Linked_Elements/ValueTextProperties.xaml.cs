@@ -39,8 +39,9 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 {
                     valueText.SizeOfFont = temp;
                 };
-                // The smaller size is applied asynchronously, outside this change notification.
-                delg.BeginInvoke(null, null);
+                // The smaller size is applied asynchronously on the UI thread, outside this
+                // change notification.
+                Dispatcher.BeginInvoke(delg);
             }
         }
     }
