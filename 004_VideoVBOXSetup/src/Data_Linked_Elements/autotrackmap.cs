@@ -183,11 +183,11 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
                     TrackmapMargin = Margin / 2;
 
-                    // A marker image of 1 by 1 pixel gives a margin of 0, which is raised to 1;
-                    // this adjusts only the field, not ElementMargin.
+                    // A marker image of 1 by 1 pixel gives a margin of 0, which is raised to 1,
+                    // in ElementMargin too.
                     if (trackmapMargin < 1)
                     {
-                        trackmapMargin = 1;
+                        TrackmapMargin = 1;
                     }
                 }
             }
