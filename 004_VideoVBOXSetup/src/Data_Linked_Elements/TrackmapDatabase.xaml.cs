@@ -95,7 +95,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         {
             this.CircuitName = ((FileInfo)((TreeViewItem)CircuitTreeView.SelectedItem).Header).FullName;
             string circuit = Path.GetFileName(CircuitName);
-            circuit = circuit.Remove(circuit.IndexOf(((FileInfo)((TreeViewItem)CircuitTreeView.SelectedItem).Header).Extension));
+            circuit = Path.GetFileNameWithoutExtension(circuit);
             string country = Path.GetDirectoryName(CircuitName);
             country = country.Substring(country.LastIndexOf('\\') + 1);
             GetStartFinishLine(country, circuit);
