@@ -87,7 +87,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
                 if (aspectRatioLock)
                 {
                     CheckAspectRatio(designer, item, horizontalAlignment, verticalAlignment, minWidth, minHeight,
-                        newLeft , newTop,oldLeft , oldTop, oldWidth, oldHeight, ref newWidth, ref newHeight, ref fixedOffset);
+                        ref newLeft , ref newTop,oldLeft , oldTop, oldWidth, oldHeight, ref newWidth, ref newHeight, ref fixedOffset);
                 }
 
                 // The canvas-edge clamp keeps ElementMargin free. With the aspect lock on, the
@@ -120,25 +120,25 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
                         newHeight = ((PictureInPicture)item).MaximumSize.Height;
                 }
 
-                // When a minimum is hit, the old top or left is restored so a top or left drag
-                // does not move the element past its fixed edge.
+                // When a minimum is hit, a top or left drag puts the top or left at the minimum
+                // size from the fixed bottom or right edge; any other drag keeps the old top or left.
                 if (newHeight < minHeight)
                 {
                     newHeight = minHeight;
-                    newTop = oldTop;
+                    newTop = verticalAlignment == VerticalAlignment.Top ? oldTop + oldHeight - fixedOffset - minHeight : oldTop;
                 }
 
                 if (newWidth < minWidth)
                 {
                     newWidth = minWidth;
-                    newLeft = oldLeft;
+                    newLeft = horizontalAlignment == HorizontalAlignment.Left ? oldLeft + oldWidth - fixedOffset - minWidth : oldLeft;
                 }
 
                 // A negative top is folded into the height, which keeps the bottom edge where it
                 // was.
                 if (newTop < 0)
                 {
-                    newHeight -= newTop;
+                    newHeight += newTop;
                     newTop = 0;
                 }
 
@@ -151,7 +151,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
 
                 if (newLeft < 0)
                 {
-                    newWidth -= newLeft;
+                    newWidth += newLeft;
                     newLeft = 0;
                 }
 
@@ -196,11 +196,11 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
         }
 
         /// <summary>
-        /// The newLeft and newTop set here are local copies and never reach the caller; only width,
-        /// height and fixedOffset come back.
+        /// Returns the locked width and height, fixedOffset, and the left and top that keep the
+        /// opposite corner of a top or left drag where it was.
         /// </summary>
         private static void CheckAspectRatio(SceneDesigner designer, DataLinkedElement item, HorizontalAlignment horizontalAlignment, VerticalAlignment verticalAlignment, double minWidth,
-            double minHeight, double newLeft, double newTop,double oldLeft,double oldTop, double oldWidth, double oldHeight,
+            double minHeight, ref double newLeft, ref double newTop,double oldLeft,double oldTop, double oldWidth, double oldHeight,
             ref double newWidth, ref double newHeight, ref double fixedOffset)
         {
             double designerAspectRatio;
@@ -272,15 +272,22 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
                     newLeft = oldLeft - ((newWidth+fixedOffset) - oldWidth);
                 }
             }
-            else if ((verticalAlignment == VerticalAlignment.Bottom)&&(horizontalAlignment == HorizontalAlignment.Left))
+            else if (horizontalAlignment == HorizontalAlignment.Left)
             {
                 newLeft = oldLeft - ((newWidth +fixedOffset)- oldWidth);
             }
 
 
+            // A top above the canvas is cut off the height, so the bottom stays put, and the
+            // width follows the ratio, with a left drag keeping the right edge.
             if (newTop < 0)
             {
-                newHeight = newHeight - newTop;
+                newHeight = newHeight + newTop;
+                newWidth = (int)Math.Round(newHeight * (designerAspectRatio / itemAspectRatio));
+                if (horizontalAlignment == HorizontalAlignment.Left)
+                {
+                    newLeft = oldLeft - ((newWidth + fixedOffset) - oldWidth);
+                }
                 newTop = 0;
             }
 
@@ -294,7 +301,12 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
 
             if (newLeft < 0)
             {
-                newWidth = newWidth - newLeft;
+                newWidth = newWidth + newLeft;
+                newHeight = (int)Math.Round(newWidth * (itemAspectRatio / designerAspectRatio));
+                if (verticalAlignment == VerticalAlignment.Top)
+                {
+                    newTop = oldTop - ((newHeight + fixedOffset) - oldHeight);
+                }
                 newLeft = 0;
             }
 
