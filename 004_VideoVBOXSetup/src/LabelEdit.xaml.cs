@@ -97,15 +97,16 @@ namespace VideoVBOXSetup
                         {
                             // Writing Text raises TextChanged again at once, inside this call. The
                             // nested pass sees the bound as the text, so a clamp makes
-                            // EditTextChanged fire twice.
-                            if (inputValue < MinimumValue) ((TextBox)e.OriginalSource).Text = MinimumValue.ToString();
+                            // EditTextChanged fire twice. The minimum waits until the box loses
+                            // keyboard focus, so a value can be typed digit by digit.
+                            if (inputValue < MinimumValue && !EditTextBox.IsKeyboardFocused) ((TextBox)e.OriginalSource).Text = MinimumValue.ToString();
                             if (inputValue > MaximumValue) ((TextBox)e.OriginalSource).Text = MaximumValue.ToString();
                         }
                         else
                         {
                             // The integer modes print the bound with no fraction, so a
                             // MaximumValue of 255.0 becomes "255".
-                            if (inputValue < MinimumValue) ((TextBox)e.OriginalSource).Text = MinimumValue.ToString("0");
+                            if (inputValue < MinimumValue && !EditTextBox.IsKeyboardFocused) ((TextBox)e.OriginalSource).Text = MinimumValue.ToString("0");
                             if (inputValue > MaximumValue) ((TextBox)e.OriginalSource).Text = MaximumValue.ToString("0");
                         }
                     }
@@ -119,12 +120,14 @@ namespace VideoVBOXSetup
                         int Index = input.ToUpper().IndexOf("X");
                         if (Index != -1)
                             input = input.Remove(0, Index + 1);
-                        if (input != string.Empty)
-                            SignedIntegerInputValue = System.Int32.Parse(input, System.Globalization.NumberStyles.HexNumber);
+                        // Text that does not parse, such as too many digits, is left untouched,
+                        // as in the decimal modes.
+                        if (input != string.Empty && !System.Int32.TryParse(input, System.Globalization.NumberStyles.HexNumber, null, out SignedIntegerInputValue))
+                            break;
                     }
                     // An empty box or a bare "0x" counts as 0. If MinimumValue is above 0, the
-                    // text is replaced by the minimum straight away.
-                    if (SignedIntegerInputValue < MinimumValue)
+                    // text is replaced by the minimum once the box loses keyboard focus.
+                    if (SignedIntegerInputValue < MinimumValue && !EditTextBox.IsKeyboardFocused)
                     {
                         ((TextBox)e.OriginalSource).Text = string.Format("0x{0}", ((int)MinimumValue).ToString("X2"));
                     }
@@ -140,10 +143,10 @@ namespace VideoVBOXSetup
                         int Index = input.ToUpper().IndexOf("X");
                         if (Index != -1)
                             input = input.Remove(0, Index + 1);
-                        if (input != string.Empty)
-                            UnsignedIntegerInputValue = System.UInt32.Parse(input, System.Globalization.NumberStyles.HexNumber);
+                        if (input != string.Empty && !System.UInt32.TryParse(input, System.Globalization.NumberStyles.HexNumber, null, out UnsignedIntegerInputValue))
+                            break;
                     }
-                    if (UnsignedIntegerInputValue < MinimumValue)
+                    if (UnsignedIntegerInputValue < MinimumValue && !EditTextBox.IsKeyboardFocused)
                     {
                         ((TextBox)e.OriginalSource).Text = string.Format("0x{0}", ((uint)MinimumValue).ToString("X2"));
                     }
@@ -244,8 +247,11 @@ namespace VideoVBOXSetup
         private void EditTextBox_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             // Same as LostFocus: the event is consumed and raised again as
-            // EditTextLostKeyboaradFocus.
+            // EditTextLostKeyboaradFocus. When a minimum is set, the text is checked once more
+            // first, now with the minimum, which is not applied while the box has keyboard focus.
             e.Handled = true;
+            if (MinimumValue != Double.MinValue)
+                EditTextBox.RaiseEvent(new TextChangedEventArgs(TextBox.TextChangedEvent, UndoAction.None));
             if (EditTextLostKeyboaradFocus != null)
                 EditTextLostKeyboaradFocus(this, e);
         }
@@ -270,7 +276,10 @@ namespace VideoVBOXSetup
                 // Every key is rejected first, and the checks below let specific keys through.
                 e.Handled = true;
                 bool handled = false;
-                if (e.Key == Key.Back || e.Key == Key.Delete)
+                if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Tab || e.Key == Key.Enter)
+                    e.Handled = false;
+                // Copy, cut and paste go through to the text box.
+                if (Keyboard.Modifiers == ModifierKeys.Control && (e.Key == Key.C || e.Key == Key.X || e.Key == Key.V))
                     e.Handled = false;
                 if (e.Key == Key.Home)
                     EditTextBox.SelectionStart = 0;
@@ -288,13 +297,15 @@ namespace VideoVBOXSetup
                     EditTextBox.SelectionStart++;
                     handled = true;
                 }
-                if ((int)e.Key >= 74 && (int)e.Key <= 83 || (int)e.Key >= 34 && (int)e.Key <= 43)
+                // Digit keys pass only without Shift, which would type their symbols instead.
+                if ((int)e.Key >= 74 && (int)e.Key <= 83 || (int)e.Key >= 34 && (int)e.Key <= 43 && !Shift)
                     e.Handled = false;
                 // && binds tighter than ||, so Shift is required only with OemPlus. A sign is
-                // accepted only at the start of the text, and only when no sign is there yet.
+                // accepted only at the start of the text, and only when no sign is there yet. The
+                // hex modes take no sign, since their hex parse does not.
                 if (e.Key == Key.OemMinus || e.Key == Key.OemPlus && Shift == true || e.Key == Key.Subtract || e.Key == Key.Add)
                 {
-                    if (AllowedCharacters != CharactersAllowed.UnsignedInteger)
+                    if (AllowedCharacters != CharactersAllowed.UnsignedInteger && AllowedCharacters != CharactersAllowed.SignedIntegerHex && AllowedCharacters != CharactersAllowed.UnsignedIntegerHex)
                     {
                         if (EditTextBox.SelectionStart == 0 && EditTextBox.Text.IndexOf('-') == -1 && EditTextBox.Text.IndexOf('+') == -1)
                             e.Handled = false;
