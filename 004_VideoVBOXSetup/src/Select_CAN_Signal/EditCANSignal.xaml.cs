@@ -479,15 +479,16 @@ namespace VideoVBOXSetup.Select_CAN_Signal
 
             if (signal.Endian == Melmevo.DataTypes.CAN.Endians.Little)
             {
-                // For Little, the start minus one is walked up by the length, dropping 8 at each
-                // byte boundary. The step down is allowed only if the result is zero or more. E.g.
-                // start 0, length 1 goes -1, 0, then -8, so nothing changes.
+                // For Little, the start minus one is walked up by the length, dropping 16 at each
+                // byte boundary as the grid and validateBitInfo do. The step down is allowed only
+                // if the result is zero or more. E.g. start 0, length 1 goes -1, 0, then -16, so
+                // nothing changes.
                 startbit -= 1;
                 for (int i = bitlength; i > 0; --i)
                 {
                     ++startbit;
                     if ((startbit % 8) == 0)
-                        startbit -= 8;
+                        startbit -= 16;
                 }
                 //One last -1, if the value is not negative, then its ok
                 if (startbit >= 0)
@@ -559,7 +560,9 @@ namespace VideoVBOXSetup.Select_CAN_Signal
 
         private void DLCDOWN_Click(object sender, RoutedEventArgs e)
         {
-            byte dlc = byte.Parse(DLC.EditTextBox.Text);
+            byte dlc;
+            // Text that is not a byte number counts as 0, as it does for the bit grid.
+            byte.TryParse(DLC.EditTextBox.Text, out dlc);
             if (dlc > 0)
             {
                 dlc -= 1; //dlc is already the new dlc, don't need to do any arithmetic for a down
@@ -569,7 +572,8 @@ namespace VideoVBOXSetup.Select_CAN_Signal
 
         private void DLCUP_Click(object sender, RoutedEventArgs e)
         {
-            byte dlc = byte.Parse(DLC.EditTextBox.Text);
+            byte dlc;
+            byte.TryParse(DLC.EditTextBox.Text, out dlc);
             // DLC is kept within 0 to 8 by these two buttons.
             if (dlc < 8)
             {
