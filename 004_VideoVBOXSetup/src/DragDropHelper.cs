@@ -52,10 +52,11 @@ namespace VideoVBOXSetup
                     return;
                 }
                 // The one-unit offset keeps the window beside the cursor rather than under it.
-                // GetCursorPos gives screen pixels, while Left and Top are device-independent
-                // units.
-                dragdropWindow.Left = p.X + 1;
-                dragdropWindow.Top = p.Y + 1;
+                // GetCursorPos gives screen pixels, so they are turned into the device-independent
+                // units of Left and Top first.
+                Point dip = PresentationSource.FromVisual(dragdropWindow).CompositionTarget.TransformFromDevice.Transform(new Point(p.X, p.Y));
+                dragdropWindow.Left = dip.X + 1;
+                dragdropWindow.Top = dip.Y + 1;
             }
         }
 
