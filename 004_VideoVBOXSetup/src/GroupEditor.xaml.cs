@@ -81,6 +81,11 @@ namespace VideoVBOXSetup
                     GroupNames.Add(childLayer.Child.Properties.GroupName);
                 }
             }
+            // With every palette colour in use, a new group takes them again from the start.
+            if (GroupColours.Count == 0)
+            {
+                GroupColours.AddRange(DefaultColours.Brushes);
+            }
 
             // GroupNames is filled before InitializeComponent, so the ComboBox binding sees the
             // full list when it is created.
