@@ -172,6 +172,11 @@ namespace VideoVBOXSetup
                     {
                         // The taken colour is removed from the free list so no two groups share
                         // it. Later members of the same group hit the dictionary branch above.
+                        // Once every palette colour is taken, they are handed out again.
+                        if (UpdatedColours.Count == 0)
+                        {
+                            UpdatedColours.AddRange(DefaultColours.Brushes);
+                        }
                         GroupColours.Add(layer.Child.Properties.GroupName, UpdatedColours[0]);
                         layer.GroupColour = UpdatedColours[0];
                         UpdatedColours.RemoveAt(0);
