@@ -299,10 +299,12 @@ namespace VideoVBOXSetup
             SceneProperties sceneprop = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             ChildLayer item = null;
             // A drop on a row gives that row as the target. A drop on blank list space gives a
-            // null item, which becomes -1 and means append. A drop outside the list moves nothing.
-            if (CheckForMouseOverChildLayer(this, e.GetPosition(this), out item))
+            // null item, which is taken as past the last layer, so the clamp below puts it before
+            // any picture-in-picture layers at the end. A drop outside the list, or of anything
+            // but the layers dragged from this list, moves nothing.
+            if (e.Data.GetDataPresent(typeof(ChildLayer[])) && CheckForMouseOverChildLayer(this, e.GetPosition(this), out item))
             {
-                int NewIndex = item != null ? LayersViewer.Items.IndexOf(item) : -1;
+                int NewIndex = item != null ? LayersViewer.Items.IndexOf(item) : LayersViewer.Items.Count;
 
                 // check first PiPs
                 int MaxIndex = LayersViewer.Items.Count - 1;
@@ -337,7 +339,7 @@ namespace VideoVBOXSetup
                     // Remove from current Position
                     sceneprop.ChildLayers.Remove(layer);
                 }
-                // -1 means the drop was on blank space, so append after the remaining layers.
+                // A target of -1 appends after the remaining layers.
                 if (NewIndex == -1)
                 {
                     NewIndex = sceneprop.ChildLayers.Count;
