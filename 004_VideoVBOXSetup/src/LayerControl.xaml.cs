@@ -431,11 +431,22 @@ namespace VideoVBOXSetup
                 layer.Child.IsLayerSelected = false;
 
                 // When a layer leaves the selection, its real group name is restored from
-                // TempGroupName.
+                // TempGroupName. Members of that group that joined the temporary group without
+                // being selected get theirs back too, once no selected layer of the group is left.
                 if (string.Equals(layer.Child.Properties.GroupName, "RubberBandSelectionGroup"))
                 {
+                    string realGroup = layer.Child.Properties.TempGroupName;
                     layer.Child.Properties.GroupName = layer.Child.Properties.TempGroupName;
                     layer.Child.Properties.TempGroupName = string.Empty;
+                    List<ChildLayer> groupLayers = LayersViewer.Items.Cast<ChildLayer>().Where(cl => string.Equals(cl.Child.Properties.GroupName, "RubberBandSelectionGroup") && String.Equals(cl.Child.Properties.TempGroupName, realGroup)).ToList();
+                    if (!string.IsNullOrEmpty(realGroup) && !groupLayers.Any(cl => cl.Child.IsLayerSelected))
+                    {
+                        foreach (ChildLayer subItem in groupLayers)
+                        {
+                            subItem.Child.Properties.GroupName = realGroup;
+                            subItem.Child.Properties.TempGroupName = string.Empty;
+                        }
+                    }
                 }
             }
             SceneProperties sceneprop = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
