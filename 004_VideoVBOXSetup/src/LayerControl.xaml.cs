@@ -172,6 +172,11 @@ namespace VideoVBOXSetup
                     {
                         // The taken colour is removed from the free list so no two groups share
                         // it. Later members of the same group hit the dictionary branch above.
+                        // Once every palette colour is taken, they are handed out again.
+                        if (UpdatedColours.Count == 0)
+                        {
+                            UpdatedColours.AddRange(DefaultColours.Brushes);
+                        }
                         GroupColours.Add(layer.Child.Properties.GroupName, UpdatedColours[0]);
                         layer.GroupColour = UpdatedColours[0];
                         UpdatedColours.RemoveAt(0);
@@ -294,10 +299,12 @@ namespace VideoVBOXSetup
             SceneProperties sceneprop = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             ChildLayer item = null;
             // A drop on a row gives that row as the target. A drop on blank list space gives a
-            // null item, which becomes -1 and means append. A drop outside the list moves nothing.
-            if (CheckForMouseOverChildLayer(this, e.GetPosition(this), out item))
+            // null item, which is taken as past the last layer, so the clamp below puts it before
+            // any picture-in-picture layers at the end. A drop outside the list, or of anything
+            // but the layers dragged from this list, moves nothing.
+            if (e.Data.GetDataPresent(typeof(ChildLayer[])) && CheckForMouseOverChildLayer(this, e.GetPosition(this), out item))
             {
-                int NewIndex = item != null ? LayersViewer.Items.IndexOf(item) : -1;
+                int NewIndex = item != null ? LayersViewer.Items.IndexOf(item) : LayersViewer.Items.Count;
 
                 // check first PiPs
                 int MaxIndex = LayersViewer.Items.Count - 1;
@@ -332,7 +339,7 @@ namespace VideoVBOXSetup
                     // Remove from current Position
                     sceneprop.ChildLayers.Remove(layer);
                 }
-                // -1 means the drop was on blank space, so append after the remaining layers.
+                // A target of -1 appends after the remaining layers.
                 if (NewIndex == -1)
                 {
                     NewIndex = sceneprop.ChildLayers.Count;
@@ -424,11 +431,22 @@ namespace VideoVBOXSetup
                 layer.Child.IsLayerSelected = false;
 
                 // When a layer leaves the selection, its real group name is restored from
-                // TempGroupName.
+                // TempGroupName. Members of that group that joined the temporary group without
+                // being selected get theirs back too, once no selected layer of the group is left.
                 if (string.Equals(layer.Child.Properties.GroupName, "RubberBandSelectionGroup"))
                 {
+                    string realGroup = layer.Child.Properties.TempGroupName;
                     layer.Child.Properties.GroupName = layer.Child.Properties.TempGroupName;
                     layer.Child.Properties.TempGroupName = string.Empty;
+                    List<ChildLayer> groupLayers = LayersViewer.Items.Cast<ChildLayer>().Where(cl => string.Equals(cl.Child.Properties.GroupName, "RubberBandSelectionGroup") && String.Equals(cl.Child.Properties.TempGroupName, realGroup)).ToList();
+                    if (!string.IsNullOrEmpty(realGroup) && !groupLayers.Any(cl => cl.Child.IsLayerSelected))
+                    {
+                        foreach (ChildLayer subItem in groupLayers)
+                        {
+                            subItem.Child.Properties.GroupName = realGroup;
+                            subItem.Child.Properties.TempGroupName = string.Empty;
+                        }
+                    }
                 }
             }
             SceneProperties sceneprop = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
