@@ -795,13 +795,13 @@ namespace VideoVBOXSetup
                         {
                             if (currentScene.CAN.Inputs[i].IsValid)
                             {
-                                maths.Equation = Regex.Replace(maths.Equation, "'C([0-9]+)'", m => int.Parse(m.Groups[1].Value) > position ? string.Format("'C{0}'", int.Parse(m.Groups[1].Value) - 1) : m.Value);
+                                maths.Equation = Regex.Replace(maths.Equation, "'C([0-9]+)'", m => { int number = int.Parse(m.Groups[1].Value); return number > position ? string.Format("'C{0}'", number - 1) : m.Value; });
                             }
                             // Inputs before i keep their slots. Input i itself is never referenced
                             // here, since referenced inputs are kept; module inputs, also written
                             // as CAN SIGNAL, are not among the CAN sources.
                             List<int> slots = maths.DataSources.OfType<newFullCAN>().Select(input => currentScene.CAN.Inputs.IndexOf(input)).ToList();
-                            maths.FormattedEquation = Regex.Replace(maths.FormattedEquation, "(CAN SIGNAL|CANRAW SLOT)([0-9]+)", m => int.Parse(m.Groups[2].Value) > i && slots.Contains(int.Parse(m.Groups[2].Value)) ? m.Groups[1].Value + (int.Parse(m.Groups[2].Value) - 1) : m.Value);
+                            maths.FormattedEquation = Regex.Replace(maths.FormattedEquation, "(CAN SIGNAL|CANRAW SLOT)([0-9]+)", m => { int slot = int.Parse(m.Groups[2].Value); return slot > i && slots.Contains(slot) ? m.Groups[1].Value + (slot - 1) : m.Value; });
                         }
 
                         currentScene.CAN.Inputs.RemoveAt(i);

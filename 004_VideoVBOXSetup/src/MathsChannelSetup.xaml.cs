@@ -152,6 +152,14 @@ namespace VideoVBOXSetup
             e.Accepted = ((newFullCAN)e.Item).IsValid;
         }
 
+        /// <summary>
+        /// Tells the user that the formula, shown below the message, cannot be worked out.
+        /// </summary>
+        private static void ShowFormulaError(string equation)
+        {
+            ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Information"], (string)Application.Current.Resources["There is an error in the formula."] + System.Environment.NewLine + (string)Application.Current.Resources["Please check equation and test values."] + System.Environment.NewLine + System.Environment.NewLine + equation);
+        }
+
         private void ok_Click(object sender, RoutedEventArgs e)
         {
             // The thread culture is switched to en-GB below and restored from this value.
@@ -276,7 +284,7 @@ namespace VideoVBOXSetup
                             // A number past the end of the tab's list names no source.
                             if (int.Parse(temp) >= ((ListBox)ti.Content).Items.Count)
                             {
-                                ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Information"], (string)Application.Current.Resources["There is an error in the formula."] + System.Environment.NewLine + (string)Application.Current.Resources["Please check equation and test values."] + System.Environment.NewLine + System.Environment.NewLine + theEquation.Text);
+                                ShowFormulaError(theEquation.Text);
                                 return;
                             }
                             if (((ListBox)ti.Content).Items[int.Parse(temp)] is string)
@@ -518,7 +526,7 @@ namespace VideoVBOXSetup
             }
             else
             {
-                ((InformationMessage)Application.Current.Resources["InformationMessage"]).ShowInformationMessage((string)Application.Current.Resources["Information"], (string)Application.Current.Resources["There is an error in the formula."] + System.Environment.NewLine + (string)Application.Current.Resources["Please check equation and test values."] + System.Environment.NewLine + System.Environment.NewLine + equation);
+                ShowFormulaError(equation);
             }
         }
     }
