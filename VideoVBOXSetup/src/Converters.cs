@@ -243,7 +243,7 @@ namespace VideoVBOXSetup
                 if (parameter is ConverterParameterType)
                 {
                     ConverterParameterType type = (ConverterParameterType)parameter;
-                    if (type == ConverterParameterType.None)
+                    if (type == ConverterParameterType.Null)
                     {
                         return null;
                     }

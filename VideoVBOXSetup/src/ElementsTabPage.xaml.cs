@@ -290,7 +290,7 @@ namespace VideoVBOXSetup
         {
             FileInformation details = e.Info;
 
-            if (details.Result == FileStatus.Success)
+            if (details.Result == FileStatus.OK)
             {
 
                 SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];

@@ -26,7 +26,6 @@ namespace VideoVBOXSetup
     public enum ConverterParameterType
     {
         Null,
-        None = Null,
         Parent
     }
 
@@ -455,8 +454,6 @@ namespace VideoVBOXSetup
     {
         [GlobalizedDescription("AdvancedLogActions", "NONE")]
         NONE,
-        [GlobalizedDescription("AdvancedLogActions", "NONE")]
-        Nothing = NONE,
         [GlobalizedDescription("AdvancedLogActions", "STARTLOG")]
         STARTLOG,
         [GlobalizedDescription("AdvancedLogActions", "STOPLOG")]
@@ -582,7 +579,6 @@ namespace VideoVBOXSetup
     public enum CharactersAllowed
     {
         All,
-        NoRestrictions = All,
         UnsignedInteger,
         SignedInteger,
         RealNumber,

@@ -271,7 +271,7 @@ namespace VideoVBOXSetup
         private void textBox1_KeyDown(object sender, KeyEventArgs e)
         {
             bool Shift = (Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
-            if (AllowedCharacters != CharactersAllowed.NoRestrictions)
+            if (AllowedCharacters != CharactersAllowed.All)
             {
                 // Every key is rejected first, and the checks below let specific keys through.
                 e.Handled = true;

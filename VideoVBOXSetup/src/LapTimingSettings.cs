@@ -411,7 +411,7 @@ namespace VideoVBOXSetup
             // unchanged.
             switch (fileInformation.Result)
             {
-                case FileStatus.Successful:
+                case FileStatus.OK:
                     {
                         SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
                         currentSceneProperties.LapTiming.Splits = splitEvent.Splits;

@@ -11,7 +11,7 @@ using Melmevo.DataTypes;
 namespace Melmevo.FileRoutines
 {
     /// <summary>
-    /// How a file load ended. The callers spell success OK, Success and Successful: all three are one value.
+    /// How a file load ended.
     /// </summary>
     public enum FileStatus
     {
@@ -20,11 +20,7 @@ namespace Melmevo.FileRoutines
         /// <summary>The file could not be read or lacks a needed column; Message says why.</summary>
         Failed,
         /// <summary>The load was cancelled, or no file was chosen.</summary>
-        Cancelled,
-        /// <summary>Same as OK (ElementsTabPage's spelling).</summary>
-        Success = OK,
-        /// <summary>Same as OK (LapTimingSettings' spelling).</summary>
-        Successful = OK
+        Cancelled
     }
 
     /// <summary>

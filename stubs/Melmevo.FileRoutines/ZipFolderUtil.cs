@@ -9,14 +9,12 @@ using ICSharpCode.SharpZipLib.Tar;
 namespace Melmevo.Compression
 {
     /// <summary>
-    /// How an archive's contents are packed. Window1.3 and Window1.4 spell the one mode two ways.
+    /// How an archive's contents are packed.
     /// </summary>
     public enum TarCompressionMode
     {
         /// <summary>Stored as they are: a plain uncompressed tar.</summary>
-        store,
-        /// <summary>Same as store (Window1.4's spelling).</summary>
-        PACKANDUNCOMPRESS = store
+        store
     }
 
     /// <summary>
@@ -25,9 +23,7 @@ namespace Melmevo.Compression
     public enum OnZipOutputExists
     {
         /// <summary>The output is replaced (added to, for ADDEXISTINGFILETOTAR).</summary>
-        Overwrite,
-        /// <summary>Same as Overwrite (Window1.4's spelling).</summary>
-        OVERWRITE = Overwrite
+        Overwrite
     }
 
     /// <summary>
@@ -36,9 +32,7 @@ namespace Melmevo.Compression
     public enum OnZipComplete
     {
         /// <summary>Nothing more.</summary>
-        None,
-        /// <summary>Same as None (Window1.4's spelling).</summary>
-        DONOTHING = None
+        None
     }
 
     /// <summary>

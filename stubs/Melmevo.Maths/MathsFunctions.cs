@@ -2,17 +2,13 @@
 namespace Melmevo.Maths
 {
     /// <summary>
-    /// How the first value of <see cref="MathsFunctions.Compare"/> stands against the second. Zero,
-    /// Positive and Negative are the same outcomes named for a comparison against 0 (DoubleBar).
+    /// How the first value of <see cref="MathsFunctions.Compare"/> stands against the second.
     /// </summary>
     public enum ValueIs
     {
         Equal,
         IsGreaterThan,
-        IsLessThan,
-        Zero = Equal,
-        Positive = IsGreaterThan,
-        Negative = IsLessThan
+        IsLessThan
     }
 
     /// <summary>

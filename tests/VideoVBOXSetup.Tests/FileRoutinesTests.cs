@@ -146,7 +146,7 @@ namespace VideoVBOXSetup.Tests
 
         private string MakeScene()
         {
-            // Laid out as a scene export stages it (J12), with a trailing separator as Window1.4 passes it.
+            // Laid out as a scene export stages it, with a trailing separator as the element export passes it.
             string scene = Path.Combine(folder, "scene");
             Directory.CreateDirectory(Path.Combine(scene, "graphicscfg"));
             Directory.CreateDirectory(Path.Combine(scene, "GAUGES", "Speedo"));
@@ -170,7 +170,7 @@ namespace VideoVBOXSetup.Tests
             ZipFolderUtil packer = new ZipFolderUtil();
             packer.ZipActionCompleted += (sender, e) => completed.Add(e);
             packer.ProgressChanged += (sender, e) => progress.Add(e.percentComplete);
-            packer.TarCompress(scene, archive, TarCompressionMode.PACKANDUNCOMPRESS, OnZipOutputExists.OVERWRITE, OnZipComplete.DONOTHING);
+            packer.TarCompress(scene, archive, TarCompressionMode.store, OnZipOutputExists.Overwrite, OnZipComplete.None);
             ZipFolderUtil unpacker = new ZipFolderUtil();
             unpacker.ZipActionCompleted += (sender, e) => completed.Add(e);
             unpacker.TarExtract(archive, extracted, TarCompressionMode.store, OnZipOutputExists.Overwrite, OnZipComplete.None);
@@ -178,7 +178,7 @@ namespace VideoVBOXSetup.Tests
             Assert.Equal(Tree(scene.TrimEnd(Path.DirectorySeparatorChar)), Tree(extracted));
             Assert.Equal(100, progress.Last());
             Assert.Equal(archive, completed[0].output);
-            // Window1.3 reads the extracted folder from output and the archive name from input.
+            // The scene import reads the extracted folder from output and the archive name from input.
             Assert.Equal(archive, completed[1].input);
             Assert.Equal(extracted, completed[1].output);
             // A plain tar: the entry name sits uncompressed at the start of the file.
@@ -199,7 +199,7 @@ namespace VideoVBOXSetup.Tests
             ZipFolderUtil zip = new ZipFolderUtil();
             zip.TarCompress(scene, archive, TarCompressionMode.store, OnZipOutputExists.Overwrite, OnZipComplete.None);
 
-            zip.ZipCompress(zipAction.ADDEXISTINGFILETOTAR, added, archive, string.Empty, OnZipOutputExists.OVERWRITE, OnZipComplete.DONOTHING);
+            zip.ZipCompress(zipAction.ADDEXISTINGFILETOTAR, added, archive, string.Empty, OnZipOutputExists.Overwrite, OnZipComplete.None);
             zip.TarExtract(archive, extracted, TarCompressionMode.store, OnZipOutputExists.Overwrite, OnZipComplete.None);
 
             SortedDictionary<string, string> expected = Tree(scene.TrimEnd(Path.DirectorySeparatorChar));

@@ -82,12 +82,12 @@ namespace VideoVBOXSetup.Data_Linked_Elements
     /// <summary>
     /// Asks for an element to be put at a new place in the drawing order.
     /// </summary>
-    public class DleZOrderEentArgs : EventArgs
+    public class DleZOrderEventArgs : EventArgs
     {
         /// <summary>
-        /// Initializes a new instance of the DleZOrderEentArgs class.
+        /// Initializes a new instance of the DleZOrderEventArgs class.
         /// </summary>
-        public DleZOrderEentArgs(int newZIndex)
+        public DleZOrderEventArgs(int newZIndex)
         {
             NewZIndex = newZIndex;
         }

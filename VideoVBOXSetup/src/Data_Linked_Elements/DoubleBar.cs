@@ -96,13 +96,13 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         {
           // At zero each bar is set to the low end of its own range: the negative bar to Minimum
           // on Minimum..0, and the positive bar to 0 on 0..Maximum.
-          case ValueIs.Zero:
+          case ValueIs.Equal:
             if (negativeBar != null)
               negativeBar.SetTestValue(Minimum, 0, Minimum);
             if (positiveBar != null)
               positiveBar.SetTestValue(0, Maximum, 0);
             break;
-          case ValueIs.Positive:
+          case ValueIs.IsGreaterThan:
             if (negativeBar != null)
               negativeBar.SetTestValue(Minimum, 0, Minimum);
             if (positiveBar != null)
@@ -110,7 +110,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             break;
           // The negative bar gets the magnitude on a 0..-Minimum scale. With Minimum -2 and value
           // -0.5 it receives (0, 2, 0.5).
-          case ValueIs.Negative:
+          case ValueIs.IsLessThan:
             if (negativeBar != null)
               negativeBar.SetTestValue(0, -Minimum, -value);
             if (positiveBar != null)

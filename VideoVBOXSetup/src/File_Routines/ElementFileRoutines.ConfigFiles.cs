@@ -790,7 +790,7 @@ namespace VideoVBOXSetup.File_Routines
 
                                         sb.Append(string.Format("TRUE={0}", ev.TrueAction));
 
-                                        if (ev.FalseAction != AdvancedLogActions.Nothing) sb.Append(string.Format(" FALSE={0}", ev.FalseAction));
+                                        if (ev.FalseAction != AdvancedLogActions.NONE) sb.Append(string.Format(" FALSE={0}", ev.FalseAction));
                                         canFile.WriteLine(string.Format("CONTROL=EVENT={0}", sb.ToString()));
                                     }
                                 }

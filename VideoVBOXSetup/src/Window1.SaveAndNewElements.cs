@@ -30,7 +30,7 @@ namespace VideoVBOXSetup
             tarArchiveAction.ZipActionCompleted += zipElement_ZipActionCompleted;
             // The tar step always runs. The image preview step below runs only for scenes flagged
             // IsTexOrMatt.
-            tarArchiveAction.TarCompress(saveElementSceneExport, e.exportFileName, TarCompressionMode.PACKANDUNCOMPRESS, OnZipOutputExists.OVERWRITE, OnZipComplete.DONOTHING);
+            tarArchiveAction.TarCompress(saveElementSceneExport, e.exportFileName, TarCompressionMode.store, OnZipOutputExists.Overwrite, OnZipComplete.None);
             // creas a new zip folder util for the image file preview
             if (((SceneProperties)Application.Current.Resources["currentSceneProperties"]).IsTexOrMatt)
             {
@@ -40,7 +40,7 @@ namespace VideoVBOXSetup
                 // The preview image is expected beside the export file, with the same name and a
                 // "~" prefix.
                 string saveImageFileExport = finfo.DirectoryName + @"\~" + finfo.Name;
-                jpgArchiveAction.ZipCompress(zipAction.ADDEXISTINGFILETOTAR, saveElementSceneExport, saveImageFileExport, string.Empty, OnZipOutputExists.OVERWRITE, OnZipComplete.DONOTHING);
+                jpgArchiveAction.ZipCompress(zipAction.ADDEXISTINGFILETOTAR, saveElementSceneExport, saveImageFileExport, string.Empty, OnZipOutputExists.Overwrite, OnZipComplete.None);
             }
 
         }
@@ -477,7 +477,7 @@ namespace VideoVBOXSetup
         /// </summary>
         /// <param name="sender">Reference to the object raising the event.</param>
         /// <param name="e">Argument which provides for detail of the event raised.</param>
-        private void dle_ZorderChanged(object sender, DleZOrderEentArgs e)
+        private void dle_ZorderChanged(object sender, DleZOrderEventArgs e)
         {
             // This index is read but never used; only the remove and re-insert decide the new
             // order.
