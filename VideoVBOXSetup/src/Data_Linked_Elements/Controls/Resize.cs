@@ -28,7 +28,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
             // through with only the event marked handled.
             if (item != null && designer != null && item.IsSelected && item.Properties.GroupName == string.Empty)
             {
-                double deltaVertical;
+                double unclampedSize;
 
                 double dragDeltaVert = 0;
                 double dragDeltaHorz = 0;
@@ -95,18 +95,18 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
                 // to 80 high gives 160 wide.
                 if (newTop + newHeight + fixedOffset + item.ElementMargin >= designer.ActualHeight)
                 {
-                    deltaVertical = newHeight-fixedOffset;
+                    unclampedSize = newHeight-fixedOffset;
                     newHeight = designer.ActualHeight - newTop - item.ElementMargin;
                     if (aspectRatioLock)
-                        newWidth *= (newHeight / deltaVertical);
+                        newWidth *= (newHeight / unclampedSize);
                 }
 
                 if (newLeft + newWidth + fixedOffset + item.ElementMargin >= designer.ActualWidth)
                 {
-                    deltaVertical = newWidth-fixedOffset;
+                    unclampedSize = newWidth-fixedOffset;
                     newWidth = designer.ActualWidth - newLeft - item.ElementMargin;
                     if (aspectRatioLock)
-                        newHeight *= (newWidth / deltaVertical);
+                        newHeight *= (newWidth / unclampedSize);
                 }
                 // Picture-in-picture sizes are snapped to the pixel alignment and then capped at
                 // the maximum size, so they skip the one-pixel edge trims below.
@@ -203,8 +203,8 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
             double minHeight, ref double newLeft, ref double newTop,double oldLeft,double oldTop, double oldWidth, double oldHeight,
             ref double newWidth, ref double newHeight, ref double fixedOffset)
         {
-            double designerAspectRatio;
-            double itemAspectRatio;
+            double referenceWidth;
+            double referenceHeight;
             double workingValue;
             newLeft = oldLeft;
             newTop = oldTop;
@@ -222,43 +222,43 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
                 // For track maps the ratio comes from the track size in metres, so the map keeps
                 // the track's real proportions.
                 Point trackSize = new Point ( track .TrackSizeInMetres .X , track .TrackSizeInMetres.Y );
-                designerAspectRatio = trackSize.X;
-                itemAspectRatio = trackSize.Y;
+                referenceWidth = trackSize.X;
+                referenceHeight = trackSize.Y;
                 fixedOffset = TrackMap.FixedOffset;
             }
             else if (item is PictureInPicture)
             {
-                designerAspectRatio = (((PictureInPicture)item).MaximumSize.Width);
-                itemAspectRatio = (((PictureInPicture)item).MaximumSize.Height);
+                referenceWidth = (((PictureInPicture)item).MaximumSize.Width);
+                referenceHeight = (((PictureInPicture)item).MaximumSize.Height);
             }
             else
             {
-                designerAspectRatio = item.Properties.OrignialSize.Width;
-                itemAspectRatio = item.Properties.OrignialSize.Height;
+                referenceWidth = item.Properties.OrignialSize.Width;
+                referenceHeight = item.Properties.OrignialSize.Height;
             }
 
             // Zero sides are treated as 1 so the ratio divisions below never divide by zero.
-            if (designerAspectRatio == 0)
+            if (referenceWidth == 0)
             {
-                designerAspectRatio = 1;
+                referenceWidth = 1;
             }
 
-            if (itemAspectRatio == 0)
+            if (referenceHeight == 0)
             {
-                itemAspectRatio = 1;
+                referenceHeight = 1;
             }
 
 
             // The longer reference side takes the working value and the shorter side is scaled.
             // With 400x200 and a working value of 300, the result is 300 wide and 150 high.
-            if (designerAspectRatio > itemAspectRatio)
+            if (referenceWidth > referenceHeight)
             {
-                newHeight = (int)Math.Round((workingValue -fixedOffset) * (itemAspectRatio / designerAspectRatio));
+                newHeight = (int)Math.Round((workingValue -fixedOffset) * (referenceHeight / referenceWidth));
                 newWidth = (workingValue -fixedOffset);
             }
             else
             {
-                newWidth = (int)Math.Round((workingValue-fixedOffset) * (designerAspectRatio / itemAspectRatio));
+                newWidth = (int)Math.Round((workingValue-fixedOffset) * (referenceWidth / referenceHeight));
                 newHeight =(workingValue-fixedOffset);
             }
 
@@ -283,7 +283,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
             if (newTop < 0)
             {
                 newHeight = newHeight + newTop;
-                newWidth = (int)Math.Round(newHeight * (designerAspectRatio / itemAspectRatio));
+                newWidth = (int)Math.Round(newHeight * (referenceWidth / referenceHeight));
                 if (horizontalAlignment == HorizontalAlignment.Left)
                 {
                     newLeft = oldLeft - ((newWidth + fixedOffset) - oldWidth);
@@ -292,17 +292,17 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
             }
 
             // This uses designer.Height and Width rather than the Actual values used in
-            // DoDoResize, so it clamps only when those are set.
+            // DoResize, so it clamps only when those are set.
             if (newTop + newHeight > designer.Height)
             {
                 newHeight = designer.Height - newTop;
-                newWidth = (int)Math.Round(newHeight * (designerAspectRatio / itemAspectRatio));
+                newWidth = (int)Math.Round(newHeight * (referenceWidth / referenceHeight));
             }
 
             if (newLeft < 0)
             {
                 newWidth = newWidth + newLeft;
-                newHeight = (int)Math.Round(newWidth * (itemAspectRatio / designerAspectRatio));
+                newHeight = (int)Math.Round(newWidth * (referenceHeight / referenceWidth));
                 if (verticalAlignment == VerticalAlignment.Top)
                 {
                     newTop = oldTop - ((newHeight + fixedOffset) - oldHeight);
@@ -313,7 +313,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
             if (newLeft + newWidth > designer.Width)
             {
                 newWidth = designer.Width - newLeft;
-                newHeight = (int)Math.Round(newWidth * (itemAspectRatio / designerAspectRatio));
+                newHeight = (int)Math.Round(newWidth * (referenceHeight / referenceWidth));
             }
         }
 
