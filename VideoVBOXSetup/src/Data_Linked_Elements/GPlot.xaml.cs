@@ -50,7 +50,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// <summary>
         /// stores current verticalFillDirection.
         /// </summary>
-        private FillDirections vertictalFillDirection = FillDirections.BottomToTop;
+        private FillDirections verticalFillDirection = FillDirections.BottomToTop;
         /// <summary>
         /// stores current xMaximum.
         /// </summary>
@@ -229,19 +229,19 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// <summary>
         /// gets or Sets VerticalFillDirection.
         /// </summary>
-        /// <value>vertictalFillDirection.</value>
+        /// <value>verticalFillDirection.</value>
         public FillDirections VerticalFillDirection
         {
             get
             {
-                return vertictalFillDirection;
+                return verticalFillDirection;
             }
 
             set
             {
-                if (vertictalFillDirection != value)
+                if (verticalFillDirection != value)
                 {
-                    vertictalFillDirection = value;
+                    verticalFillDirection = value;
                     OnNotify("VerticalFillDirection");
                     DrawTestImage();
                 }
