@@ -74,19 +74,19 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             {
                 if (isCropped != value)
                 {
-                    bool musAlter = true;
+                    bool mustAlter = true;
                     // Confirmation is only asked when cropping is switched on. Switching it off
                     // never prompts.
                     if (value)
                     {
-                        musAlter = ((InformationMessage)Application.Current.Resources["InformationMessage"]).
+                        mustAlter = ((InformationMessage)Application.Current.Resources["InformationMessage"]).
                             InputQuery((string)Application.Current.Resources["Confirmation"], (string)Application.Current.Resources["PiPCroppingOnlyInV3_1"] + Environment.NewLine +
                                                                                                (string)Application.Current.Resources["V3_1FirmwareQuery"] + Environment.NewLine + Environment.NewLine +
                                                                                 "(" + (string)Application.Current.Resources["CheckFirmwareHelp"] + ")",
                                                                                  true, // will be a warning message
                                                     InformationMessageButton.YesNo);
                     }
-                    if (musAlter)
+                    if (mustAlter)
                     {
                         isCropped = value;
                         // Reset to the whole video frame on every change. Turning cropping off
@@ -403,19 +403,19 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         private bool CheckForUnitAndCrop()
         {
             // When no unit port can be selected, no prompt is shown and cropping goes ahead.
-            bool changeBrightness = true;
+            bool canCrop = true;
 
             SceneProperties sp = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             if (HelperFunctions.SelectMelmevoCOMPort(sp.ComPort, false))
             {
-                changeBrightness = ((InformationMessage)Application.Current.Resources["InformationMessage"]).
+                canCrop = ((InformationMessage)Application.Current.Resources["InformationMessage"]).
                     InputQuery((string)Application.Current.Resources["Information"],
                                    string.Format("{0} {1} {2}", (string)Application.Current.Resources["PleaseEnsureCamera"], CameraNumber, (string)Application.Current.Resources["FittedToCam1"]),
                                   false, // not a warning
                     InformationMessageButton.OKCancel);
             }
 
-            return changeBrightness;
+            return canCrop;
         }
 
         /// <summary>
