@@ -182,8 +182,8 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     // The margin is half of the indicator image's larger side, so the indicator
                     // stays inside the scene at the track edge. For example, a 16 × 12 image gives
                     // 8.
-                    int halfDim = Math.Max(img.PixelHeight, img.PixelWidth);
-                    TrackmapMargin = halfDim / 2;
+                    int largerSide = Math.Max(img.PixelHeight, img.PixelWidth);
+                    TrackmapMargin = largerSide / 2;
                     // A 1 × 1 image gives 0, which is raised to 1 in ElementMargin too.
                     if (trackmapMargin < 1)
                     {
@@ -789,13 +789,13 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     // These are pixels per metre along each axis, after the border is removed from
                     // both sides. For example, a 220 px width with a 10 px border over a 400 m
                     // track gives 0.5 px/m.
-                    double velocityMode2DeltaX = (this.ActualWidth - 2 * borderOffset) / TrackSizeInMetres.X;
-                    double velocityMode2DeltaY = (this.ActualHeight - 2 * borderOffset) / TrackSizeInMetres.Y;
+                    double pixelsPerMetreX = (this.ActualWidth - 2 * borderOffset) / TrackSizeInMetres.X;
+                    double pixelsPerMetreY = (this.ActualHeight - 2 * borderOffset) / TrackSizeInMetres.Y;
 
-                    if (Melmevo.Maths.MathsFunctions.Compare(velocityMode2DeltaX, 0.0) == ValueIs.IsLessThan)
-                    { velocityMode2DeltaX = 0.00001; } // Stops the polyline/trackmap for being rendered as a single pixel off the screen
-                    if (Melmevo.Maths.MathsFunctions.Compare(velocityMode2DeltaY, 0.0) == ValueIs.IsLessThan)
-                    { velocityMode2DeltaY = 0.00001; } // Stops the polyline/trackmap for being rendered as a single pixel off the screen
+                    if (Melmevo.Maths.MathsFunctions.Compare(pixelsPerMetreX, 0.0) == ValueIs.IsLessThan)
+                    { pixelsPerMetreX = 0.00001; } // Stops the polyline/trackmap for being rendered as a single pixel off the screen
+                    if (Melmevo.Maths.MathsFunctions.Compare(pixelsPerMetreY, 0.0) == ValueIs.IsLessThan)
+                    { pixelsPerMetreY = 0.00001; } // Stops the polyline/trackmap for being rendered as a single pixel off the screen
 
                     // On a resize the element grows by 2 × (offset - borderOffset) in each
                     // direction, so the outline fits outside the track. It grows only while it
@@ -833,7 +833,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     {
                         for (int i = 0; i < positionInMetres.Length; i++)
                         {
-                            polyLine.Points.Add(new Point(offset + positionInMetres[i].X * velocityMode2DeltaX, offset + positionInMetres[i].Y * velocityMode2DeltaY));
+                            polyLine.Points.Add(new Point(offset + positionInMetres[i].X * pixelsPerMetreX, offset + positionInMetres[i].Y * pixelsPerMetreY));
                         }
 
                         RenderTargetBitmap polyLineTarget = new RenderTargetBitmap((Int32)Width, (Int32)Height, 96, 96, PixelFormats.Pbgra32);
@@ -865,15 +865,15 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                             foreach (splitPositionInformation split in sceneProperties.LapTiming.Splits)
                             {
                                 double xTemp = Math.Abs((BasePoint.LongitudeX - split.X_Longitude) * BasePoint.LongRatio * 1853);
-                                xTemp = offset + xTemp * velocityMode2DeltaX;
+                                xTemp = offset + xTemp * pixelsPerMetreX;
                                 double yTemp = Math.Abs((BasePoint.LatitudeY - split.Y_Latitude) * 1853);
-                                yTemp = offset + yTemp * velocityMode2DeltaY;
-                                ellipseScreenSize.Width = sceneProperties.LapTiming.GateWidth * velocityMode2DeltaX;
+                                yTemp = offset + yTemp * pixelsPerMetreY;
+                                ellipseScreenSize.Width = sceneProperties.LapTiming.GateWidth * pixelsPerMetreX;
                                 if (ellipseScreenSize.Width < 10)
                                 {
                                     ellipseScreenSize.Width = 10;
                                 }
-                                ellipseScreenSize.Height = sceneProperties.LapTiming.GateWidth * velocityMode2DeltaY;
+                                ellipseScreenSize.Height = sceneProperties.LapTiming.GateWidth * pixelsPerMetreY;
                                 if (ellipseScreenSize.Height < 10)
                                 {
                                     ellipseScreenSize.Height = 10;
@@ -969,9 +969,9 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                                         break;
                                 }
                                 double xTemp = Math.Abs((BasePoint.LongitudeX - split.X_Longitude) * BasePoint.LongRatio * 1853);
-                                xTemp = offset + xTemp * velocityMode2DeltaX;
+                                xTemp = offset + xTemp * pixelsPerMetreX;
                                 double yTemp = Math.Abs((BasePoint.LatitudeY - split.Y_Latitude) * 1853);
-                                yTemp = offset + yTemp * velocityMode2DeltaY;
+                                yTemp = offset + yTemp * pixelsPerMetreY;
                                 //Draw Ellipse
                                 Ellipse ellipse = new Ellipse();
                                 ellipse.Fill = ellipseColour;
