@@ -1167,19 +1167,19 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             // formatted character. The widths for digits, signs and spaces are returned through
             // the ref parameters.
             Double offset = 0;
-            String CAN = "";
+            String measuredCharacters = "";
             FormattedText ft = null;
             FontStyle fs = (dle.IsItalic) ? FontStyles.Italic : FontStyles.Normal;
             FontWeight fw = (dle.IsBold) ? FontWeights.Bold : FontWeights.Normal;
-            CAN = "0123456789";
+            measuredCharacters = "0123456789";
             // When raw CAN is logged, the hex letters A–F are measured too, so the widest
             // character covers hex digits.
             if (((SceneProperties)Application.Current.Resources["currentSceneProperties"]).IsLoggingRawCan)
             {
-                CAN += "ABCDEF";
+                measuredCharacters += "ABCDEF";
             }
             //GEt the max sizes for each character.
-            foreach (Char c in CAN)
+            foreach (Char c in measuredCharacters)
             {
                 GetFormattedCharWidth(fs, fw, ref offset, ref ft, c, dle.Font, SizeOfFont, dle.Colour);
                 if (offset > SpaceWidth)
@@ -1194,9 +1194,9 @@ namespace VideoVBOXSetup.Data_Linked_Elements
             {
                 //set the size of each number and space to be the max derived above
                 NumberWidth = SpaceWidth;
-                CAN = @"+-";
+                measuredCharacters = @"+-";
                 offset = 0;
-                foreach (Char c in CAN)
+                foreach (Char c in measuredCharacters)
                 {
                     GetFormattedCharWidth(fs, fw, ref offset, ref ft, c, dle.Font, SizeOfFont, dle.Colour);
                     if (offset > SignWidth)
@@ -1804,18 +1804,18 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         {
             // With raw CAN, the hex letters A–F get digit width, matching the widths measured in
             // GetValueTextSize.
-            Boolean lowercase = false;  
+            Boolean isRawCan = false;  
             newFullCAN f = SelectedSource as newFullCAN;
             if (f != null && f.LogRawCan)
             {
-                lowercase = true;
+                isRawCan = true;
             }
 
             // A new FormattedText is built for each character, and the caller draws it at the
             // offset it computed.
             ft = new FormattedText(TextToDisplay[i].ToString(), Thread.CurrentThread.CurrentUICulture, FlowDirection.LeftToRight, new Typeface(Font, fs, fw, FontStretches.Normal), SizeOfFont, new SolidColorBrush(Colour));
             //The text is floating point so add one to allow for the fact that we are casting as an int
-            if (((isMonospaced) && (((TextToDisplay[i] >= '0') && (TextToDisplay[i] <= '9')) || (TextToDisplay[i] == ' '))) || ((lowercase)&&(TextToDisplay[i] >= 'A') && (TextToDisplay[i] <= 'F')))
+            if (((isMonospaced) && (((TextToDisplay[i] >= '0') && (TextToDisplay[i] <= '9')) || (TextToDisplay[i] == ' '))) || ((isRawCan)&&(TextToDisplay[i] >= 'A') && (TextToDisplay[i] <= 'F')))
             {
                 offset += NumberWidth;
             }
