@@ -326,7 +326,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 // Reference comparison. Assigning a new options object always notifies, but
                 // changes made inside the same object do not pass through here; the constructor
                 // subscribes to its PropertyChanged for those.
-                if ((object)secondaryDisplay != (object)value)
+                if (secondaryDisplay != value)
                 {
                     secondaryDisplay = value;
                     OnNotify("SecondaryDisplay");
@@ -827,7 +827,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                     // display, not from the selected source.
                     if (this.SecondaryDisplay.IsEnabled)
                     {
-                        SecondaryDisplay = GetLapTimingString((String)this.SecondaryDisplay.TriggerDisplay);
+                        SecondaryDisplay = GetLapTimingString(this.SecondaryDisplay.TriggerDisplay);
                     }
                     // An empty string would give the element no width, so "0.00" is drawn as a
                     // placeholder. It is used only when there is no secondary text either.
