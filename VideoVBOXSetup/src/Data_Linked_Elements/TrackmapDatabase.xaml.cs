@@ -191,19 +191,19 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                                                         //Read the Start line
                                                         if ((reader.NodeType == XmlNodeType.Element) && (reader.Name == splitType.Start.ToString()))
                                                         {
-                                                            tempSplits.Add(ExtractplitInfo(reader, splitType.Start));
+                                                            tempSplits.Add(ExtractSplitInfo(reader, splitType.Start));
                                                         }
 
                                                         //Read the Finish line
                                                         if ((reader.NodeType == XmlNodeType.Element) && (reader.Name.ToLower() == splitType.Finish.ToString().ToLower()))
                                                         {
-                                                            tempSplits.Add(ExtractplitInfo(reader, splitType.Finish));
+                                                            tempSplits.Add(ExtractSplitInfo(reader, splitType.Finish));
                                                         }
 
                                                         //Read the Split line
                                                         if ((reader.NodeType == XmlNodeType.Element) && (reader.Name == splitType.Split.ToString()))
                                                         {
-                                                            tempSplits.Add(ExtractplitInfo(reader, splitType.Split));
+                                                            tempSplits.Add(ExtractSplitInfo(reader, splitType.Split));
                                                         }
                                                         #endregion
                                                     }
@@ -229,7 +229,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// Reads the attributes of the element the reader is on. An attribute that is missing
         /// leaves the default latitude or longitude, and a missing name leaves it empty.
         /// </summary>
-        static private splitPositionInformation ExtractplitInfo(XmlTextReader reader, splitType splitType)
+        static private splitPositionInformation ExtractSplitInfo(XmlTextReader reader, splitType splitType)
         {
             string splitName = string.Empty;
             latitude lat = new latitude();
