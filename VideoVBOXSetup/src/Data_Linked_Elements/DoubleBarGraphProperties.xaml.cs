@@ -67,37 +67,36 @@ namespace VideoVBOXSetup.Data_Linked_Elements
     }
 
     /// <summary>
-    /// colourToChange means "positive", matching ChangeColour's isPositive argument, and
-    /// horizontalColourToChange selects which graph is changed. An unrecognised tag falls through
-    /// to the vertical negative bar with black as the starting colour.
+    /// The button's Tag tells which bar's colour is changed. An unrecognised tag falls through to
+    /// the vertical negative bar with black as the starting colour.
     /// </summary>
     private void barColour_Click(object sender, RoutedEventArgs e)
     {
-      bool colourToChange = false;
-      bool horizontalColourToChange = false;
+      bool isPositive = false;
+      bool isHorizontal = false;
       Color startingColour = Colors.Black;
       if ((string)((Button)e.OriginalSource).Tag == "positiveHorizontalBarColour")
       {
-        colourToChange = true;
-        horizontalColourToChange = true;
+        isPositive = true;
+        isHorizontal = true;
         startingColour = doubleBarGraph.HorizontalBar.PositiveBar.Colour;
       }
       else if ((string)((Button)e.OriginalSource).Tag == "positiveVerticalBarColour")
       {
-        colourToChange = true;
-        horizontalColourToChange = false;
+        isPositive = true;
+        isHorizontal = false;
         startingColour = doubleBarGraph.VerticalBar.PositiveBar.Colour;
       }
       else if ((string)((Button)e.OriginalSource).Tag == "negativeHorizontalBarColour")
       {
-        colourToChange = false;
-        horizontalColourToChange = true;
+        isPositive = false;
+        isHorizontal = true;
         startingColour = doubleBarGraph.HorizontalBar.NegativeBar.Colour;
       }
       else if ((string)((Button)e.OriginalSource).Tag == "negativeVerticalBarColour")
       {
-        colourToChange = false;
-        horizontalColourToChange = false;
+        isPositive = false;
+        isHorizontal = false;
         startingColour = doubleBarGraph.VerticalBar.NegativeBar.Colour;
       }
       SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
@@ -115,14 +114,14 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         // A pure black choice is stored as 2,2,2 with the same alpha. All other colours are passed
         // through unchanged.
         if (colorDialog.Color.R == 0 && colorDialog.Color.G == 0 && colorDialog.Color.B == 0)
-          colorToSet = Color.FromArgb((byte)colorDialog.Color.A, (byte)2, (byte)2, (byte)2);
+          colorToSet = Color.FromArgb(colorDialog.Color.A, 2, 2, 2);
         else
-          colorToSet = Color.FromArgb(colorDialog.Color.A, (byte)colorDialog.Color.R, (byte)colorDialog.Color.G, (byte)colorDialog.Color.B);
+          colorToSet = Color.FromArgb(colorDialog.Color.A, colorDialog.Color.R, colorDialog.Color.G, colorDialog.Color.B);
 
-        if (horizontalColourToChange)
-          doubleBarGraph.HorizontalBar.ChangeColour(colorToSet, colourToChange);
+        if (isHorizontal)
+          doubleBarGraph.HorizontalBar.ChangeColour(colorToSet, isPositive);
         else
-          doubleBarGraph.VerticalBar.ChangeColour(colorToSet, colourToChange);
+          doubleBarGraph.VerticalBar.ChangeColour(colorToSet, isPositive);
 
       }
       // Marks the click as handled so it stops bubbling.
