@@ -12,7 +12,7 @@ using VideoVBOXSetup.File_Routines;
 namespace VideoVBOXSetup.Data_Linked_Elements
 {
     /// <summary>
-    /// Interaction logic for SingleBarGrapProperties.xaml
+    /// Interaction logic for SingleBarGraphProperties.xaml
     /// </summary>
     public partial class SingleBarGraphProperties : UserControl
     {
@@ -45,7 +45,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
                 // Opaque pure black is swapped for 2,2,2, which keeps the chosen colour visibly
                 // black but never exactly 0,0,0.
                 Color colour = (colorDlg.Color.A == 255) && (colorDlg.Color.R == 0) && (colorDlg.Color.G == 0) && (colorDlg.Color.B == 0)
-                                 ? System.Windows.Media.Color.FromArgb(colorDlg.Color.A, (byte)2, (byte)2, (byte)2)
+                                 ? System.Windows.Media.Color.FromArgb(colorDlg.Color.A, 2, 2, 2)
                                  : System.Windows.Media.Color.FromArgb(colorDlg.Color.A, colorDlg.Color.R, colorDlg.Color.G, colorDlg.Color.B);
 
 
