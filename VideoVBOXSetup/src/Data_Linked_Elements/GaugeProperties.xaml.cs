@@ -118,10 +118,10 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
             if (gauge.MainNeedle != null)
             {
-                Point availableSpace = gauge.MainNeedle.Properties.Location;
+                Point needleLocation = gauge.MainNeedle.Properties.Location;
                 // The background must at least cover the needle's far corner, its location plus
                 // its size. Passing null (no needle) leaves the background size unconstrained.
-                minSize = new Size(availableSpace.X + gauge.MainNeedle.Properties.Size.Width, gauge.MainNeedle.Properties.Location.Y + gauge.MainNeedle.Properties.Size.Height);
+                minSize = new Size(needleLocation.X + gauge.MainNeedle.Properties.Size.Width, gauge.MainNeedle.Properties.Location.Y + gauge.MainNeedle.Properties.Size.Height);
             }
 
             elementFileRoutines.LoadBackgroundImage(gauge, minSize);

@@ -67,15 +67,15 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
         private void myExpander_ButtonPressed(object sender, EventArgs e)
         {
-            Size newSize = new Size(singleBarGraph.Properties.Size.Width, singleBarGraph.Properties.Size.Height);
-            Point newLocation = new Point(singleBarGraph.Bar.Properties.Location.X, singleBarGraph.Bar.Properties.Location.Y);
+            Size oldSize = new Size(singleBarGraph.Properties.Size.Width, singleBarGraph.Properties.Size.Height);
+            Point oldLocation = new Point(singleBarGraph.Bar.Properties.Location.X, singleBarGraph.Bar.Properties.Location.Y);
 
 
             ElementFileRoutines routines = new ElementFileRoutines();
             routines.LoadBackgroundImage(this.singleBarGraph);
             // The bar position is checked against the size and location captured before the
             // background image loads.
-            Data_Linked_Elements.BarGraph.CheckBarPosition(singleBarGraph, singleBarGraph.Bar, newSize, newLocation);
+            Data_Linked_Elements.BarGraph.CheckBarPosition(singleBarGraph, singleBarGraph.Bar, oldSize, oldLocation);
         }
         private void LoadExtentImage_Click(object sender, EventArgs e)
         {

@@ -104,8 +104,8 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         private void LoadPositionIndicatorImage_Click(object sender, EventArgs e)
         {
             Uri originalUri = track.PositionIndicator;
-            VideoVBOXSetup.File_Routines.ElementFileRoutines BFR = new File_Routines.ElementFileRoutines();
-            BFR.LoadMarkerImage(track, new Point(0, 0), (string)Application.Current.Resources["SelectPositionImage"]);
+            VideoVBOXSetup.File_Routines.ElementFileRoutines fileRoutines = new File_Routines.ElementFileRoutines();
+            fileRoutines.LoadMarkerImage(track, new Point(0, 0), (string)Application.Current.Resources["SelectPositionImage"]);
             // A null PositionIndicator means no image is set, so nothing changes when the load
             // leaves it null.
             if (track.PositionIndicator != null)

@@ -66,7 +66,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// </summary>
         /// <param name="autoSelectItem">Automatically select this element?</param>
         /// <param name="makeEditable">Make this DLE editable</param>
-        /// <param name="location">The top-left corner of the <see cref="Basetypes.ElementSetup"/></param>
+        /// <param name="location">The top-left corner of the element</param>
         public AutoTrackMap(bool autoSelectItem, bool makeEditable, Point location)
             : base(autoSelectItem, makeEditable, location)
 
@@ -177,11 +177,11 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
                     // Half the larger side lets the marker be drawn at the map edge without
                     // clipping, e.g. a 20 by 12 image gives a margin of 10.
-                    int Margin = Math.Max(image.PixelHeight, image.PixelWidth);
+                    int largerSide = Math.Max(image.PixelHeight, image.PixelWidth);
 
                     image = null;
 
-                    TrackmapMargin = Margin / 2;
+                    TrackmapMargin = largerSide / 2;
 
                     // A marker image of 1 by 1 pixel gives a margin of 0, which is raised to 1,
                     // in ElementMargin too.
