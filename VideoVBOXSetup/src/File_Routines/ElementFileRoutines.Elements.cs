@@ -71,9 +71,9 @@ namespace VideoVBOXSetup.File_Routines
                 }
                 // One rotation for each half turn the needle sweeps, at least one.
                 int rotations = angle == null ? 1 : Math.Max(1, (int)Math.Ceiling(Math.Abs(angle.Value.Y - angle.Value.X) / 180));
-                if (background != null && er != null)
+                if (background != null && newElementLoadedHandler != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.GAUGES, autoSelect, transparent, new GaugeExtraData(Name, group, location, source, background, range, angle, direction, rotation, needle, needleRotation, rotations)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.GAUGES, autoSelect, transparent, new GaugeExtraData(Name, group, location, source, background, range, angle, direction, rotation, needle, needleRotation, rotations)));
                 }
             }
             finally
@@ -141,9 +141,9 @@ namespace VideoVBOXSetup.File_Routines
                 if (splitCommaText(line, "BACKGROUND=", ref values, 1)) background = ExistingFile(RootDir, values[0]);
                 else if (splitCommaText(line, "#TRANSPARENT=", ref values, 1)) transparent = bool.Parse(values[0]);
             }
-            if (background != null && er != null)
+            if (background != null && newElementLoadedHandler != null)
             {
-                er(this, new newElementEventArgs(ElementType.STATICIMAGES, autoSelect, transparent, new StaticImageExtraData(Name, group, location, background)));
+                newElementLoadedHandler(this, new newElementEventArgs(ElementType.STATICIMAGES, autoSelect, transparent, new StaticImageExtraData(Name, group, location, background)));
             }
         }
 
@@ -202,9 +202,9 @@ namespace VideoVBOXSetup.File_Routines
                     else if (splitCommaText(line, "#COLOUR=", ref values, 4)) colour = ParseColour(values);
                     else if (splitCommaText(line, "#TRANSPARENT=", ref values, 1)) transparent = bool.Parse(values[0]);
                 }
-                if (background != null && fontFamily != null && er != null)
+                if (background != null && fontFamily != null && newElementLoadedHandler != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.STATICLABELS, autoSelect, transparent, new StaticLabelExtraData(Name, group, location, background, text, fontFamily, fontSize, bold, italic, colour)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.STATICLABELS, autoSelect, transparent, new StaticLabelExtraData(Name, group, location, background, text, fontFamily, fontSize, bold, italic, colour)));
                 }
             }
             finally
@@ -292,9 +292,9 @@ namespace VideoVBOXSetup.File_Routines
                     else if (splitCommaText(line, "#TRANSPARENT=", ref values, 1)) transparent = bool.Parse(values[0]);
                     else if (splitCommaText(line, "#SOURCE=", ref values, 1) && !IsLoadingScene()) source = values[0];
                 }
-                if (background != null && er != null)
+                if (background != null && newElementLoadedHandler != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.TRACKMAPS, autoSelect, transparent, new TrackMapExtraData(Name, group, background, positionImage, basepoint, location, size, source,
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.TRACKMAPS, autoSelect, transparent, new TrackMapExtraData(Name, group, background, positionImage, basepoint, location, size, source,
                         colour, outlineVisible, outlineColour, outlineWidth, makeTransparent, showSplits, trackSize, points.ToArray())));
                 }
             }
@@ -372,9 +372,9 @@ namespace VideoVBOXSetup.File_Routines
                 FillDirections verticalFill = FillDirections.TopToBottom;
                 DoubleBarData horizontal = LoadBarAxis(stem + "_LATACC.CFG", rootDir, name, ref background, ref transparent, ref verticalFill);
                 DoubleBarData vertical = LoadBarAxis(stem + "_LONGACC.CFG", rootDir, name, ref background, ref transparent, ref verticalFill);
-                if (background != null && (horizontal != null || vertical != null) && er != null)
+                if (background != null && (horizontal != null || vertical != null) && newElementLoadedHandler != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.DBLBAR, autoSelect, transparent, new DoubleBarGraphExtraData(name, group, location, string.Empty, background, vertical, horizontal, verticalFill)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.DBLBAR, autoSelect, transparent, new DoubleBarGraphExtraData(name, group, location, string.Empty, background, vertical, horizontal, verticalFill)));
                 }
             }
             finally
@@ -518,9 +518,9 @@ namespace VideoVBOXSetup.File_Routines
                     else if (splitCommaText(line, "#YSOURCE=", ref values, 1)) ySource = values[0];
                     else if (splitCommaText(line, "#SOURCE=", ref values, 1) && !IsLoadingScene()) source = values[0];
                 }
-                if (background != null && er != null)
+                if (background != null && newElementLoadedHandler != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.GPLOT, autoSelect, transparent, new GPlotExtraData(Name, group, location, size, background,
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.GPLOT, autoSelect, transparent, new GPlotExtraData(Name, group, location, size, background,
                         xRange.X, xRange.Y, yRange.X, yRange.Y, positionIndicator, source, ySource, horizontalFill, verticalFill)));
                 }
             }

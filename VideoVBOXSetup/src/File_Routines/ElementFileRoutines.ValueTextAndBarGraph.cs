@@ -205,9 +205,9 @@ namespace VideoVBOXSetup.File_Routines
 
         /// <summary>
         /// Reads a text readout config line by line. It fills in the font and number formatting
-        /// from the linked *_FONT.CFG file and raises er with the result. No element is created
-        /// unless the font size, font family, integer places and decimal places were all found and
-        /// er has a subscriber.
+        /// from the linked *_FONT.CFG file and raises newElementLoaded with the result. No element
+        /// is created unless the font size, font family, integer places and decimal places were
+        /// all found and newElementLoaded has a subscriber.
         /// </summary>
         internal void LoadValueText(TextReader reader, string RootDir, string Name, Point location, string source, string group, bool autoSelect)
         {
@@ -509,9 +509,9 @@ namespace VideoVBOXSetup.File_Routines
                     }
                 }
                 // If a required font value is missing, nothing is raised and no error is reported.
-                if (size != null && fontFamily != null && integerPlaces != null && decimalPlaces != null && er != null)
+                if (size != null && fontFamily != null && integerPlaces != null && decimalPlaces != null && newElementLoadedHandler != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.TEXT, autoSelect, false, new ValueTextExtraData(Name, group, source, location, backgroundUri, fontFamily, size.Value, bold, italic, monospaced, fillColour, integerPlaces.Value, decimalPlaces.Value, padCharacter, justify, signed, latLongFormat, timeFormat, gpsTimeFormat, gpsDateFormat, LapTimingSetup)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.TEXT, autoSelect, false, new ValueTextExtraData(Name, group, source, location, backgroundUri, fontFamily, size.Value, bold, italic, monospaced, fillColour, integerPlaces.Value, decimalPlaces.Value, padCharacter, justify, signed, latLongFormat, timeFormat, gpsTimeFormat, gpsDateFormat, LapTimingSetup)));
                 }
             }
             finally
@@ -534,9 +534,9 @@ namespace VideoVBOXSetup.File_Routines
 
         /// <summary>
         /// Reads a single bar graph config, including the gauge marker .cfg it links to, and raises
-        /// er with the result. It needs the background, minimum and maximum range, width, height,
-        /// position offset and colour. If any of them is missing, or er has no subscriber, nothing
-        /// is raised.
+        /// newElementLoaded with the result. It needs the background, minimum and maximum range,
+        /// width, height, position offset and colour. If any of them is missing, or
+        /// newElementLoaded has no subscriber, nothing is raised.
         /// </summary>
         internal void LoadSingleBarGraph(TextReader reader, string RootDir, string Name, Point location, string group, string source, bool autoSelect)
         {
@@ -719,9 +719,9 @@ namespace VideoVBOXSetup.File_Routines
                 // and the colour. The background fill stays transparent.
                 if (height != null && width != null) size = new Size(width.Value, height.Value);
                 if (size != null && bLocation != null && fillColour != null) barData = new SingleBarData(size.Value, bLocation.Value, fillColour.Value, Colors.Transparent, fillDirection);
-                if (backgroundUri != null && er != null && barData != null && minRange != null && maxRange != null)
+                if (backgroundUri != null && newElementLoadedHandler != null && barData != null && minRange != null && maxRange != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.BAR, autoSelect, transparent, new SingleBarGraphExtraData(Name, group, location, source, backgroundUri, barData, minRange.Value, maxRange.Value, markerUri, markerLocation, background)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.BAR, autoSelect, transparent, new SingleBarGraphExtraData(Name, group, location, source, backgroundUri, barData, minRange.Value, maxRange.Value, markerUri, markerLocation, background)));
                 }
             }
             finally

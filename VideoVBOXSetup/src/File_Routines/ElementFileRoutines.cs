@@ -19,12 +19,12 @@ namespace VideoVBOXSetup.File_Routines
 
     public partial class ElementFileRoutines
     {
-        private EventHandler<newElementEventArgs> er;
-        private EventHandler es;
+        private EventHandler<newElementEventArgs> newElementLoadedHandler;
+        private EventHandler sceneLoadedHandler;
         private BackgroundWorker backgroundElementSaver;
-        private EventHandler<ElementSavedEventArgs> et;
+        private EventHandler<ElementSavedEventArgs> elementSavedHandler;
         private BackgroundWorker backgroundSceneSaver;
-        private EventHandler<SceneSavedEventArgs> eu;
+        private EventHandler<SceneSavedEventArgs> sceneSavedHandler;
         private bool savingElement;
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace VideoVBOXSetup.File_Routines
                 }
 
                 //All the information should now be read, so pass it onto the layers
-                if (er != null) er(this, new newElementEventArgs(ElementType.AUTOTRACKMAPS, autoSelect, false, new AutoTrackMapExtraData(Name, group, foregroundImageURI, location)));
+                if (newElementLoadedHandler != null) newElementLoadedHandler(this, new newElementEventArgs(ElementType.AUTOTRACKMAPS, autoSelect, false, new AutoTrackMapExtraData(Name, group, foregroundImageURI, location)));
             }
             finally
             {
@@ -413,7 +413,7 @@ namespace VideoVBOXSetup.File_Routines
                     }
                 }
                 //All the information should now be read, so pass it onto the layers
-                if (backgroundImageURi != null && fontFamily != null && fontSize != null && er != null) er(this, new newElementEventArgs(ElementType.DISPRANGE, autoSelect, bTransparent, new DisplayRangeExtraData(Name, group, location, backgroundImageURi, textstring, fontFamily, fontSize.Value, bold, italic, textColour, defaultRange, ranges, source)));
+                if (backgroundImageURi != null && fontFamily != null && fontSize != null && newElementLoadedHandler != null) newElementLoadedHandler(this, new newElementEventArgs(ElementType.DISPRANGE, autoSelect, bTransparent, new DisplayRangeExtraData(Name, group, location, backgroundImageURi, textstring, fontFamily, fontSize.Value, bold, italic, textColour, defaultRange, ranges, source)));
             }
             finally
             {
@@ -570,7 +570,7 @@ namespace VideoVBOXSetup.File_Routines
                     }
                 }
                 //All the information should now be read, so pass it onto the layers
-                if (fillColour != null && size != null && er != null) er(this, new newElementEventArgs(ElementType.SIMPLESHAPES, autoSelect, false, new SimpleShapeExtraData(Name, group, location, fillColour.Value, size.Value, shape, rotation, lineThickness, lineDirection)));
+                if (fillColour != null && size != null && newElementLoadedHandler != null) newElementLoadedHandler(this, new newElementEventArgs(ElementType.SIMPLESHAPES, autoSelect, false, new SimpleShapeExtraData(Name, group, location, fillColour.Value, size.Value, shape, rotation, lineThickness, lineDirection)));
             }
             finally
             {
