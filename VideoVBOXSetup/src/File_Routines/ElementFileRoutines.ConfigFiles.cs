@@ -684,7 +684,7 @@ namespace VideoVBOXSetup.File_Routines
                         {
                             // Each signal is passed with its list index as the signal number,
                             // matching the CAN SIGNAL and CANRAW SLOT numbers in the logger file.
-                            WriteCanSiganl(ref first, canFile, sceneProperties.CAN.Inputs[i], i);
+                            WriteCanSignal(ref first, canFile, sceneProperties.CAN.Inputs[i], i);
                         }
                         canFile.WriteLine("[\\vcican]");
 
@@ -723,7 +723,7 @@ namespace VideoVBOXSetup.File_Routines
                                     {
                                         // The number passed here is the position in the Advanced
                                         // list, not the CAN input index found above.
-                                        WriteCanSiganl(ref first, canFile, (newFullCAN)sceneProperties.LogOptions.Advanced[i].Signal, i);
+                                        WriteCanSignal(ref first, canFile, (newFullCAN)sceneProperties.LogOptions.Advanced[i].Signal, i);
                                         isLoggingEvents = true;
                                     }
                                 }
@@ -738,7 +738,7 @@ namespace VideoVBOXSetup.File_Routines
                                         // skipped.
                                         if (sceneProperties.CAN.MIM01Inputs[index].Log)
                                         {
-                                            WriteCanSiganl(ref first, canFile, (MIM01Channel)sceneProperties.LogOptions.Advanced[i].Signal, i);
+                                            WriteCanSignal(ref first, canFile, (MIM01Channel)sceneProperties.LogOptions.Advanced[i].Signal, i);
                                             isLoggingEvents = true;
                                         }
                                     }
@@ -750,7 +750,7 @@ namespace VideoVBOXSetup.File_Routines
                                         {
                                             if (sceneProperties.CAN.MicroInputs[index].Log)
                                             {
-                                                WriteCanSiganl(ref first, canFile, (MIM01Channel)sceneProperties.LogOptions.Advanced[i].Signal, i);
+                                                WriteCanSignal(ref first, canFile, (MIM01Channel)sceneProperties.LogOptions.Advanced[i].Signal, i);
                                                 isLoggingEvents = true;
                                             }
                                         }

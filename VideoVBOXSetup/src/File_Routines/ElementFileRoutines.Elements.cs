@@ -670,7 +670,7 @@ namespace VideoVBOXSetup.File_Routines
         /// for the first signal of a section and set true once one is written. Lines written after
         /// this (CONTROL=EVENT=...) belong to the signal.
         /// </summary>
-        private void WriteCanSiganl(ref bool first, StreamWriter canFile, object signal, int index)
+        private void WriteCanSignal(ref bool first, StreamWriter canFile, object signal, int index)
         {
             newFullCAN can = signal as newFullCAN;
             MIM01Channel channel = signal as MIM01Channel;
@@ -713,7 +713,7 @@ namespace VideoVBOXSetup.File_Routines
 
         /// <summary>
         /// Writes a CAN input logged raw (only when valid) as SLOT=index with its identifier and
-        /// identifier format, separated from the previous slot by a blank line as in WriteCanSiganl.
+        /// identifier format, separated from the previous slot by a blank line as in WriteCanSignal.
         /// </summary>
         private void WriteRawCanSignal(ref bool first, StreamWriter canFile, newFullCAN signal, int index)
         {
