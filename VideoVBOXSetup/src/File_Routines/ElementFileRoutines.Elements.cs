@@ -86,12 +86,12 @@ namespace VideoVBOXSetup.File_Routines
         /// Writes the gauge: background, range and, with a needle, its image (name_NEEDLE.PNG),
         /// angles, direction, the pivot in the gauge and the pivot in the needle image.
         /// </summary>
-        internal void SaveGauge(SaveElementArguements arguements)
+        internal void SaveGauge(SaveElementArguments arguments)
         {
-            Gauge gauge = (Gauge)arguements.item;
-            string name = ElementName(arguements);
-            string background = SaveElementImages(arguements);
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            Gauge gauge = (Gauge)arguments.item;
+            string name = ElementName(arguments);
+            string background = SaveElementImages(arguments);
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
                 writer.WriteLine("name=" + name);
                 writer.WriteLine("type=gauge");
@@ -100,8 +100,8 @@ namespace VideoVBOXSetup.File_Routines
                 Needle needle = gauge.MainNeedle;
                 if (needle != null)
                 {
-                    RenderImage(needle.BackgroundImage, needle, RenderSize.KeepOriginalSize, Path.Combine(ElementDirectory(arguements), "PNGIMAGES", name + "_NEEDLE.PNG"));
-                    writer.WriteLine("needle=" + RelativeDirectory(arguements) + "/PNGIMAGES/" + name + "_NEEDLE.PNG");
+                    RenderImage(needle.BackgroundImage, needle, RenderSize.KeepOriginalSize, Path.Combine(ElementDirectory(arguments), "PNGIMAGES", name + "_NEEDLE.PNG"));
+                    writer.WriteLine("needle=" + RelativeDirectory(arguments) + "/PNGIMAGES/" + name + "_NEEDLE.PNG");
                     writer.WriteLine(string.Format("angle={0},{1}", needle.MinimumAngle, needle.MaximumAngle));
                     writer.WriteLine("rotationdirection=" + needle.RotationDirection);
                     writer.WriteLine(string.Format("rotationpoint={0:R},{1:R}", DataLinkedElement.GetLeft(needle) + needle.RotationPoint.X, DataLinkedElement.GetTop(needle) + needle.RotationPoint.Y));
@@ -150,15 +150,15 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// Writes the static image: its background and transparency.
         /// </summary>
-        internal void SaveStaticImage(SaveElementArguements arguements)
+        internal void SaveStaticImage(SaveElementArguments arguments)
         {
-            string background = SaveElementImages(arguements);
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            string background = SaveElementImages(arguments);
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
-                writer.WriteLine("name=" + ElementName(arguements));
+                writer.WriteLine("name=" + ElementName(arguments));
                 writer.WriteLine("type=staticimage");
                 writer.WriteLine("background=" + background);
-                writer.WriteLine("#transparent=" + arguements.item.Properties.IsTransparent);
+                writer.WriteLine("#transparent=" + arguments.item.Properties.IsTransparent);
             }
         }
 
@@ -216,13 +216,13 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// Writes the static label: background, text, font, style, size, colour and transparency.
         /// </summary>
-        internal void SaveStaticLabel(SaveElementArguements arguements)
+        internal void SaveStaticLabel(SaveElementArguments arguments)
         {
-            StaticLabel label = (StaticLabel)arguements.item;
-            string background = SaveElementImages(arguements);
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            StaticLabel label = (StaticLabel)arguments.item;
+            string background = SaveElementImages(arguments);
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
-                writer.WriteLine("name=" + ElementName(arguements));
+                writer.WriteLine("name=" + ElementName(arguments));
                 writer.WriteLine("type=staticlabel");
                 writer.WriteLine("background=" + background);
                 writer.WriteLine("text=" + label.DisplayString);
@@ -308,16 +308,16 @@ namespace VideoVBOXSetup.File_Routines
         /// Writes the track map: its track image, position indicator (name_POSITION.PNG or
         /// "none"), size, colours, outline, base point, track size and every track point in metres.
         /// </summary>
-        internal void SaveTrackMap(SaveElementArguements arguements)
+        internal void SaveTrackMap(SaveElementArguments arguments)
         {
-            TrackMap map = (TrackMap)arguements.item;
-            string background = SaveElementImages(arguements);
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            TrackMap map = (TrackMap)arguments.item;
+            string background = SaveElementImages(arguments);
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
-                writer.WriteLine("name=" + ElementName(arguements));
+                writer.WriteLine("name=" + ElementName(arguments));
                 writer.WriteLine("type=trackmap");
                 writer.WriteLine("background=" + background);
-                writer.WriteLine("foreground=" + SavePositionImage(arguements, map.PositionIndicator));
+                writer.WriteLine("foreground=" + SavePositionImage(arguments, map.PositionIndicator));
                 writer.WriteLine(string.Format("size={0:R},{1:R}", map.Properties.Size.Width, map.Properties.Size.Height));
                 writer.WriteLine("colour=" + ColourText(map.Colour));
                 writer.WriteLine("outlinecolour=" + ColourText(map.OutlineColour));
@@ -429,27 +429,27 @@ namespace VideoVBOXSetup.File_Routines
         /// Writes one file per enabled axis: name_LATACC.CFG for the horizontal bar and
         /// name_LONGACC.CFG for the vertical bar, sharing one background.
         /// </summary>
-        internal void SaveDoubleBarGraph(SaveElementArguements arguements)
+        internal void SaveDoubleBarGraph(SaveElementArguments arguments)
         {
-            DoubleBarGraph graph = (DoubleBarGraph)arguements.item;
-            string background = SaveElementImages(arguements);
-            SaveBarAxis(arguements, graph, graph.HorizontalBar, "_LATACC", background);
-            SaveBarAxis(arguements, graph, graph.VerticalBar, "_LONGACC", background);
+            DoubleBarGraph graph = (DoubleBarGraph)arguments.item;
+            string background = SaveElementImages(arguments);
+            SaveBarAxis(arguments, graph, graph.HorizontalBar, "_LATACC", background);
+            SaveBarAxis(arguments, graph, graph.VerticalBar, "_LONGACC", background);
         }
 
         /// <summary>
         /// Writes one axis file (range, both bars, the vertical fill direction, transparency and
         /// source); a disabled axis writes nothing.
         /// </summary>
-        private static void SaveBarAxis(SaveElementArguements arguements, DoubleBarGraph graph, DoubleBar axis, string suffix, string background)
+        private static void SaveBarAxis(SaveElementArguments arguments, DoubleBarGraph graph, DoubleBar axis, string suffix, string background)
         {
             if (!axis.IsElementEnabled)
             {
                 return;
             }
-            using (TextWriter writer = CreateElementFile(arguements, ElementName(arguements) + suffix + ".CFG"))
+            using (TextWriter writer = CreateElementFile(arguments, ElementName(arguments) + suffix + ".CFG"))
             {
-                writer.WriteLine("name=" + ElementName(arguements) + suffix);
+                writer.WriteLine("name=" + ElementName(arguments) + suffix);
                 writer.WriteLine("type=dblbar");
                 writer.WriteLine("background=" + background);
                 writer.WriteLine("range_min=" + axis.Minimum.ToString("R"));
@@ -534,19 +534,19 @@ namespace VideoVBOXSetup.File_Routines
         /// Writes the G-plot: background, position indicator, size, axis ranges, fill directions
         /// and the X (#source) and Y (#ysource) sources.
         /// </summary>
-        internal void SaveGPlot(SaveElementArguements arguements)
+        internal void SaveGPlot(SaveElementArguments arguments)
         {
-            GPlot plot = (GPlot)arguements.item;
+            GPlot plot = (GPlot)arguments.item;
             ValueText ySource = new ValueText(false, false);
             ySource.ElementParameterType = plot.YElementParameterType;
             ySource.SelectedSource = plot.SelectedYSource;
-            string background = SaveElementImages(arguements);
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            string background = SaveElementImages(arguments);
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
-                writer.WriteLine("name=" + ElementName(arguements));
+                writer.WriteLine("name=" + ElementName(arguments));
                 writer.WriteLine("type=gplot");
                 writer.WriteLine("background=" + background);
-                writer.WriteLine("foreground=" + SavePositionImage(arguements, plot.PositionIndicator));
+                writer.WriteLine("foreground=" + SavePositionImage(arguments, plot.PositionIndicator));
                 writer.WriteLine(string.Format("size={0:R},{1:R}", plot.Properties.Size.Width, plot.Properties.Size.Height));
                 writer.WriteLine(string.Format("xrange={0:R},{1:R}", plot.XMinimum, plot.XMaximum));
                 writer.WriteLine(string.Format("yrange={0:R},{1:R}", plot.YMinimum, plot.YMaximum));
@@ -568,12 +568,12 @@ namespace VideoVBOXSetup.File_Routines
         /// first word, so the source's spaces are written as '|', which LoadExtraData reads back)
         /// and the name of name_FONT.CFG, which holds the number format, font and display formats.
         /// </summary>
-        internal void SaveValueText(SaveElementArguements arguements)
+        internal void SaveValueText(SaveElementArguments arguments)
         {
-            ValueText text = (ValueText)arguements.item;
-            string name = ElementName(arguements);
-            string background = SaveElementImages(arguements);
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            ValueText text = (ValueText)arguments.item;
+            string name = ElementName(arguments);
+            string background = SaveElementImages(arguments);
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
                 writer.WriteLine("name=" + name);
                 writer.WriteLine("type=text");
@@ -585,7 +585,7 @@ namespace VideoVBOXSetup.File_Routines
                 writer.WriteLine("justify=" + (text.Align == PadSides.Left ? "LEFT" : "RIGHT"));
                 writer.WriteLine("fontconfig=" + name + "_FONT.CFG");
             }
-            using (TextWriter writer = CreateElementFile(arguements, name + "_FONT.CFG"))
+            using (TextWriter writer = CreateElementFile(arguments, name + "_FONT.CFG"))
             {
                 writer.WriteLine("signed=" + text.IsAlwaysSigned);
                 writer.WriteLine("integerplaces=" + text.IntegerPlaces);
@@ -608,12 +608,12 @@ namespace VideoVBOXSetup.File_Routines
         /// Writes the single bar graph as LoadSingleBarGraph reads it, with its marker in
         /// name_MARKER.CFG (see SaveMarker).
         /// </summary>
-        internal void SaveSingleBarGraph(SaveElementArguements arguements)
+        internal void SaveSingleBarGraph(SaveElementArguments arguments)
         {
-            SingleBarGraph graph = (SingleBarGraph)arguements.item;
-            string name = ElementName(arguements);
-            string background = SaveElementImages(arguements);
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            SingleBarGraph graph = (SingleBarGraph)arguments.item;
+            string name = ElementName(arguments);
+            string background = SaveElementImages(arguments);
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
                 writer.WriteLine("name=" + name);
                 writer.WriteLine("type=bar");
@@ -627,8 +627,8 @@ namespace VideoVBOXSetup.File_Routines
                 writer.WriteLine("bartype=" + new[] { "LEFT_RIGHT", "RIGHT_LEFT", "UP_DOWN", "DOWN_UP" }[(int)graph.Bar.FillDirection]);
                 if (graph.PositionMarker != null)
                 {
-                    SaveMarker(graph, new FileInfo(Path.Combine(ElementDirectory(arguements), name + "_MARKER.CFG")));
-                    writer.WriteLine("gaugemarker=" + RelativeDirectory(arguements) + "/" + name + "_MARKER.CFG");
+                    SaveMarker(graph, new FileInfo(Path.Combine(ElementDirectory(arguments), name + "_MARKER.CFG")));
+                    writer.WriteLine("gaugemarker=" + RelativeDirectory(arguments) + "/" + name + "_MARKER.CFG");
                 }
                 writer.WriteLine("drawbar=" + graph.Bar.IsElementEnabled);
                 writer.WriteLine("transparent=" + graph.Properties.IsTransparent);
@@ -639,16 +639,16 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// Writes the simple shape as LoadSimpleShape reads it.
         /// </summary>
-        internal void SaveSimpleShape(SaveElementArguements arguements)
+        internal void SaveSimpleShape(SaveElementArguments arguments)
         {
-            SimpleShape shape = (SimpleShape)arguements.item;
-            if (arguements.saveThumbnail)
+            SimpleShape shape = (SimpleShape)arguments.item;
+            if (arguments.saveThumbnail)
             {
-                RenderImage(shape.Container, shape, RenderSize.CreateThumbNail, Path.Combine(ElementDirectory(arguements), ElementName(arguements) + "_THUMBNAIL.PNG"));
+                RenderImage(shape.Container, shape, RenderSize.CreateThumbNail, Path.Combine(ElementDirectory(arguments), ElementName(arguments) + "_THUMBNAIL.PNG"));
             }
-            using (TextWriter writer = CreateElementFile(arguements, arguements.file.Name))
+            using (TextWriter writer = CreateElementFile(arguments, arguments.file.Name))
             {
-                writer.WriteLine("name=" + ElementName(arguements));
+                writer.WriteLine("name=" + ElementName(arguments));
                 writer.WriteLine("type=simpleshape");
                 writer.WriteLine("#colour=" + ColourText(shape.Colour));
                 writer.WriteLine("#shape=" + shape.Shape);
@@ -735,50 +735,50 @@ namespace VideoVBOXSetup.File_Routines
 
         #region Helpers
 
-        private static string ElementName(SaveElementArguements arguements)
+        private static string ElementName(SaveElementArguments arguments)
         {
-            return Path.GetFileNameWithoutExtension(arguements.file.Name);
+            return Path.GetFileNameWithoutExtension(arguments.file.Name);
         }
 
         /// <summary>
         /// The folder of the element's files: TYPE\name beside the given .CFG path.
         /// </summary>
-        private static string ElementDirectory(SaveElementArguements arguements)
+        private static string ElementDirectory(SaveElementArguments arguments)
         {
-            return Path.Combine(arguements.file.DirectoryName, ElementName(arguements));
+            return Path.Combine(arguments.file.DirectoryName, ElementName(arguments));
         }
 
         /// <summary>
         /// The element's folder relative to the root, for example "GAUGES/SPEEDO".
         /// </summary>
-        private static string RelativeDirectory(SaveElementArguements arguements)
+        private static string RelativeDirectory(SaveElementArguments arguments)
         {
-            return arguements.file.Directory.Name + "/" + ElementName(arguements);
+            return arguments.file.Directory.Name + "/" + ElementName(arguments);
         }
 
         /// <summary>
         /// Creates (or overwrites) a file in the element's folder.
         /// </summary>
-        private static TextWriter CreateElementFile(SaveElementArguements arguements, string fileName)
+        private static TextWriter CreateElementFile(SaveElementArguments arguments, string fileName)
         {
-            Directory.CreateDirectory(ElementDirectory(arguements));
-            return new StreamWriter(File.Open(Path.Combine(ElementDirectory(arguements), fileName), FileMode.Create));
+            Directory.CreateDirectory(ElementDirectory(arguments));
+            return new StreamWriter(File.Open(Path.Combine(ElementDirectory(arguments), fileName), FileMode.Create));
         }
 
         /// <summary>
         /// Renders the element's background image into PNGIMAGES\name.PNG and, when asked, the whole
         /// element into name_THUMBNAIL.PNG; returns the background's path relative to the root.
         /// </summary>
-        private static string SaveElementImages(SaveElementArguements arguements)
+        private static string SaveElementImages(SaveElementArguments arguments)
         {
-            DataLinkedElement item = arguements.item;
-            string name = ElementName(arguements);
-            RenderImage(item.BackgroundImage, item, RenderSize.KeepOriginalSize, Path.Combine(ElementDirectory(arguements), "PNGIMAGES", name + ".PNG"));
-            if (arguements.saveThumbnail)
+            DataLinkedElement item = arguments.item;
+            string name = ElementName(arguments);
+            RenderImage(item.BackgroundImage, item, RenderSize.KeepOriginalSize, Path.Combine(ElementDirectory(arguments), "PNGIMAGES", name + ".PNG"));
+            if (arguments.saveThumbnail)
             {
-                RenderImage(item.Container, item, RenderSize.CreateThumbNail, Path.Combine(ElementDirectory(arguements), name + "_THUMBNAIL.PNG"));
+                RenderImage(item.Container, item, RenderSize.CreateThumbNail, Path.Combine(ElementDirectory(arguments), name + "_THUMBNAIL.PNG"));
             }
-            return RelativeDirectory(arguements) + "/PNGIMAGES/" + name + ".PNG";
+            return RelativeDirectory(arguments) + "/PNGIMAGES/" + name + ".PNG";
         }
 
         /// <summary>
@@ -795,15 +795,15 @@ namespace VideoVBOXSetup.File_Routines
         /// Writes a position indicator image as PNGIMAGES\name_POSITION.PNG and returns its path
         /// relative to the root, or "none" without one.
         /// </summary>
-        private static string SavePositionImage(SaveElementArguements arguements, Uri indicator)
+        private static string SavePositionImage(SaveElementArguments arguments, Uri indicator)
         {
             if (indicator == null)
             {
                 return "none";
             }
-            string fileName = ElementName(arguements) + "_POSITION.PNG";
-            SaveImageAsPng(indicator, Path.Combine(ElementDirectory(arguements), "PNGIMAGES", fileName));
-            return RelativeDirectory(arguements) + "/PNGIMAGES/" + fileName;
+            string fileName = ElementName(arguments) + "_POSITION.PNG";
+            SaveImageAsPng(indicator, Path.Combine(ElementDirectory(arguments), "PNGIMAGES", fileName));
+            return RelativeDirectory(arguments) + "/PNGIMAGES/" + fileName;
         }
 
         /// <summary>

@@ -125,17 +125,17 @@ namespace VideoVBOXSetup.File_Routines
         internal void SaveAutoTrackMap(object sender, DoWorkEventArgs e)
         {
             //Do the save
-            SaveAutoTrackMap((SaveElementArguements)e.Argument);
+            SaveAutoTrackMap((SaveElementArguments)e.Argument);
             // The result carries the item, export name and file time through to the worker's
             // completed handler.
-            e.Result = new ElementSavedResults(((SaveElementArguements)e.Argument).item, ((SaveElementArguements)e.Argument).exportFileName, ((SaveElementArguements)e.Argument).fileTime);
+            e.Result = new ElementSavedResults(((SaveElementArguments)e.Argument).item, ((SaveElementArguments)e.Argument).exportFileName, ((SaveElementArguments)e.Argument).fileTime);
         }
 
         /// <summary>
         /// Saves the automatic track map.
         /// </summary>
-        /// <param name="arguements">The save arguements.</param>
-        internal void SaveAutoTrackMap(SaveElementArguements arguements)
+        /// <param name="arguments">The save arguments.</param>
+        internal void SaveAutoTrackMap(SaveElementArguments arguments)
         {
             System.Globalization.CultureInfo ci = System.Threading.Thread.CurrentThread.CurrentCulture;
             try
@@ -145,14 +145,14 @@ namespace VideoVBOXSetup.File_Routines
                 System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
                 SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
                 currentSceneProperties.ProgressText = (string)Application.Current.Resources["SavingAutoTrackMap"];
-                AutoTrackMap autoTrackMap = (AutoTrackMap)arguements.item;
+                AutoTrackMap autoTrackMap = (AutoTrackMap)arguments.item;
 
                 //Create dir structure 
                 string imageName = string.Empty;
                 // PNGIMAGES is created as a sibling of the AUTOTRACKMAPS folder. This matches the
                 // "foreground=PNGIMAGES/..." path that is written below and resolved by the
                 // loader. The file path must contain "\AUTOTRACKMAPS".
-                string outputDir = arguements.file.FullName.Remove(arguements.file.FullName.IndexOf("\\AUTOTRACKMAPS")) + "\\PNGIMAGES";
+                string outputDir = arguments.file.FullName.Remove(arguments.file.FullName.IndexOf("\\AUTOTRACKMAPS")) + "\\PNGIMAGES";
                 if (!Directory.Exists(outputDir))
                 {
                     Directory.CreateDirectory(outputDir);
@@ -213,7 +213,7 @@ namespace VideoVBOXSetup.File_Routines
 
                 }//If position indicator not null
 
-                FileInfo fileName = new FileInfo(arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension)) + ".PNG");
+                FileInfo fileName = new FileInfo(arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension)) + ".PNG");
                 outputDir += "\\" + fileName.Name;
                 RenderBackgroundImageDelegate RenderBackgroundImage = new RenderBackgroundImageDelegate(SharedSaveRoutines.RenderBackgroundImageOnUI);
 
@@ -229,21 +229,21 @@ namespace VideoVBOXSetup.File_Routines
 
 
                 //Now render out a thumb nail
-                outputDir = arguements.file.FullName.Remove(arguements.file.FullName.IndexOf(arguements.file.Name));
+                outputDir = arguments.file.FullName.Remove(arguments.file.FullName.IndexOf(arguments.file.Name));
                 // The cfg and thumbnail go into a folder named after the file without its
                 // extension. For example, "...\AUTOTRACKMAPS\MAP1.CFG" goes into
                 // "...\AUTOTRACKMAPS\MAP1\".
-                outputDir += arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension));
+                outputDir += arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension));
                 if (!Directory.Exists(outputDir))
                 {
                     Directory.CreateDirectory(outputDir);
                 }
-                string renderFile = outputDir + @"\" + arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension)) + @"_THUMBNAIL.PNG";
-                if (arguements.saveThumbnail) autoTrackMap.Container.Dispatcher.Invoke(DispatcherPriority.Normal, RenderBackgroundImage, autoTrackMap.Container, renderWidth, renderHeight, RenderSize.CreateThumbNail, renderFile);
+                string renderFile = outputDir + @"\" + arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension)) + @"_THUMBNAIL.PNG";
+                if (arguments.saveThumbnail) autoTrackMap.Container.Dispatcher.Invoke(DispatcherPriority.Normal, RenderBackgroundImage, autoTrackMap.Container, renderWidth, renderHeight, RenderSize.CreateThumbNail, renderFile);
 
-                string lcName = arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension));
+                string lcName = arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension));
                 // FileMode.Create overwrites any earlier cfg of the same name.
-                using (TextWriter writer = new StreamWriter(File.Open(outputDir + @"\" + arguements.file.Name, FileMode.Create)))
+                using (TextWriter writer = new StreamWriter(File.Open(outputDir + @"\" + arguments.file.Name, FileMode.Create)))
                 {
                     writer.WriteLine("name=" + lcName);
                     writer.WriteLine("type=autotrackmap");
@@ -585,13 +585,13 @@ namespace VideoVBOXSetup.File_Routines
         /// <param name="e">The <see cref="System.ComponentModel.DoWorkEventArgs"/> instance containing the event data.</param>
         internal void SaveDisplayRange(object sender, DoWorkEventArgs e)
         {
-            SaveDisplayRange((SaveElementArguements)e.Argument);
+            SaveDisplayRange((SaveElementArguments)e.Argument);
             // The result carries the item, export name and file time through to the worker's
             // completed handler.
-            e.Result = new ElementSavedResults(((SaveElementArguements)e.Argument).item, ((SaveElementArguements)e.Argument).exportFileName, ((SaveElementArguements)e.Argument).fileTime);
+            e.Result = new ElementSavedResults(((SaveElementArguments)e.Argument).item, ((SaveElementArguments)e.Argument).exportFileName, ((SaveElementArguments)e.Argument).fileTime);
         }
 
-        internal void SaveDisplayRange(SaveElementArguements arguements)
+        internal void SaveDisplayRange(SaveElementArguments arguments)
         {
             CultureInfo ci = System.Threading.Thread.CurrentThread.CurrentCulture;
             try
@@ -599,10 +599,10 @@ namespace VideoVBOXSetup.File_Routines
                 System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
                 SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
                 currentSceneProperties.ProgressText = (string)Application.Current.Resources["SavingDisplayRange"];
-                Data_Linked_Elements.DisplayRange displayRange = (Data_Linked_Elements.DisplayRange)arguements.item;
+                Data_Linked_Elements.DisplayRange displayRange = (Data_Linked_Elements.DisplayRange)arguments.item;
 
                 //Drop a folder
-                string dRangeDirPath = arguements.file.FullName.Remove(arguements.file.FullName.IndexOf(arguements.file.Extension));
+                string dRangeDirPath = arguments.file.FullName.Remove(arguments.file.FullName.IndexOf(arguments.file.Extension));
                 if (!Directory.Exists(dRangeDirPath))
                 {
                     Directory.CreateDirectory(dRangeDirPath);
@@ -616,7 +616,7 @@ namespace VideoVBOXSetup.File_Routines
                 }
                 #region Background image
 
-                FileInfo backgroundImageName = new FileInfo(arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension)) + ".PNG");
+                FileInfo backgroundImageName = new FileInfo(arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension)) + ".PNG");
                 RenderBackgroundImageDelegate RenderBackgroundImage = new RenderBackgroundImageDelegate(SharedSaveRoutines.RenderBackgroundImageOnUI);
                 // The range canvas is hidden so the background PNG holds only the static
                 // background. It is shown again straight after.
@@ -646,8 +646,8 @@ namespace VideoVBOXSetup.File_Routines
                 displayRange.Dispatcher.Invoke(setTestValue, new object[] { double.NaN });
 
                 //Create a thumb nail render
-                string renderThumbNail = dRangeDirPath + @"\" + arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension)) + @"_THUMBNAIL.PNG";
-                if (arguements.saveThumbnail)
+                string renderThumbNail = dRangeDirPath + @"\" + arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension)) + @"_THUMBNAIL.PNG";
+                if (arguments.saveThumbnail)
                 {
                     displayRange.Container.Dispatcher.Invoke(DispatcherPriority.Normal,
                         RenderBackgroundImage, displayRange.Container, (int)displayRange.Container.ActualWidth, (int)displayRange.Container.ActualHeight, RenderSize.CreateThumbNail, renderThumbNail);
@@ -656,15 +656,15 @@ namespace VideoVBOXSetup.File_Routines
                 #endregion
 
                 //We're lucky in that the objects are mostly created on the UI thread so we should be able to access them
-                string lcName = arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension));
-                using (TextWriter writer = new StreamWriter(File.Open(dRangeDirPath + @"\" + arguements.file.Name, FileMode.Create)))
+                string lcName = arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension));
+                using (TextWriter writer = new StreamWriter(File.Open(dRangeDirPath + @"\" + arguments.file.Name, FileMode.Create)))
                 {
                     // This gives the path from the DISPRANGE folder onwards, without the extension
                     // and with '/'. For example, "C:\S\DISPRANGE\SPEED.CFG" gives
                     // "DISPRANGE/SPEED", which prefixes every PATH and the background written
                     // below.
-                    string lcDir = arguements.file.FullName.Remove(0, arguements.file.FullName.IndexOf("DISPRANGE", StringComparison.OrdinalIgnoreCase));
-                    lcDir = lcDir.Remove(lcDir.IndexOf(arguements.file.Extension)).Replace(@"\", @"/");
+                    string lcDir = arguments.file.FullName.Remove(0, arguments.file.FullName.IndexOf("DISPRANGE", StringComparison.OrdinalIgnoreCase));
+                    lcDir = lcDir.Remove(lcDir.IndexOf(arguments.file.Extension)).Replace(@"\", @"/");
                     writer.WriteLine("name=" + lcName);
                     writer.WriteLine("type=disprange");
 
@@ -674,7 +674,7 @@ namespace VideoVBOXSetup.File_Routines
                     // The default image is named <name>0.PNG, and the ranges are named
                     // <name>_1.PNG, <name>_2.PNG and so on. The file names must match the PATH
                     // entries written for them.
-                    renderThumbNail = arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension)) + Counter.ToString() + ".PNG";
+                    renderThumbNail = arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension)) + Counter.ToString() + ".PNG";
 
                     switch (displayRange.DefaultRange[0].DispRangeType)
                     {
@@ -712,7 +712,7 @@ namespace VideoVBOXSetup.File_Routines
                     foreach (DispRange dRange in displayRange.Ranges)
                     {
                         //have to render the icons on the UI thread
-                        renderThumbNail = arguements.file.Name.Remove(arguements.file.Name.IndexOf(arguements.file.Extension)) + '_' + Counter.ToString() + ".PNG";
+                        renderThumbNail = arguments.file.Name.Remove(arguments.file.Name.IndexOf(arguments.file.Extension)) + '_' + Counter.ToString() + ".PNG";
 
                         #region Save Icons
 

@@ -33,7 +33,7 @@ namespace VideoVBOXSetup.File_Routines
     /// the element's files go into TYPE\name\), whether a thumbnail is rendered and the thumbnail
     /// list it then joins, and the export name and time handed on to ElementSaved.
     /// </summary>
-    internal class SaveElementArguements
+    internal class SaveElementArguments
     {
         internal readonly DataLinkedElement item;
         internal readonly FileInfo file;
@@ -42,7 +42,7 @@ namespace VideoVBOXSetup.File_Routines
         internal readonly string exportFileName;
         internal readonly long fileTime;
 
-        internal SaveElementArguements(DataLinkedElement item, FileInfo file, bool saveThumbnail, ObservableCollection<Uri> list, string exportFileName, long fileTime)
+        internal SaveElementArguments(DataLinkedElement item, FileInfo file, bool saveThumbnail, ObservableCollection<Uri> list, string exportFileName, long fileTime)
         {
             this.item = item;
             this.file = file;

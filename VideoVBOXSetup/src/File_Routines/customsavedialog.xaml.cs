@@ -930,7 +930,7 @@ namespace VideoVBOXSetup.File_Routines
         }
     }
 
-    #region event arguements
+    #region event arguments
     /// <summary>
     /// Ties a saved element to the export file name and time it was saved with.
     /// </summary>
