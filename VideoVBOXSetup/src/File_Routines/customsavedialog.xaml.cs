@@ -170,7 +170,7 @@ namespace VideoVBOXSetup.File_Routines
         }
     }
 
-    #region Arguement Classes
+    #region Argument Classes
     /// <summary>
     /// An immutable snapshot of a value-text element's display settings. Every field is fixed when
     /// the object is constructed.
@@ -964,7 +964,7 @@ namespace VideoVBOXSetup.File_Routines
     /// class to encompass the parameters needed to save a gauge to the video rendering format- it allows the options not to
     /// be saved with the gauge
     /// </summary>
-    class SaveGaugeArguements
+    class SaveGaugeArguments
     {
         /// <summary>
         /// the gauge element to render
@@ -1001,7 +1001,7 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// All arguments are stored as given, without copying.
         /// </summary>
-        public SaveGaugeArguements(Data_Linked_Elements.DataLinkedElement item, FileInfo file, bool saveRotatedNeedle, bool saveThumbNailImage, 
+        public SaveGaugeArguments(Data_Linked_Elements.DataLinkedElement item, FileInfo file, bool saveRotatedNeedle, bool saveThumbNailImage, 
                         System.Collections.ObjectModel.ObservableCollection<System.Uri> List, string exportfileName, long fileTime)
         {
             this.item = item;
@@ -1038,7 +1038,7 @@ namespace VideoVBOXSetup.File_Routines
     /// class to encompass the parameters needed to save a needle to the video rendering format- it allows the options not tO
     /// be saved with the gauge
     /// </summary>
-    class SaveNeedleArguements
+    class SaveNeedleArguments
     {
         /// <summary>
         ///  the needle to save
@@ -1073,7 +1073,7 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// The needle, the file and the angle limits are stored as given, without any range check.
         /// </summary>
-        public SaveNeedleArguements(Data_Linked_Elements.Needle needle, FileInfo file, int minAngle, int maxAngle, 
+        public SaveNeedleArguments(Data_Linked_Elements.Needle needle, FileInfo file, int minAngle, int maxAngle, 
                                     bool saveRotatedNeedle, bool saveThumbnailImage)
         {
             this.needle = needle;
@@ -1089,7 +1089,7 @@ namespace VideoVBOXSetup.File_Routines
     /// class to encompass the parameters needed to save a scene- it allows the options not
     /// to be saved with the scene
     /// </summary>
-    class SaveSceneArguements
+    class SaveSceneArguments
     {
         /// <summary>
         /// the scene to save
@@ -1125,7 +1125,7 @@ namespace VideoVBOXSetup.File_Routines
         /// </summary>
         internal readonly string groupToSave;
 
-        public SaveSceneArguements(SceneDesigner scene, string rootDir, string fileName, System.Windows.Controls.Slider zoomSlider, 
+        public SaveSceneArguments(SceneDesigner scene, string rootDir, string fileName, System.Windows.Controls.Slider zoomSlider, 
                                    bool thumbnailImageRequired, string exportFileName, string groupToSave = null)
         {
             this.scene = scene;
