@@ -22,7 +22,7 @@ namespace VideoVBOXSetup.File_Routines
         /// Collapsed when the dialog is opened without a thumbnail list, which hides both the New
         /// Theme button and the thumbnail viewer.
         /// </summary>
-        public Visibility ExtraItemsVisibile
+        public Visibility ExtraItemsVisibility
         {
             get; private set;
         }
@@ -35,7 +35,7 @@ namespace VideoVBOXSetup.File_Routines
             // Set before InitializeComponent. The property raises no change notification, so the
             // Visibility bindings on the button and list only ever see the value it holds when
             // they are first read.
-            ExtraItemsVisibile = list == null ? Visibility.Collapsed : Visibility.Visible;
+            ExtraItemsVisibility = list == null ? Visibility.Collapsed : Visibility.Visible;
             this.InitializeComponent();
             ImageSource image = VideoVBOXSetup.Window1.SetIconImage();
             if (image != null)
@@ -44,7 +44,7 @@ namespace VideoVBOXSetup.File_Routines
             }
             // With the button and thumbnail list collapsed, only the name row is left, so the
             // window shrinks to fit it.
-            if (ExtraItemsVisibile == Visibility.Collapsed)
+            if (ExtraItemsVisibility == Visibility.Collapsed)
             {
                 this.MinHeight = 125;
                 this.Height = 125;
