@@ -160,20 +160,20 @@ namespace VideoVBOXSetup.File_Routines
                         switch (sceneProperties.LapTiming.BeepAtSpeed.SpeedUnits)
                         {
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.fps:
-                                beepAtSpeed = beepAtSpeed / 0.91134441528142318051575931232092;
-                                hysteresis = hysteresis / 0.91134441528142318051575931232092;
+                                beepAtSpeed = beepAtSpeed / Constants.Velocity.KMH_FtS;
+                                hysteresis = hysteresis / Constants.Velocity.KMH_FtS;
                                 break;
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.knots:
-                                beepAtSpeed = beepAtSpeed / 0.53995680345572354211663066954644;
-                                hysteresis = hysteresis / 0.53995680345572354211663066954644;
+                                beepAtSpeed = beepAtSpeed / Constants.Velocity.KMH_KNOTS;
+                                hysteresis = hysteresis / Constants.Velocity.KMH_KNOTS;
                                 break;
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.mph:
-                                beepAtSpeed = beepAtSpeed / 0.62137119223733397169740231827098;
-                                hysteresis = hysteresis / 0.62137119223733397169740231827098;
+                                beepAtSpeed = beepAtSpeed / Constants.Velocity.KMH_MPH;
+                                hysteresis = hysteresis / Constants.Velocity.KMH_MPH;
                                 break;
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.mps:
-                                beepAtSpeed = beepAtSpeed / 0.27777777777777777777777777777778;
-                                hysteresis = hysteresis / 0.27777777777777777777777777777778;
+                                beepAtSpeed = beepAtSpeed / Constants.Velocity.KMH_MS;
+                                hysteresis = hysteresis / Constants.Velocity.KMH_MS;
                                 break;
                         }
 
@@ -239,16 +239,16 @@ namespace VideoVBOXSetup.File_Routines
                         switch (sceneProperties.PerformanceTests.Tests[i].SISpeedUnits)
                         {
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.mph:
-                                startSpeedK = startSpeedK / 0.62137119223733397169740231827098;
+                                startSpeedK = startSpeedK / Constants.Velocity.KMH_MPH;
                                 break;
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.knots:
-                                startSpeedK = startSpeedK / 0.53995680345572354211663066954644;
+                                startSpeedK = startSpeedK / Constants.Velocity.KMH_KNOTS;
                                 break;
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.mps:
-                                startSpeedK = startSpeedK / 0.27777777777777777777777777777778;
+                                startSpeedK = startSpeedK / Constants.Velocity.KMH_MS;
                                 break;
                             case VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.fps:
-                                startSpeedK = startSpeedK / 0.91134441528142318051575931232092;
+                                startSpeedK = startSpeedK / Constants.Velocity.KMH_FtS;
                                 break;
                         }
 
@@ -272,13 +272,13 @@ namespace VideoVBOXSetup.File_Routines
                                 if (MathsFunctions.Compare(endSpeed, double.MaxValue) != ValueIs.Equal)
                                 {
                                     if (sceneProperties.PerformanceTests.Tests[i].SISpeedUnits == VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.mph)
-                                        endSpeed = endSpeed / 0.62137119223733397169740231827098;
+                                        endSpeed = endSpeed / Constants.Velocity.KMH_MPH;
                                     else if (sceneProperties.PerformanceTests.Tests[i].SISpeedUnits == VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.knots)
-                                        endSpeed = endSpeed / 0.53995680345572354211663066954644;
+                                        endSpeed = endSpeed / Constants.Velocity.KMH_KNOTS;
                                     else if (sceneProperties.PerformanceTests.Tests[i].SISpeedUnits == VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.mps)
-                                        endSpeed = endSpeed / 0.27777777777777777777777777777778;
+                                        endSpeed = endSpeed / Constants.Velocity.KMH_MS;
                                     else if (sceneProperties.PerformanceTests.Tests[i].SISpeedUnits == VideoVBOXSetup.Data_Linked_Elements.SpeedUnits.fps)
-                                        endSpeed = endSpeed / 0.91134441528142318051575931232092;
+                                        endSpeed = endSpeed / Constants.Velocity.KMH_FtS;
                                 }
 
                                 // The test type comes from the speeds: ACCELDECEL when a mid speed
