@@ -900,8 +900,8 @@ namespace VideoVBOXSetup.File_Routines
                         gpsFile.WriteLine("[system info]");
                         // Daylight saving adds one hour. For example, a zone with BaseUtcOffset
                         // +1h and DST on is written as 7200 seconds.
-                        double isDayLightThing = (sceneProperties.SystemSettings.IsDaylightSavingTime) ? 3600 : 0;
-                        gpsFile.WriteLine(string.Format("localtimeoffset={0}", ((double)sceneProperties.SystemSettings.TimeZone.BaseUtcOffset.TotalSeconds + isDayLightThing)));
+                        double daylightSavingSeconds = (sceneProperties.SystemSettings.IsDaylightSavingTime) ? 3600 : 0;
+                        gpsFile.WriteLine(string.Format("localtimeoffset={0}", (sceneProperties.SystemSettings.TimeZone.BaseUtcOffset.TotalSeconds + daylightSavingSeconds)));
                         gpsFile.WriteLine(string.Format("#timezone={0}", sceneProperties.SystemSettings.TimeZone.Id));
                         gpsFile.WriteLine(string.Format("#isDaylightSaving={0}", sceneProperties.SystemSettings.IsDaylightSavingTime));
                         gpsFile.WriteLine(string.Format("smthlvlvelocity={0}", sceneProperties.Smoothing.Speed));
