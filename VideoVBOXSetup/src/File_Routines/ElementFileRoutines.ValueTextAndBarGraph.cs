@@ -549,13 +549,13 @@ namespace VideoVBOXSetup.File_Routines
                 string[] writeValues = new string[] { };
                 Uri backgroundUri = null, markerUri = null;
                 Point? markerLocation = null;
-                bool background = true;
+                bool drawBar = true;
                 SingleBarData barData = null;
                 Size? size = null;
                 Point? bLocation = null;
                 Color? fillColour = null;
                 double? minRange = null, maxRange = null, height = null, width = null;
-                string gaugeMarkerDir = string.Empty;
+                string markerImagePath = string.Empty;
                 bool transparent = false;
                 FillDirections fillDirection = FillDirections.LeftToRight;
                 while ((line = reader.ReadLine()) != null) //line is the raw string from the file
@@ -653,9 +653,7 @@ namespace VideoVBOXSetup.File_Routines
                                     {
                                         if (File.Exists(RootDir + writeValues[0]) == true)
                                         {
-                                            // The name holds the full path of the marker image,
-                                            // not a directory.
-                                            gaugeMarkerDir = RootDir + writeValues[0];
+                                            markerImagePath = RootDir + writeValues[0];
                                         }
                                         else
                                         {
@@ -673,9 +671,9 @@ namespace VideoVBOXSetup.File_Routines
                                         // set it again.
                                         if (markerUri == null)
                                         {
-                                            if (gaugeMarkerDir != string.Empty)
+                                            if (markerImagePath != string.Empty)
                                             {
-                                                markerUri = new Uri(gaugeMarkerDir);
+                                                markerUri = new Uri(markerImagePath);
                                             }
                                             // The positions are parsed as integers, matching the
                                             // rounded values SaveMarker writes. A decimal value
@@ -697,7 +695,7 @@ namespace VideoVBOXSetup.File_Routines
                     }
                     else if (splitCommaText(line, @"DRAWBAR=", ref writeValues, 1))
                     {
-                        background = bool.Parse(writeValues[0]);
+                        drawBar = bool.Parse(writeValues[0]);
                     }
                     else if (splitCommaText(line, @"TRANSPARENT=", ref writeValues, 1))
                     {
@@ -721,7 +719,7 @@ namespace VideoVBOXSetup.File_Routines
                 if (size != null && bLocation != null && fillColour != null) barData = new SingleBarData(size.Value, bLocation.Value, fillColour.Value, Colors.Transparent, fillDirection);
                 if (backgroundUri != null && newElementLoadedHandler != null && barData != null && minRange != null && maxRange != null)
                 {
-                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.BAR, autoSelect, transparent, new SingleBarGraphExtraData(Name, group, location, source, backgroundUri, barData, minRange.Value, maxRange.Value, markerUri, markerLocation, background)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.BAR, autoSelect, transparent, new SingleBarGraphExtraData(Name, group, location, source, backgroundUri, barData, minRange.Value, maxRange.Value, markerUri, markerLocation, drawBar)));
                 }
             }
             finally
