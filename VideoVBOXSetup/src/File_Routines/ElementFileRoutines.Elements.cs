@@ -11,8 +11,8 @@ namespace VideoVBOXSetup.File_Routines
     using VideoVBOXSetup.Data_Linked_Elements;
 
     /// <summary>
-    /// The .CFG files of the element types that the other parts do not cover, and the CAN signal
-    /// sections of CAN.CFG.
+    /// The .CFG files of the element types that the other files of this class do not cover, and
+    /// the CAN signal sections of CAN.CFG.
     /// </summary>
     /// <remarks>
     /// An element saved as &lt;root&gt;\TYPE\name.CFG writes its files into &lt;root&gt;\TYPE\name\: the
@@ -560,7 +560,7 @@ namespace VideoVBOXSetup.File_Routines
 
         #endregion
 
-        #region Value text, single bar graph and simple shape (read by the loaders of the other parts)
+        #region Value text, single bar graph and simple shape (their loaders are in the other files of this class)
 
         /// <summary>
         /// Writes the value text as LoadValueText reads it: name.CFG with background, secondary

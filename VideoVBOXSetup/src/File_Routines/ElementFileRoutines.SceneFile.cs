@@ -6,7 +6,7 @@ namespace VideoVBOXSetup.File_Routines
     using System.IO;
 
     /// <summary>
-    /// The text rules shared by the .CFG readers and the scene file's element list. This part uses
+    /// The text rules shared by the .CFG readers and the scene file's element list. This file uses
     /// no WPF type, so the tests compile it on its own.
     /// </summary>
     public partial class ElementFileRoutines
