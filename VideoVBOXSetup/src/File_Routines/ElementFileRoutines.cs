@@ -500,13 +500,11 @@ namespace VideoVBOXSetup.File_Routines
                 VideoVBOXSetup.Data_Linked_Elements.FillDirections lineDirection = VideoVBOXSetup.Data_Linked_Elements.FillDirections.LeftToRight;
                 RotationAngle rotation = RotationAngle.Zero;
 
-                while ((compareLine = reader.ReadLine()) != null)
+                while ((line = reader.ReadLine()) != null)
                 {
-                    // Here compareLine holds the original text and line holds the upper-cased
-                    // copy, the opposite of the other loaders.
-                    line = compareLine.ToUpper();
+                    compareLine = line.ToUpper();
 
-                    if (splitCommaText(line, "#COLOUR=", ref sep, 4))
+                    if (splitCommaText(compareLine, "#COLOUR=", ref sep, 4))
                     {
                         fillColour = System.Windows.Media.Color.FromArgb(byte.Parse(sep[3]), byte.Parse(sep[0]), byte.Parse(sep[1]), byte.Parse(sep[2]));
 
@@ -517,7 +515,7 @@ namespace VideoVBOXSetup.File_Routines
                         }
 
                     }
-                    else if (splitCommaText(line, "#SHAPE=", ref sep, 1))
+                    else if (splitCommaText(compareLine, "#SHAPE=", ref sep, 1))
                     {
                         //Sure is probably a nicer way of doing this but cannot think of one at the moment
                         //this is because of the way the original DLL worked, it stored the shape type
@@ -540,11 +538,11 @@ namespace VideoVBOXSetup.File_Routines
                         }
 
                     }
-                    else if (splitCommaText(line, "#SIZE=", ref sep, 2))
+                    else if (splitCommaText(compareLine, "#SIZE=", ref sep, 2))
                     {
                         size = new System.Windows.Size(double.Parse(sep[0]), double.Parse(sep[1]));
                     }
-                    else if (splitCommaText(compareLine, "#ROTATION=", ref sep, 1))
+                    else if (splitCommaText(line, "#ROTATION=", ref sep, 1))
                     {
                         //Try to convert the rotation angle
                         object tryParse = Enum.Parse(typeof(VideoVBOXSetup.Data_Linked_Elements.RotationAngle), sep[0]);
@@ -553,17 +551,17 @@ namespace VideoVBOXSetup.File_Routines
                             rotation = (RotationAngle)tryParse;
                         }
                     }
-                    else if (splitCommaText(line, "#LINETHICKNESS=", ref sep, 1))
+                    else if (splitCommaText(compareLine, "#LINETHICKNESS=", ref sep, 1))
                     {
                         lineThickness = double.Parse(sep[0]);
                     }
-                    else if (splitCommaText(line, "#LINEDIRECTION=", ref sep, 1))
+                    else if (splitCommaText(compareLine, "#LINEDIRECTION=", ref sep, 1))
                     {
                         try
                         {
                             // 15 is the length of "#LINEDIRECTION=". A value that cannot be parsed
                             // is ignored and the direction stays LeftToRight.
-                            lineDirection = (FillDirections)Enum.Parse(typeof(FillDirections), compareLine.Remove(0, 15));
+                            lineDirection = (FillDirections)Enum.Parse(typeof(FillDirections), line.Remove(0, 15));
                         }
                         catch { }
 
