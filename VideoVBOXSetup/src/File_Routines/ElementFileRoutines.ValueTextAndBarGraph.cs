@@ -289,7 +289,7 @@ namespace VideoVBOXSetup.File_Routines
                                     LapTimingSetup.TriggerEvent = LapTimingTriggerEvents.finishlap;
                                 }
                                 LapTimingSetup.DisplayTimeoutmS = uint.Parse(writeValues[1]);
-                                LapTimingSetup.TriggerDisplay = SharedSaveRoutines.SetLapTimingDisplay(writeValues[2]);
+                                LapTimingSetup.TriggerDisplay = SharedSaveRoutines.GetLapTimingDisplay(writeValues[2]);
                             }
                         }
                     }

@@ -151,7 +151,7 @@ namespace VideoVBOXSetup.File_Routines
         /// resource name after "LapTimingParamters_", in any case); an unknown name gives the
         /// first lap timing display.
         /// </summary>
-        internal static string SetLapTimingDisplay(string display)
+        internal static string GetLapTimingDisplay(string display)
         {
             return FindResourceText(LapTimingKeyPrefix + display) ?? ((IList<string>)Application.Current.Resources["LapTimingSources"])[0];
         }
