@@ -239,7 +239,7 @@ namespace VideoVBOXSetup.File_Routines
         public readonly uint decimalPlaces;
 
         /// <summary>
-        /// character to pad with (ignored if integerPlasces is 0)
+        /// character to pad with (ignored if integerPlaces is 0)
         /// </summary>
         public readonly Data_Linked_Elements.PadCharacters padCharacter;
 
