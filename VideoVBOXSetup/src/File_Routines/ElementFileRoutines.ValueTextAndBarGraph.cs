@@ -205,9 +205,9 @@ namespace VideoVBOXSetup.File_Routines
 
         /// <summary>
         /// Reads a text readout config line by line. It fills in the font and number formatting
-        /// from the linked *_FONT.CFG file and raises er with the result. No element is created
-        /// unless the font size, font family, integer places and decimal places were all found and
-        /// er has a subscriber.
+        /// from the linked *_FONT.CFG file and raises newElementLoaded with the result. No element
+        /// is created unless the font size, font family, integer places and decimal places were
+        /// all found and newElementLoaded has a subscriber.
         /// </summary>
         internal void LoadValueText(TextReader reader, string RootDir, string Name, Point location, string source, string group, bool autoSelect)
         {
@@ -289,7 +289,7 @@ namespace VideoVBOXSetup.File_Routines
                                     LapTimingSetup.TriggerEvent = LapTimingTriggerEvents.finishlap;
                                 }
                                 LapTimingSetup.DisplayTimeoutmS = uint.Parse(writeValues[1]);
-                                LapTimingSetup.TriggerDisplay = SharedSaveRoutines.SetLapTimingDisplay(writeValues[2]);
+                                LapTimingSetup.TriggerDisplay = SharedSaveRoutines.GetLapTimingDisplay(writeValues[2]);
                             }
                         }
                     }
@@ -509,9 +509,9 @@ namespace VideoVBOXSetup.File_Routines
                     }
                 }
                 // If a required font value is missing, nothing is raised and no error is reported.
-                if (size != null && fontFamily != null && integerPlaces != null && decimalPlaces != null && er != null)
+                if (size != null && fontFamily != null && integerPlaces != null && decimalPlaces != null && newElementLoadedHandler != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.TEXT, autoSelect, false, new ValueTextExtraData(Name, group, source, location, backgroundUri, fontFamily, size.Value, bold, italic, monospaced, fillColour, integerPlaces.Value, decimalPlaces.Value, padCharacter, justify, signed, latLongFormat, timeFormat, gpsTimeFormat, gpsDateFormat, LapTimingSetup)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.TEXT, autoSelect, false, new ValueTextExtraData(Name, group, source, location, backgroundUri, fontFamily, size.Value, bold, italic, monospaced, fillColour, integerPlaces.Value, decimalPlaces.Value, padCharacter, justify, signed, latLongFormat, timeFormat, gpsTimeFormat, gpsDateFormat, LapTimingSetup)));
                 }
             }
             finally
@@ -534,9 +534,9 @@ namespace VideoVBOXSetup.File_Routines
 
         /// <summary>
         /// Reads a single bar graph config, including the gauge marker .cfg it links to, and raises
-        /// er with the result. It needs the background, minimum and maximum range, width, height,
-        /// position offset and colour. If any of them is missing, or er has no subscriber, nothing
-        /// is raised.
+        /// newElementLoaded with the result. It needs the background, minimum and maximum range,
+        /// width, height, position offset and colour. If any of them is missing, or
+        /// newElementLoaded has no subscriber, nothing is raised.
         /// </summary>
         internal void LoadSingleBarGraph(TextReader reader, string RootDir, string Name, Point location, string group, string source, bool autoSelect)
         {
@@ -549,13 +549,13 @@ namespace VideoVBOXSetup.File_Routines
                 string[] writeValues = new string[] { };
                 Uri backgroundUri = null, markerUri = null;
                 Point? markerLocation = null;
-                bool background = true;
+                bool drawBar = true;
                 SingleBarData barData = null;
                 Size? size = null;
                 Point? bLocation = null;
                 Color? fillColour = null;
                 double? minRange = null, maxRange = null, height = null, width = null;
-                string gaugeMarkerDir = string.Empty;
+                string markerImagePath = string.Empty;
                 bool transparent = false;
                 FillDirections fillDirection = FillDirections.LeftToRight;
                 while ((line = reader.ReadLine()) != null) //line is the raw string from the file
@@ -653,9 +653,7 @@ namespace VideoVBOXSetup.File_Routines
                                     {
                                         if (File.Exists(RootDir + writeValues[0]) == true)
                                         {
-                                            // The name holds the full path of the marker image,
-                                            // not a directory.
-                                            gaugeMarkerDir = RootDir + writeValues[0];
+                                            markerImagePath = RootDir + writeValues[0];
                                         }
                                         else
                                         {
@@ -673,9 +671,9 @@ namespace VideoVBOXSetup.File_Routines
                                         // set it again.
                                         if (markerUri == null)
                                         {
-                                            if (gaugeMarkerDir != string.Empty)
+                                            if (markerImagePath != string.Empty)
                                             {
-                                                markerUri = new Uri(gaugeMarkerDir);
+                                                markerUri = new Uri(markerImagePath);
                                             }
                                             // The positions are parsed as integers, matching the
                                             // rounded values SaveMarker writes. A decimal value
@@ -697,7 +695,7 @@ namespace VideoVBOXSetup.File_Routines
                     }
                     else if (splitCommaText(line, @"DRAWBAR=", ref writeValues, 1))
                     {
-                        background = bool.Parse(writeValues[0]);
+                        drawBar = bool.Parse(writeValues[0]);
                     }
                     else if (splitCommaText(line, @"TRANSPARENT=", ref writeValues, 1))
                     {
@@ -719,9 +717,9 @@ namespace VideoVBOXSetup.File_Routines
                 // and the colour. The background fill stays transparent.
                 if (height != null && width != null) size = new Size(width.Value, height.Value);
                 if (size != null && bLocation != null && fillColour != null) barData = new SingleBarData(size.Value, bLocation.Value, fillColour.Value, Colors.Transparent, fillDirection);
-                if (backgroundUri != null && er != null && barData != null && minRange != null && maxRange != null)
+                if (backgroundUri != null && newElementLoadedHandler != null && barData != null && minRange != null && maxRange != null)
                 {
-                    er(this, new newElementEventArgs(ElementType.BAR, autoSelect, transparent, new SingleBarGraphExtraData(Name, group, location, source, backgroundUri, barData, minRange.Value, maxRange.Value, markerUri, markerLocation, background)));
+                    newElementLoadedHandler(this, new newElementEventArgs(ElementType.BAR, autoSelect, transparent, new SingleBarGraphExtraData(Name, group, location, source, backgroundUri, barData, minRange.Value, maxRange.Value, markerUri, markerLocation, drawBar)));
                 }
             }
             finally

@@ -22,7 +22,7 @@ namespace VideoVBOXSetup.File_Routines
         /// Collapsed when the dialog is opened without a thumbnail list, which hides both the New
         /// Theme button and the thumbnail viewer.
         /// </summary>
-        public Visibility ExtraItemsVisibile
+        public Visibility ExtraItemsVisibility
         {
             get; private set;
         }
@@ -35,7 +35,7 @@ namespace VideoVBOXSetup.File_Routines
             // Set before InitializeComponent. The property raises no change notification, so the
             // Visibility bindings on the button and list only ever see the value it holds when
             // they are first read.
-            ExtraItemsVisibile = list == null ? Visibility.Collapsed : Visibility.Visible;
+            ExtraItemsVisibility = list == null ? Visibility.Collapsed : Visibility.Visible;
             this.InitializeComponent();
             ImageSource image = VideoVBOXSetup.Window1.SetIconImage();
             if (image != null)
@@ -44,7 +44,7 @@ namespace VideoVBOXSetup.File_Routines
             }
             // With the button and thumbnail list collapsed, only the name row is left, so the
             // window shrinks to fit it.
-            if (ExtraItemsVisibile == Visibility.Collapsed)
+            if (ExtraItemsVisibility == Visibility.Collapsed)
             {
                 this.MinHeight = 125;
                 this.Height = 125;
@@ -170,7 +170,7 @@ namespace VideoVBOXSetup.File_Routines
         }
     }
 
-    #region Arguement Classes
+    #region Argument Classes
     /// <summary>
     /// An immutable snapshot of a value-text element's display settings. Every field is fixed when
     /// the object is constructed.
@@ -239,7 +239,7 @@ namespace VideoVBOXSetup.File_Routines
         public readonly uint decimalPlaces;
 
         /// <summary>
-        /// character to pad with (ignored if integerPlasces is 0)
+        /// character to pad with (ignored if integerPlaces is 0)
         /// </summary>
         public readonly Data_Linked_Elements.PadCharacters padCharacter;
 
@@ -930,7 +930,7 @@ namespace VideoVBOXSetup.File_Routines
         }
     }
 
-    #region event arguements
+    #region event arguments
     /// <summary>
     /// Ties a saved element to the export file name and time it was saved with.
     /// </summary>
@@ -964,7 +964,7 @@ namespace VideoVBOXSetup.File_Routines
     /// class to encompass the parameters needed to save a gauge to the video rendering format- it allows the options not to
     /// be saved with the gauge
     /// </summary>
-    class SaveGaugeArguements
+    class SaveGaugeArguments
     {
         /// <summary>
         /// the gauge element to render
@@ -1001,7 +1001,7 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// All arguments are stored as given, without copying.
         /// </summary>
-        public SaveGaugeArguements(Data_Linked_Elements.DataLinkedElement item, FileInfo file, bool saveRotatedNeedle, bool saveThumbNailImage, 
+        public SaveGaugeArguments(Data_Linked_Elements.DataLinkedElement item, FileInfo file, bool saveRotatedNeedle, bool saveThumbNailImage, 
                         System.Collections.ObjectModel.ObservableCollection<System.Uri> List, string exportfileName, long fileTime)
         {
             this.item = item;
@@ -1038,7 +1038,7 @@ namespace VideoVBOXSetup.File_Routines
     /// class to encompass the parameters needed to save a needle to the video rendering format- it allows the options not tO
     /// be saved with the gauge
     /// </summary>
-    class SaveNeedleArguements
+    class SaveNeedleArguments
     {
         /// <summary>
         ///  the needle to save
@@ -1073,7 +1073,7 @@ namespace VideoVBOXSetup.File_Routines
         /// <summary>
         /// The needle, the file and the angle limits are stored as given, without any range check.
         /// </summary>
-        public SaveNeedleArguements(Data_Linked_Elements.Needle needle, FileInfo file, int minAngle, int maxAngle, 
+        public SaveNeedleArguments(Data_Linked_Elements.Needle needle, FileInfo file, int minAngle, int maxAngle, 
                                     bool saveRotatedNeedle, bool saveThumbnailImage)
         {
             this.needle = needle;
@@ -1089,7 +1089,7 @@ namespace VideoVBOXSetup.File_Routines
     /// class to encompass the parameters needed to save a scene- it allows the options not
     /// to be saved with the scene
     /// </summary>
-    class SaveSceneArguements
+    class SaveSceneArguments
     {
         /// <summary>
         /// the scene to save
@@ -1125,7 +1125,7 @@ namespace VideoVBOXSetup.File_Routines
         /// </summary>
         internal readonly string groupToSave;
 
-        public SaveSceneArguements(SceneDesigner scene, string rootDir, string fileName, System.Windows.Controls.Slider zoomSlider, 
+        public SaveSceneArguments(SceneDesigner scene, string rootDir, string fileName, System.Windows.Controls.Slider zoomSlider, 
                                    bool thumbnailImageRequired, string exportFileName, string groupToSave = null)
         {
             this.scene = scene;
