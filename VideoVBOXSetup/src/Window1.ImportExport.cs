@@ -30,11 +30,10 @@ namespace VideoVBOXSetup {
     public partial class Window1 : Window {
 
         /// <summary>
-        /// Despite its name, this handler removes the selected element from the scene designer that
-        /// is its direct visual parent. If the element sits under any other parent, nothing
-        /// happens.
+        /// Removes the selected element from the scene designer that is its direct visual parent.
+        /// If the element sits under any other parent, nothing happens.
         /// </summary>
-        private void OnExportElementClick(object sender, EventArgs e) {
+        private void OnDeleteSelectedElementClick(object sender, EventArgs e) {
             SceneProperties CurrentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
             SceneDesigner parent = VisualTreeHelper.GetParent(CurrentSceneProperties.SelectedDataLinkedElement) as SceneDesigner;
             if (parent != null) {
