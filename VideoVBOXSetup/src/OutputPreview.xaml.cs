@@ -38,7 +38,7 @@ namespace VideoVBOXSetup
                 if (bmp != value)
                 {
                     bmp = value;
-                    ONNotify("BMP");
+                    OnNotify("BMP");
                     if ((!isClosing) && (GetNewImage != null))
                     {
                         updateImageSource del = delegate()
@@ -234,7 +234,7 @@ namespace VideoVBOXSetup
 
         #region IPropertyChanged Members
         public event PropertyChangedEventHandler PropertyChanged;
-        private void ONNotify(string PropertyName)
+        private void OnNotify(string PropertyName)
         {
             if (PropertyChanged != null)
             {

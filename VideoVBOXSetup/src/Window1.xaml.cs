@@ -368,20 +368,20 @@ namespace VideoVBOXSetup
             // rather than straight away, because the save completes through that event.
             if (sceneProperties.IsModified || string.IsNullOrEmpty(sceneProperties.SceneFullName) || !File.Exists(sceneProperties.SceneFullName))
             {
-                string temptPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Melmevo\\VBHD\\HdOverlay");
+                string tempPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Melmevo\\VBHD\\HdOverlay");
 
-                if (!Directory.Exists(temptPath))
+                if (!Directory.Exists(tempPath))
                 {
-                    Directory.CreateDirectory(temptPath);
+                    Directory.CreateDirectory(tempPath);
                 }
 
-                temptPath = System.IO.Path.Combine(temptPath, "TempOverlay.SCN");
+                tempPath = System.IO.Path.Combine(tempPath, "TempOverlay.SCN");
 
                 // Any previous temporary overlay scene is removed so the save writes a fresh file
                 // at the same path every time.
-                if (File.Exists(temptPath))
+                if (File.Exists(tempPath))
                 {
-                    File.Delete(temptPath);
+                    File.Delete(tempPath);
                 }
 
                 // Only an empty scene name is replaced, so a named but modified scene keeps its
@@ -396,7 +396,7 @@ namespace VideoVBOXSetup
                 ElementFileRoutines elementFileRoutines = new ElementFileRoutines();               
                 
                 elementFileRoutines.SceneSaved += new EventHandler<SceneSavedEventArgs>(saveSceneForExport_SceneSaved);
-                elementFileRoutines.SaveSceneForUpload(mainViewWindow, zoomSlider, temptPath, string.Empty);
+                elementFileRoutines.SaveSceneForUpload(mainViewWindow, zoomSlider, tempPath, string.Empty);
             }
             else
             {
@@ -700,7 +700,7 @@ namespace VideoVBOXSetup
         #endregion
         #region Command Line Startup
 
-        internal static String GetCommandLineArguements()
+        internal static String GetCommandLineArguments()
         {
             String argument = string.Empty;
         
@@ -730,7 +730,7 @@ namespace VideoVBOXSetup
             bool required = true;
 
 
-            String argument = GetCommandLineArguements();
+            String argument = GetCommandLineArguments();
 
             // The whole command line, rejoined with spaces, is treated as one path, so a path
             // containing spaces works without quotes. The extension test ignores case; files with
