@@ -148,12 +148,12 @@ namespace VideoVBOXSetup
                     // 1853 converts minutes of arc to metres (roughly one nautical mile per
                     // minute); longitude is also scaled by LongRatio for the latitude. Example: a
                     // 0.5-minute latitude span gives about 926.5 m.
-                    double ydinc = ((basePoint.LongitudeX - min.X) * basePoint.LongRatio) * 1853;
-                    double ycurinc = ((basePoint.LongitudeX - max.X) * basePoint.LongRatio) * 1853;
-                    double xsize = Math.Abs(ycurinc - ydinc);
-                    ydinc = ((basePoint.LatitudeY - min.Y) * 1853);
-                    ycurinc = ((basePoint.LatitudeY - max.Y) * 1853);
-                    double ysize = Math.Abs(ycurinc - ydinc);
+                    double minDistance = ((basePoint.LongitudeX - min.X) * basePoint.LongRatio) * 1853;
+                    double maxDistance = ((basePoint.LongitudeX - max.X) * basePoint.LongRatio) * 1853;
+                    double xsize = Math.Abs(maxDistance - minDistance);
+                    minDistance = ((basePoint.LatitudeY - min.Y) * 1853);
+                    maxDistance = ((basePoint.LatitudeY - max.Y) * 1853);
+                    double ysize = Math.Abs(maxDistance - minDistance);
                     System.Windows.Point size = new System.Windows.Point(xsize, ysize);
 
                     // Sized to the number of accepted samples counted in the first pass, so both
@@ -469,7 +469,7 @@ namespace VideoVBOXSetup
 
             string CIRFileFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), @"Melmevo\CIR Files");
 
-            string va_path;
+            string countryFolder;
             string TrackmapFolder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), @"Melmevo\DataBaseTrackmapFiles");
 
             CircuitDatabase temp = new CircuitDatabase(TrackMapType.All);
@@ -483,11 +483,11 @@ namespace VideoVBOXSetup
             foreach (Country c in temp.Countries)//Go through each country
             {
 
-                va_path = Path.Combine(CIRFileFolder, c.Name);
+                countryFolder = Path.Combine(CIRFileFolder, c.Name);
 
                 foreach (string trackMapName in c.Circuits)//Go through each trackmap
                 {
-                    if (File.Exists(Path.Combine(va_path, trackMapName + ".CIR")))
+                    if (File.Exists(Path.Combine(countryFolder, trackMapName + ".CIR")))
                     {
                         HelperFunctions.WaitForPriority();
                         TrackMap tempTM = new TrackMap(false, false, true);
@@ -498,7 +498,7 @@ namespace VideoVBOXSetup
                         tempTM.OutlineColour = Colors.Orange;
                         HelperFunctions.WaitForPriority();
 
-                        tempTM.LoadTrack(Path.Combine(va_path, trackMapName + ".CIR"));
+                        tempTM.LoadTrack(Path.Combine(countryFolder, trackMapName + ".CIR"));
 
                         // Loading is asynchronous, so this waits until it has ended, with a
                         // track or without.

@@ -51,7 +51,7 @@ namespace VideoVBOXSetup {
         private void DeleteSceneOrElement(object sender, string directoryToDelete, Uri imageURI, ObservableCollection<Uri> list) {
             // Builds a one-item context menu at the clicked control. The delete only runs after
             // the user picks the item and then confirms in a dialog.
-            ContextMenu CMe = new ContextMenu();
+            ContextMenu contextMenu = new ContextMenu();
             MenuItem item = new MenuItem();
             item.Header = (string)Application.Current.Resources["DeleteQuery"];
             item.Click += new RoutedEventHandler((object o, RoutedEventArgs args) => {
@@ -99,9 +99,9 @@ namespace VideoVBOXSetup {
                     }
                 }
             });
-            CMe.Items.Add(item);
-            CMe.PlacementTarget = sender as UIElement;
-            CMe.IsOpen = true;
+            contextMenu.Items.Add(item);
+            contextMenu.PlacementTarget = sender as UIElement;
+            contextMenu.IsOpen = true;
         }
 
         /// <summary>
@@ -592,7 +592,7 @@ namespace VideoVBOXSetup {
             CurrentSceneProperties.ProgressText = (string)Application.Current.Resources["CompressingScene"];
             // Give it a bit of time to get the GUI updated before we block the UI thread to zip the file
             HelperFunctions.WaitForPriority();
-            CompressSceneDelegate csceen = delegate() {
+            CompressSceneDelegate compressScene = delegate() {
                 Melmevo.Compression.ZipFolderUtil zipUtil = new Melmevo.Compression.ZipFolderUtil();
                 // A save to the HDOverlay temp scene launches the overlay software when packing
                 // completes, instead of reporting an export.
@@ -607,7 +607,7 @@ namespace VideoVBOXSetup {
             };
             // Compression is queued on the dispatcher, so the progress text set above can be drawn
             // before the UI thread blocks.
-            this.Dispatcher.BeginInvoke(csceen);
+            this.Dispatcher.BeginInvoke(compressScene);
         }
 
         private void zipSceneForOverlay_ZipActionCompleted(object sender, ZipEventArgs e) {

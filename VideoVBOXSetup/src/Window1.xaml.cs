@@ -209,7 +209,7 @@ namespace VideoVBOXSetup
             // Copy is enabled when an element is selected or a rubber-band group exists; paste is
             // enabled only when the clipboard holds elements. The menu items are looked up by
             // position, so reordering the XAML menu breaks these handlers.
-            mainViewWindow.ContextMenuOpening += new System.Windows.Controls.ContextMenuEventHandler(delegate(object saveElementForExport_ElementSaved, System.Windows.Controls.ContextMenuEventArgs e)
+            mainViewWindow.ContextMenuOpening += new System.Windows.Controls.ContextMenuEventHandler(delegate(object s, System.Windows.Controls.ContextMenuEventArgs e)
             {
                 bool grouped = sp.SelectedDataLinkedElement != null;
 
@@ -670,7 +670,7 @@ namespace VideoVBOXSetup
                 // The format in force before the change is written back, asynchronously, without
                 // this handler (the elements are as they were); NTSC and HD are kept and any other
                 // value is written as PAL. The grid is then redrawn.
-                ResetVideoFormat brd = delegate()
+                ResetVideoFormat resetFormat = delegate()
                 {
                     sp.Video.FormatChanged -= Video_FormatChanged;
                     switch (videoFormatInForce)
@@ -691,7 +691,7 @@ namespace VideoVBOXSetup
 
                 // BeginInvoke runs the reset on the UI thread outside the current FormatChanged
                 // call, so the property is not set again from inside its own change notification.
-                this.Dispatcher.BeginInvoke(brd);
+                this.Dispatcher.BeginInvoke(resetFormat);
             }
 
         }
