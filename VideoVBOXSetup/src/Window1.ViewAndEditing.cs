@@ -523,30 +523,30 @@ namespace VideoVBOXSetup
                     }
 
                     // horizontal line
-                    Line newLineTop = new Line();
-                    newLineTop.SetValue(Line.X1Property, x1);
-                    newLineTop.SetValue(Line.Y1Property, y1);
-                    newLineTop.SetValue(Line.X2Property, x2);
-                    newLineTop.SetValue(Line.Y2Property, y2);
-                    newLineTop.Stroke = new SolidColorBrush(Colors.Red);
-                    newLineTop.StrokeThickness = 3;
-                    newLineTop.Focusable = false;
-                    newLineTop.IsHitTestVisible = false;
-                    newLineTop.Drop += DropImageOnMainWindow;
-                    mainViewWindow.Children.Insert(currentChildIndex, newLineTop);
+                    Line horizontalLine = new Line();
+                    horizontalLine.SetValue(Line.X1Property, x1);
+                    horizontalLine.SetValue(Line.Y1Property, y1);
+                    horizontalLine.SetValue(Line.X2Property, x2);
+                    horizontalLine.SetValue(Line.Y2Property, y2);
+                    horizontalLine.Stroke = new SolidColorBrush(Colors.Red);
+                    horizontalLine.StrokeThickness = 3;
+                    horizontalLine.Focusable = false;
+                    horizontalLine.IsHitTestVisible = false;
+                    horizontalLine.Drop += DropImageOnMainWindow;
+                    mainViewWindow.Children.Insert(currentChildIndex, horizontalLine);
 
                     // vertical line
-                    Line newLineBottom = new Line();
-                    newLineBottom.SetValue(Line.X1Property, x3);
-                    newLineBottom.SetValue(Line.Y1Property, y3);
-                    newLineBottom.SetValue(Line.X2Property, x4);
-                    newLineBottom.SetValue(Line.Y2Property, y4);
-                    newLineBottom.Stroke = new SolidColorBrush(Colors.Red);
-                    newLineBottom.StrokeThickness = 3;
-                    newLineBottom.Focusable = false;
-                    newLineBottom.IsHitTestVisible = false;
-                    newLineBottom.Drop += DropImageOnMainWindow;
-                    mainViewWindow.Children.Insert(currentChildIndex, newLineBottom);
+                    Line verticalLine = new Line();
+                    verticalLine.SetValue(Line.X1Property, x3);
+                    verticalLine.SetValue(Line.Y1Property, y3);
+                    verticalLine.SetValue(Line.X2Property, x4);
+                    verticalLine.SetValue(Line.Y2Property, y4);
+                    verticalLine.Stroke = new SolidColorBrush(Colors.Red);
+                    verticalLine.StrokeThickness = 3;
+                    verticalLine.Focusable = false;
+                    verticalLine.IsHitTestVisible = false;
+                    verticalLine.Drop += DropImageOnMainWindow;
+                    mainViewWindow.Children.Insert(currentChildIndex, verticalLine);
                 }
             }
         }
