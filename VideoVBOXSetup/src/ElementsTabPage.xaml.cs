@@ -421,8 +421,7 @@ namespace VideoVBOXSetup
             if (createNewElement != null)
             {
                 SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
-                ElementType temp = currentSceneProperties.CurrentElementType;
-                createNewElement(this, new newElementEventArgs(temp));
+                createNewElement(this, new newElementEventArgs(currentSceneProperties.CurrentElementType));
             }
         }
 

@@ -71,9 +71,7 @@ namespace VideoVBOXSetup
 
         private bool CheckSceneHasElements()
         {
-            bool retval = false;
-            retval = ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).HasChildren;
-            return retval;
+            return ((SceneProperties)Application.Current.Resources["currentSceneProperties"]).HasChildren;
         }
 
         private void sceneFile_SceneSaved(object sender, SceneSavedEventArgs e)
