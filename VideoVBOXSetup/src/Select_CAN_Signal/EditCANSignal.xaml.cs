@@ -184,7 +184,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
 
         private void resetBitGrid()
         {
-            SolidColorBrush grey = new SolidColorBrush(Colors.White);
+            SolidColorBrush white = new SolidColorBrush(Colors.White);
 
             // Clears every bit, flags and fills alike, so a shorter or moved signal leaves no old
             // cells filled.
@@ -192,10 +192,10 @@ namespace VideoVBOXSetup.Select_CAN_Signal
             {
                 theBits[i] = false;
                 Rectangle toEdit = getBitRectFromBit(i);
-                toEdit.Fill = grey;
+                toEdit.Fill = white;
             }
 
-            grey = null;
+            white = null;
         }
 
         private void updateBitGrid()
