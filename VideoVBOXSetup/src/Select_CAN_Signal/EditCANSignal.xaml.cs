@@ -376,7 +376,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
 
         #region EventHandlers
 
-        private void DataFormat_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        private void Endian_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             resetBitGrid();
             validateBitInfo();
