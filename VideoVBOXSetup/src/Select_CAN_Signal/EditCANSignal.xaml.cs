@@ -446,7 +446,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
             byte bitlength = byte.Parse(Length.EditTextBox.Text);
             
             byte startbit = byte.Parse(StartBit.EditTextBox.Text);
-            byte higharbit = startbit;
+            byte enteredStartBit = startbit;
 
             if (signal.Endian == Melmevo.DataTypes.CAN.Endians.Little)
             {
@@ -462,9 +462,9 @@ namespace VideoVBOXSetup.Select_CAN_Signal
 
             if ((startbit + bitlength) < 64)
             {
-                higharbit += 1;
-                SetUpDownValues(ref bitlength, ref higharbit);
-                StartBit.EditTextBox.Text = higharbit.ToString();
+                enteredStartBit += 1;
+                SetUpDownValues(ref bitlength, ref enteredStartBit);
+                StartBit.EditTextBox.Text = enteredStartBit.ToString();
             }
             
         }
@@ -473,7 +473,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
         {
             byte bitlength = byte.Parse(Length.EditTextBox.Text);
             int startbit = byte.Parse(StartBit.EditTextBox.Text);
-            byte higharbit = (byte)startbit;
+            byte enteredStartBit = (byte)startbit;
 
             bool isgood = false;
 
@@ -500,9 +500,9 @@ namespace VideoVBOXSetup.Select_CAN_Signal
 
             if (isgood)
             {
-                higharbit -= 1;
-                SetUpDownValues(ref bitlength, ref higharbit);
-                StartBit.EditTextBox.Text = higharbit.ToString();
+                enteredStartBit -= 1;
+                SetUpDownValues(ref bitlength, ref enteredStartBit);
+                StartBit.EditTextBox.Text = enteredStartBit.ToString();
             }
         }
 
@@ -510,7 +510,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
         {
             byte bitlength = byte.Parse(Length.EditTextBox.Text);
             byte startbit = byte.Parse(StartBit.EditTextBox.Text);
-            byte higharbit = startbit;
+            byte enteredStartBit = startbit;
 
             
 
@@ -528,7 +528,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
             if ((startbit + bitlength) < 64)
             {
                 bitlength += 1;
-                SetUpDownValues(ref bitlength, ref higharbit);
+                SetUpDownValues(ref bitlength, ref enteredStartBit);
                 Length.EditTextBox.Text = bitlength.ToString();
             }
            
@@ -538,7 +538,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
         {
             byte bitlength = byte.Parse(Length.EditTextBox.Text);
             byte startbit = byte.Parse(StartBit.EditTextBox.Text);
-            byte higharbit = startbit;
+            byte enteredStartBit = startbit;
 
             if (signal.Endian == Melmevo.DataTypes.CAN.Endians.Little)
             {
@@ -553,7 +553,7 @@ namespace VideoVBOXSetup.Select_CAN_Signal
             if (bitlength > 0)
             {
                 bitlength -= 1;
-                SetUpDownValues(ref bitlength, ref higharbit);
+                SetUpDownValues(ref bitlength, ref enteredStartBit);
                 Length.EditTextBox.Text = bitlength.ToString();
             }
         }
