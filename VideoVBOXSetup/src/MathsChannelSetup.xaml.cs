@@ -367,25 +367,25 @@ namespace VideoVBOXSetup
 
 
             // Evaluation is repeated until the text parses as a number, EvaluateExpression returns
-            // false, or a pass changes nothing. NotDone remains true on exit only when the text
+            // false, or a pass changes nothing. solvable remains true on exit only when the text
             // parsed into answer; every other exit leads to the error message.
             string equation = s;
             string test = equation;
             double answer = default(double);
-            bool NotDone = true;
-            while (NotDone && !(double.TryParse(equation, out answer)))
+            bool solvable = true;
+            while (solvable && !(double.TryParse(equation, out answer)))
             {
-                NotDone = MathsChannel.EvaluateExpression(ref equation);
+                solvable = MathsChannel.EvaluateExpression(ref equation);
                 if (equation == test)
                 {
-                    NotDone = false;
+                    solvable = false;
                 }
                 test = equation;
             }
 
             // The culture is restored before the report is formatted for display.
             Thread.CurrentThread.CurrentCulture = currentCulture;
-            if (NotDone)
+            if (solvable)
             {
                 report.Length = 0;
 
