@@ -404,17 +404,14 @@ namespace VideoVBOXSetup
 
         void file_SplitFileStatusComplete(object sender, SplitFileStatusCompleteEventArgs e)
         {
-            SplitFileStatusCompleteEventArgs splitEvent = (SplitFileStatusCompleteEventArgs)e;
-            FileInformation fileInformation = splitEvent.Info;
-
             // Only a successful load replaces the scene's splits. Any other result leaves them
             // unchanged.
-            switch (fileInformation.Result)
+            switch (e.Info.Result)
             {
                 case FileStatus.OK:
                     {
                         SceneProperties currentSceneProperties = (SceneProperties)Application.Current.Resources["currentSceneProperties"];
-                        currentSceneProperties.LapTiming.Splits = splitEvent.Splits;
+                        currentSceneProperties.LapTiming.Splits = e.Splits;
                         break;
                     }
             }
