@@ -25,16 +25,16 @@ namespace VideoVBOXSetup
         }
 
         #region AddNewTest command
-        ICommand addNewTest;
+        ICommand addNewChannel;
         public ICommand AddNewTest
         {
             get
             {
-                return addNewTest ?? (addNewTest = new TestCommand(ExecuteAddNewTest, CanExecuteAddNewTest));
+                return addNewChannel ?? (addNewChannel = new TestCommand(ExecuteAddNewChannel, CanExecuteAddNewChannel));
             }
             set
             {
-                addNewTest = value;
+                addNewChannel = value;
             }
         }
 
@@ -44,7 +44,7 @@ namespace VideoVBOXSetup
 
         #region Commands
 
-        public bool CanExecuteAddNewTest(object param)
+        public bool CanExecuteAddNewChannel(object param)
         {
             return true;
         }
@@ -53,7 +53,7 @@ namespace VideoVBOXSetup
         /// Opens the channel setup dialog. The channel is added only when the dialog returns true,
         /// and it goes into the scene held in the "currentSceneProperties" resource.
         /// </summary>
-        public void ExecuteAddNewTest(object param)
+        public void ExecuteAddNewChannel(object param)
         {
             MathsChannelSetup mathsChannelSetup = new MathsChannelSetup();
             if (mathsChannelSetup.ShowDialog().Value)
