@@ -397,7 +397,7 @@ namespace VideoVBOXSetup
                 // is ignored and the loop continues.
                 for (int j = 0; j < Channel.DataSources.Count; j++)
                 {
-                    bool done = false;
+                    bool usedByLayer = false;
                     if (Channel.DataSources[j] is string)
                     {
                         theSource = (string)Channel.DataSources[j];
@@ -423,11 +423,11 @@ namespace VideoVBOXSetup
                             {
                                 if (cl.Child.SelectedSource == source)
                                 {
-                                    done = true;
+                                    usedByLayer = true;
                                     break;
                                 }
                             }
-                            if (!done)
+                            if (!usedByLayer)
                             {
                                 if (theSource.ToUpper().StartsWith("'MIM"))
                                 {
