@@ -223,7 +223,7 @@ namespace VideoVBOXSetup
 
         public event EventHandler<RoutedEventArgs> EditTextLostFocus; 
 
-        public event EventHandler<KeyboardFocusChangedEventArgs> EditTextLostKeyboaradFocus; 
+        public event EventHandler<KeyboardFocusChangedEventArgs> EditTextLostKeyboardFocus; 
         #endregion
 
         // Using a DependencyProperty as the backing store for EditText.  This enables animation, styling, binding, etc...
@@ -247,13 +247,13 @@ namespace VideoVBOXSetup
         private void EditTextBox_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
             // Same as LostFocus: the event is consumed and raised again as
-            // EditTextLostKeyboaradFocus. When a minimum is set, the text is checked once more
+            // EditTextLostKeyboardFocus. When a minimum is set, the text is checked once more
             // first, now with the minimum, which is not applied while the box has keyboard focus.
             e.Handled = true;
             if (MinimumValue != Double.MinValue)
                 EditTextBox.RaiseEvent(new TextChangedEventArgs(TextBox.TextChangedEvent, UndoAction.None));
-            if (EditTextLostKeyboaradFocus != null)
-                EditTextLostKeyboaradFocus(this, e);
+            if (EditTextLostKeyboardFocus != null)
+                EditTextLostKeyboardFocus(this, e);
         }
 
         #region INotifyPropertyChanged Members
@@ -268,7 +268,7 @@ namespace VideoVBOXSetup
         }
         #endregion
 
-        private void textBox1_KeyDown(object sender, KeyEventArgs e)
+        private void EditTextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             bool Shift = (Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
             if (AllowedCharacters != CharactersAllowed.All)
