@@ -284,7 +284,7 @@ namespace VideoVBOXSetup
                 if (e.Key == Key.Home)
                     EditTextBox.SelectionStart = 0;
                 if (e.Key == Key.End)
-                    EditTextBox.SelectionStart = ((TextBox)EditTextBox).Text.Length;
+                    EditTextBox.SelectionStart = EditTextBox.Text.Length;
                 // The key is marked handled, so the caret is moved here. handled records this so
                 // FileName mode does not move it a second time.
                 if (e.Key == Key.Left && EditTextBox.SelectionStart > 0)
@@ -298,7 +298,7 @@ namespace VideoVBOXSetup
                     handled = true;
                 }
                 // Digit keys pass only without Shift, which would type their symbols instead.
-                if ((int)e.Key >= 74 && (int)e.Key <= 83 || (int)e.Key >= 34 && (int)e.Key <= 43 && !Shift)
+                if (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9 || e.Key >= Key.D0 && e.Key <= Key.D9 && !Shift)
                     e.Handled = false;
                 // && binds tighter than ||, so Shift is required only with OemPlus. A sign is
                 // accepted only at the start of the text, and only when no sign is there yet. The
@@ -342,7 +342,7 @@ namespace VideoVBOXSetup
                         CurrentIndexOfHex = EditTextBox.Text.IndexOf('x');
                         if (CurrentIndexOfHex == -1)
                             CurrentIndexOfHex = EditTextBox.Text.IndexOf('X');
-                        if ((int)e.Key >= 44 && (int)e.Key <= 49)
+                        if (e.Key >= Key.A && e.Key <= Key.F)
                             if (EditTextBox.SelectionStart > CurrentIndexOfHex)
                                 e.Handled = false;
                         if (e.Key == Key.X && CurrentIndexOfHex == -1)
