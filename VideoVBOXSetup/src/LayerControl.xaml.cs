@@ -84,17 +84,17 @@ namespace VideoVBOXSetup
 
         private void AddToGroup_Click(object sender, RoutedEventArgs e)
         {
-            List<string> perviouslySelectedGroups = new List<string>();
+            List<string> previouslySelectedGroups = new List<string>();
             foreach (ChildLayer layer in LayersViewer.SelectedItems)
             {
-                if (layer.Child.Properties.GroupName != string.Empty && perviouslySelectedGroups.IndexOf(layer.Child.Properties.GroupName) == -1)
+                if (layer.Child.Properties.GroupName != string.Empty && previouslySelectedGroups.IndexOf(layer.Child.Properties.GroupName) == -1)
                 {
-                    perviouslySelectedGroups.Add(layer.Child.Properties.GroupName);
+                    previouslySelectedGroups.Add(layer.Child.Properties.GroupName);
                 }
             }
             // A name is passed on only when the selection spans exactly one group; zero or several
             // groups give an empty string.
-            string GroupName = perviouslySelectedGroups.Count == 1 ? perviouslySelectedGroups[0] : string.Empty;
+            string GroupName = previouslySelectedGroups.Count == 1 ? previouslySelectedGroups[0] : string.Empty;
             SolidColorBrush GroupColour;
             if (AddElementToGroup(ref GroupName, out GroupColour))
             {
@@ -243,10 +243,10 @@ namespace VideoVBOXSetup
         /// </summary>
         private void StartDrag (MouseEventArgs e)
         {
-            GiveFeedbackEventHandler aa = new GiveFeedbackEventHandler(DragSource_GiveFeedback);
-            GiveFeedback += aa;
-            QueryContinueDragEventHandler cc = new QueryContinueDragEventHandler(DragSource_QueryContinueDrag);
-            QueryContinueDrag += cc;
+            GiveFeedbackEventHandler giveFeedbackHandler = new GiveFeedbackEventHandler(DragSource_GiveFeedback);
+            GiveFeedback += giveFeedbackHandler;
+            QueryContinueDragEventHandler queryContinueDragHandler = new QueryContinueDragEventHandler(DragSource_QueryContinueDrag);
+            QueryContinueDrag += queryContinueDragHandler;
             IsDragging = true;
             // find out how many valid items to drag
             int valid = 0;
@@ -278,8 +278,8 @@ namespace VideoVBOXSetup
                 DragDrop.DoDragDrop(new Image(), DraggedItems, DragDropEffects.All);
             }
             IsDragging = false;
-            GiveFeedback -= aa;
-            QueryContinueDrag -= cc;
+            GiveFeedback -= giveFeedbackHandler;
+            QueryContinueDrag -= queryContinueDragHandler;
         }
 
         private void DragSource_GiveFeedback(object sender, GiveFeedbackEventArgs e)
