@@ -42,7 +42,7 @@ namespace VideoVBOXSetup
                 if (groupNames != value)
                 {
                     groupNames = value;
-                    ONNotify("GroupNames");
+                    OnNotify("GroupNames");
                 }
             }
         }
@@ -149,7 +149,7 @@ namespace VideoVBOXSetup
         #region INotifyPropertyChanged Members
 
         public event PropertyChangedEventHandler PropertyChanged;
-        private void ONNotify(string PropertyName)
+        private void OnNotify(string PropertyName)
         {
             if (PropertyChanged != null)
             {
