@@ -68,7 +68,7 @@ namespace VideoVBOXSetup
         {
             get
             {
-                return (object)base.GetValue(InProperty);
+                return base.GetValue(InProperty);
             }
             set
             {
@@ -82,7 +82,7 @@ namespace VideoVBOXSetup
         {
             get
             {
-                return (object)base.GetValue(OutProperty);
+                return base.GetValue(OutProperty);
             }
             set
             {
