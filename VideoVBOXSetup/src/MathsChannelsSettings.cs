@@ -24,9 +24,9 @@ namespace VideoVBOXSetup
             set { channels = value; }
         }
 
-        #region AddNewTest command
+        #region AddNewChannel command
         ICommand addNewChannel;
-        public ICommand AddNewTest
+        public ICommand AddNewChannel
         {
             get
             {

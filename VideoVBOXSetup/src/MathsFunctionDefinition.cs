@@ -14,10 +14,10 @@ namespace VideoVBOXSetup
         /// Values go through the property setters. No handler can be attached yet, so no
         /// PropertyChanged event is raised during construction.
         /// </summary>
-        public MathsFunctionDefinition(string Name, string Useage, string Description, string RegEx, string PartialRegEx)
+        public MathsFunctionDefinition(string Name, string Usage, string Description, string RegEx, string PartialRegEx)
         {
             this.Name = Name;
-            this.Useage = Useage;
+            this.Usage = Usage;
             this.Description = Description;
             this.RegEx = RegEx;
             this.PartialRegEx = PartialRegEx;
@@ -41,19 +41,19 @@ namespace VideoVBOXSetup
             }
         }
 
-        private string useage;
-        public string Useage
+        private string usage;
+        public string Usage
         {
             get
             {
-                return useage;
+                return usage;
             }
             set
             {
-                if (useage != value)
+                if (usage != value)
                 {
-                    useage = value;
-                    OnNotify("Useage");
+                    usage = value;
+                    OnNotify("Usage");
                 }
             }
         }

@@ -92,7 +92,7 @@ namespace VideoVBOXSetup
         {
             if (((System.Windows.Controls.ListBox)sender).SelectedItem != null)
             {
-                string mathsFunction = ((MathsFunctionDefinition)((System.Windows.Controls.ListBox)sender).SelectedItem).Useage;
+                string mathsFunction = ((MathsFunctionDefinition)((System.Windows.Controls.ListBox)sender).SelectedItem).Usage;
                 // Only the first "(x" loses its x, and only the first 'y' anywhere in the text is
                 // removed. For example, "f(x,y)" becomes "f(,)".
                 if (mathsFunction.IndexOf("(x") != -1)

@@ -24,17 +24,17 @@ namespace VideoVBOXSetup.Tests
                 string equation = s;
                 string test = equation;
                 double answer = default(double);
-                bool NotDone = true;
-                while (NotDone && !(double.TryParse(equation, out answer)))
+                bool solvable = true;
+                while (solvable && !(double.TryParse(equation, out answer)))
                 {
-                    NotDone = MathsChannel.EvaluateExpression(ref equation);
+                    solvable = MathsChannel.EvaluateExpression(ref equation);
                     if (equation == test)
                     {
-                        NotDone = false;
+                        solvable = false;
                     }
                     test = equation;
                 }
-                return NotDone ? answer : (double?)null;
+                return solvable ? answer : (double?)null;
             }
             finally
             {
@@ -90,7 +90,7 @@ namespace VideoVBOXSetup.Tests
         {
             foreach (MathsFunctionDefinition function in MathsChannel.AvailableFunctions)
             {
-                string call = function.Useage.Replace("(x", "(0.5").Replace(",y", ",2");
+                string call = function.Usage.Replace("(x", "(0.5").Replace(",y", ",2");
                 Assert.True(CheckEquation(call).HasValue, call);
             }
         }

@@ -19,7 +19,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
 
         private Point location;
         private Size size;
-        private Size orignialSize;
+        private Size originalSize;
         private string name = string.Empty;
         private string groupName = string.Empty;
         private string tempGroupName = string.Empty;
@@ -69,15 +69,15 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// Gets or sets the size of the element's background image as loaded; the aspect-ratio lock
         /// of a resize keeps to it.
         /// </summary>
-        public Size OrignialSize
+        public Size OriginalSize
         {
-            get { return orignialSize; }
+            get { return originalSize; }
             set
             {
-                if (orignialSize != value)
+                if (originalSize != value)
                 {
-                    orignialSize = value;
-                    OnNotify("OrignialSize", true);
+                    originalSize = value;
+                    OnNotify("OriginalSize", true);
                 }
             }
         }

@@ -5,7 +5,7 @@ namespace VideoVBOXSetup.Views
 {
     /// <summary>
     /// The scene's maths channels: the list with each channel's name and description, a button to
-    /// add one (MathsChannelsSettings.AddNewTest) and per channel a button that edits its equation
+    /// add one (MathsChannelsSettings.AddNewChannel) and per channel a button that edits its equation
     /// in MathsChannelSetup.
     /// </summary>
     public partial class MathsChannelsView : UserControl

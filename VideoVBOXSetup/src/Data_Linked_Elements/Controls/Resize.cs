@@ -233,8 +233,8 @@ namespace VideoVBOXSetup.Data_Linked_Elements.Controls
             }
             else
             {
-                referenceWidth = item.Properties.OrignialSize.Width;
-                referenceHeight = item.Properties.OrignialSize.Height;
+                referenceWidth = item.Properties.OriginalSize.Width;
+                referenceHeight = item.Properties.OriginalSize.Height;
             }
 
             // Zero sides are treated as 1 so the ratio divisions below never divide by zero.
