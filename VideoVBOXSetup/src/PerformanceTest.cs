@@ -254,7 +254,7 @@ namespace VideoVBOXSetup
         }
         #endregion
 
-        #region INotifypropertyChanged Implementation
+        #region INotifyPropertyChanged Implementation
         /// <summary>
         /// Event called when a property value changes
         /// </summary>
