@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Drawing.Imaging;
 using VideoVBOXSetup.Data_Linked_Elements.Controls;
+using VideoVBOXSetup.Helpers;
 
 
 namespace VideoVBOXSetup.Data_Linked_Elements
@@ -421,7 +422,7 @@ namespace VideoVBOXSetup.Data_Linked_Elements
         /// <summary>
         /// A new command object is built on every read.
         /// </summary>
-        public ICommand EditCrop { get { return new MelmevoCommand(ExecuteEditCrop, CanEditCrop); } }
+        public ICommand EditCrop { get { return new TestCommand(ExecuteEditCrop, CanEditCrop); } }
 
         // 2 properties to allow 2 way binding of a check box
         private bool flipHorizontal;

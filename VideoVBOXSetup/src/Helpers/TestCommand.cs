@@ -50,20 +50,3 @@ namespace VideoVBOXSetup.Helpers
         }
     }
 }
-
-namespace VideoVBOXSetup
-{
-    /// <summary>
-    /// The same command under the name the elements use.
-    /// </summary>
-    public class MelmevoCommand : Helpers.TestCommand
-    {
-        /// <summary>
-        /// Initializes a new instance of the <see cref="MelmevoCommand"/> class.
-        /// </summary>
-        public MelmevoCommand(Action<object> execute, Predicate<object> canExecute)
-            : base(execute, canExecute)
-        {
-        }
-    }
-}
